@@ -311,7 +311,7 @@ public class LineDestroyEffect : TileEffect
 		for(int i = 0; i < max; i++)
 		{
 			
-			Vector3 newTrailPos = (Vector2)ScreenPosition(r, c) + Vector3.back;
+			Vector3 newTrailPos = (Vector3)(Vector2)ScreenPosition(r, c) + Vector3.back;
 			// The trail only moves once the previous cell was valid, so the first step leaves it
 			// at the spawn point.
 			if (board.ValidTilePos(r-dr, c-dc))

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The start's typed commands, one a line:
+///   frames N | seconds S          run N frames, or S seconds of frames
+///   tap NAME                      pointer down and up at that object's screen point (NAME may be a path a/b)
+///   drag R,C R,C ...              pointer down on the first board cell, through the others, then up
+///   escape                        press the Escape key
+///   state                         print the scene, the open windows (top first) and the player's state
+///   quit                          end the run
+/// Lines starting with # are comments.
+/// </summary>
+public class Commands
+{
+    private readonly TextWriter output;
+
+    public Commands(TextWriter output)
+    {
+        this.output = output;
+    }
+
+    /// <summary>Carries out one line; false when the run should end.</summary>
+    public bool Run(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) return true;
+        output.WriteLine("> " + line.Trim());
+        switch (words[0])
+        {
+            case "frames":
+                HeadlessPlayer.Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
+                return true;
+            case "seconds":
+                HeadlessPlayer.Seconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+                return true;
+            case "tap":
+                Tap(string.Join(" ", words.Skip(1)));
+                return true;
+            case "drag":
+                Drag(words.Skip(1).Select(Cell).ToList());
+                return true;
+            case "escape":
+                HeadlessPlayer.Key(KeyCode.Escape);
+                HeadlessPlayer.Frames(2);
+                return true;
+            case "state":
+                foreach (string s in State()) output.WriteLine(s);
+                return true;
+            case "quit":
+                return false;
+            default:
+                output.WriteLine("unknown command: " + words[0]);
+                return true;
+        }
+    }
+
+    public void Tap(string name)
+    {
+        GameObject target = Find(name);
+        if (target == null)
+        {
+            output.WriteLine("no active object named " + name);
+            return;
+        }
+        Vector3 point = ScreenPoint(Center(target));
+        HeadlessPlayer.PointerDown(point);
+        HeadlessPlayer.Frame();
+        HeadlessPlayer.PointerUp(point);
+        HeadlessPlayer.Frames(2);
+    }
+
+    public void Drag(List<Vector3> worldPoints)
+    {
+        if (worldPoints.Count == 0 || worldPoints.Any(p => float.IsNaN(p.x))) return;
+        HeadlessPlayer.PointerDown(ScreenPoint(worldPoints[0]));
+        HeadlessPlayer.Frame();
+        foreach (Vector3 p in worldPoints.Skip(1))
+        {
+            HeadlessPlayer.PointerMove(ScreenPoint(p));
+            HeadlessPlayer.Frame();
+        }
+        HeadlessPlayer.PointerUp(ScreenPoint(worldPoints[worldPoints.Count - 1]));
+        HeadlessPlayer.Frames(2);
+    }
+
+    /// <summary>An active object by name or path; of several, the one nearest the camera (the top window's).</summary>
+    public static GameObject Find(string name)
+    {
+        string[] path = name.Split('/');
+        return UnityEngine.Object.FindObjectsOfType<Transform>()
+            .Where(t => Matches(t, path))
+            .OrderBy(t => t.position.z)
+            .Select(t => t.gameObject)
+            .FirstOrDefault();
+    }
+
+    private static bool Matches(Transform t, string[] path)
+    {
+        for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+            if (t == null || t.name != path[i]) return false;
+        return true;
+    }
+
+    private static Vector3 Center(GameObject go)
+    {
+        Collider2D collider = go.GetComponent<Collider2D>();
+        if (collider != null) return collider.bounds.center;
+        return go.transform.position;
+    }
+
+    private static Vector3 ScreenPoint(Vector3 world)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(world);
+        return new Vector3(s.x, s.y, 0f);
+    }
+
+    /// <summary>The world point of board cell "row,col", through the board the game has in play.</summary>
+    private Vector3 Cell(string rowCol)
+    {
+        string[] rc = rowCol.Split(',');
+        int row = int.Parse(rc[0], CultureInfo.InvariantCulture), col = int.Parse(rc[1], CultureInfo.InvariantCulture);
+        GameObject boardObject = GameObject.Find("Board");
+        Component game = boardObject != null ? boardObject.GetComponent("ConnectGame") : null;
+        object board = game != null ? game.GetType().GetField("board")?.GetValue(game) : null;
+        MethodInfo localPos = board?.GetType().GetMethod("GetLocalPos", new[] { typeof(int), typeof(int) });
+        if (localPos == null)
+        {
+            output.WriteLine("no board in play");
+            return new Vector3(float.NaN, 0f, 0f);
+        }
+        return boardObject.transform.TransformPoint((Vector3)localPos.Invoke(board, new object[] { row, col }));
+    }
+
+    public IEnumerable<string> State()
+    {
+        yield return "scene: " + HeadlessPlayer.ActiveScene;
+        if (HeadlessPlayer.RequestedScene != null) yield return "loading: " + HeadlessPlayer.RequestedScene;
+        yield return "time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s, frame " + Time.frameCount;
+    }
+}
