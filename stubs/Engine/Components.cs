@@ -103,6 +103,7 @@ namespace UnityEngine
 
     public class Font : Object
     {
+        public Material material;
         public Font() { }
         public Font(string name) { this.name = name; }
     }

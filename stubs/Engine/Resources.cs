@@ -235,14 +235,22 @@ namespace UnityEngine
                     }
         }
 
-        private static object Blank(Type type, Transform owner, string name, int depth)
+        private static Object BlankAsset(Type type, string name)
         {
             if (type == typeof(Sprite)) return Sprite.Blank(name);
             if (type == typeof(Material)) return new Material((Shader)null) { name = name };
             if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(1, 1) { name = name };
             if (type == typeof(Font)) return new Font(name);
             if (type == typeof(AudioClip)) return new AudioClip { name = name, length = 1f };
-            if (type.IsArray && PartType(type.GetElementType()) != null) return PartArray(type, 1, owner, name, new Type[0], depth);
+            return null;
+        }
+
+        private static object Blank(Type type, Transform owner, string name, int depth)
+        {
+            Object asset = BlankAsset(type, name);
+            if (asset != null) return asset;
+            if (type.IsArray && (PartType(type.GetElementType()) != null || BlankAsset(type.GetElementType(), name) != null))
+                return PartArray(type, 1, owner, name, new Type[0], depth);
             Type part = PartType(type);
             if (part == null) return null;
             Transform t = NewPart(name, owner, part);
@@ -266,6 +274,11 @@ namespace UnityEngine
             Array a = Array.CreateInstance(element, count);
             for (int i = 0; i < count; i++)
             {
+                if (PartType(element) == null)
+                {
+                    a.SetValue(BlankAsset(element, name + i), i);
+                    continue;
+                }
                 Transform t = NewPart(name + i, owner, PartType(element));
                 foreach (Type x in extra) if (t.GetComponent(x) == null) t.gameObject.AddComponent(x);
                 Fill(t.gameObject, depth - 1);

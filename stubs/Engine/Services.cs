@@ -408,6 +408,7 @@ namespace UnityEngine.SceneManagement
         {
             Debug.Log("LoadScene: " + sceneName);
             Runtime.pendingScene = sceneName;
+            Runtime.requestedScene = sceneName;
         }
 
         public static Scene GetActiveScene() { return new Scene { name = Runtime.activeScene }; }
