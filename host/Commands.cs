@@ -140,7 +140,18 @@ public class Commands
     public IEnumerable<string> State()
     {
         yield return "scene: " + HeadlessPlayer.ActiveScene;
-        if (HeadlessPlayer.RequestedScene != null) yield return "loading: " + HeadlessPlayer.RequestedScene;
+        string requested = HeadlessPlayer.RequestedScene;
+        if (requested != null && requested != HeadlessPlayer.ActiveScene)
+            yield return "requested scene: " + requested + (Scenes.All.Any(s => s.Key == requested) ? "" : " (not in this build)");
+        yield return "windows: " + string.Join(", ", Windows());
         yield return "time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s, frame " + Time.frameCount;
+    }
+
+    /// <summary>The open windows, top first (each new window sits nearer the camera).</summary>
+    public static IEnumerable<string> Windows()
+    {
+        return UnityEngine.Object.FindObjectsOfType<UIWindowBase>()
+            .OrderBy(w => w.transform.position.z)
+            .Select(w => w.GetType().Name);
     }
 }

@@ -2,11 +2,11 @@ using UnityEngine;
 using System.Collections;
 
 public class BoardEvolution : MonoBehaviour {
-    private BranchGrow[][] evoSprites = new BranchGrow[3][];
+    private BranchGrow2[][] evoSprites = new BranchGrow2[3][];
 
-    public BranchGrow[] step1Sprites;
-    public BranchGrow[] step2Sprites;
-    public BranchGrow[] step3Sprites;
+    public BranchGrow2[] step1Sprites;
+    public BranchGrow2[] step2Sprites;
+    public BranchGrow2[] step3Sprites;
     int step = 0;
     public float stepDelay = 0.5f;
 
@@ -33,7 +33,7 @@ public class BoardEvolution : MonoBehaviour {
             {
                 if (j != null)
                 {
-                    j.Reset();
+                    j._Reset();
                 }
             }
         }
@@ -47,11 +47,11 @@ public class BoardEvolution : MonoBehaviour {
             return;
         }
 
-        BranchGrow[] group = evoSprites[step];
+        BranchGrow2[] group = evoSprites[step];
 
         foreach(var grow in group)
         {
-            grow.StartGrowthAnim();
+            grow.StartAnim();
             
         }
 

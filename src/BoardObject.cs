@@ -18,6 +18,8 @@ public abstract class BoardObject : MonoBehaviour {
 	/// Grey at 60% alpha, used to dim objects.
 	/// </summary>
 	protected static Color fadeColor = new Color(0.7f, 0.7f, 0.7f, 0.6f);
+	// Z of effects shown in front of the board, the -2 that the slot and tile break effects use.
+	protected float z_special_effect = -2f;
 
 	public virtual TileColors TileColor {
 		get { return color; }

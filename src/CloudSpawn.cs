@@ -25,9 +25,9 @@ public class CloudSpawn : MonoBehaviour
 
     public GameObject background;
 
-    public BranchGrow branch1;
+    public BranchGrow2 branch1;
 
-    public BranchGrow branch2;
+    public BranchGrow2 branch2;
 
     public bool visible;
 
@@ -141,8 +141,8 @@ public class CloudSpawn : MonoBehaviour
         loadingText.SetActive(true);
         downloading = false;
         TextMesh componentInChildren = loadingText.gameObject.GetComponentInChildren<TextMesh>();
-        branch1.StartGrowthAnim();
-        branch2.StartGrowthAnim();
+        branch1.StartAnim();
+        branch2.StartAnim();
         if (componentInChildren != null)
         {
             string text = Locale.GetString("LOADING");

@@ -34,9 +34,9 @@ public class DynamicSale : UIInteractiveWindow
         else
         {
             int stage = UserData.Instance.GetDynamicSaleStage();
-            // Stage 1 maps to flashsales10_3items and each later stage to the next enum value, so
+            // Stage 1 maps to promoDummy1 and each later stage to the next enum value, so
             // the Product enum must keep these entries contiguous and in stage order.
-            return InAppPurchase.Product.flashsales10_3items + stage - 1; // Should match the order of Product and GetDynamicSaleStage.
+            return InAppPurchase.Product.promoDummy1 + stage - 1; // Should match the order of Product and GetDynamicSaleStage.
         }
     }
 

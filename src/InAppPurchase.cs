@@ -257,7 +257,7 @@ public class InAppPurchase : MonoBehaviour {
 				// and assigns instance; this getter then returns that subclass rather than the
 				// component just added. If no object named "InAppPurchase" exists in the scene,
 				// Find returns null and AddComponent throws.
-				instance = getObject.AddComponent<InAppPurchase>();				
+				getObject.AddComponent<InAppPurchase>();				
 				DontDestroyOnLoad(getObject);
 			}
 

@@ -332,7 +332,7 @@ public class Intro : MonoBehaviour
 
         Analytics.LogEventAddAction();
 
-        Singleton<UIManager>.Instance.ShowWindow<MainMenu>();
+        Singleton<UIManager>.Instance.ShowWindow<MainMenu>(null);
     }
 
     protected void OnDestroy()

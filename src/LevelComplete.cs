@@ -360,7 +360,7 @@ public class LevelComplete : UIInteractiveWindow
         int cristale = levelData.NumStars();
         string intertext = "https://play.google.com/store/search?q=pname:com.example.puzzlegame";
 
-        GameFacebookManager.Instance.PostScoreToWall(score, number, cristale, intertext, Locale.GetString("ABOUT_TITLE").Replace("\n", " "),string.Empty,string.Empty);
+        GameFacebookManager.Instance.PostScoreToWall(score, number, cristale, intertext, Locale.GetString("ABOUT_TITLE").Replace("\n", " "),string.Empty,string.Empty, null);
 
         // The share button hides after one post.
         facebookButton.gameObject.SetActive(false);

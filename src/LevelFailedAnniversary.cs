@@ -102,7 +102,7 @@ public class LevelFailedAnniversary : UIInteractiveWindow
 			powerButtonText.text = "+";
         }
 
-        if (usablePowerup.Type == Powerup.PowerupType.TypeMovesPack)
+        if (usablePowerup.Type == PowerupManager.POWERUP_ADD_MOVES)
         {
             powerButtonSprite.sprite = addMovesSprite;
         }
@@ -249,7 +249,7 @@ public class LevelFailedAnniversary : UIInteractiveWindow
 		// owned, for example one bought in the store.
 		if(PowerupManager.Instance.GetLoseConditionPowerup().Count > 0)
 		{
-			if(usablePowerup.Type == Powerup.PowerupType.TypeMovesPack)
+			if(usablePowerup.Type == PowerupManager.POWERUP_ADD_MOVES)
 			{
 				powerButtonSprite.sprite = addMovesSprite;
 			}
@@ -292,7 +292,7 @@ public class LevelFailedAnniversary : UIInteractiveWindow
 	void EnterUse()
 	{
 		yesButton.gameObject.SetActive(true);
-		if(usablePowerup.Type == Powerup.PowerupType.TypeMovesPack)
+		if(usablePowerup.Type == PowerupManager.POWERUP_ADD_MOVES)
 		{
 			string usePowerupText = Locale.GetWrappedString("LOSE_CONTINUE_MOVES");
 			usePowerupText = usePowerupText.Replace("%1", usablePowerup.Count.ToString());

@@ -318,9 +318,7 @@ public class LevelIcon : MonoBehaviour {
 			}
 
 			SpriteRenderer renderer = GetComponent<SpriteRenderer>();
-			// renderer.enabled is read before the null check, so a missing SpriteRenderer throws
-			// here.
-			if (renderer.enabled && renderer != null) {
+			if (renderer != null && renderer.enabled) {
 				renderer.color = Color.gray;
 			}
 

@@ -204,16 +204,16 @@ public class LevelList : MonoBehaviour
                                 if (GameFacebookManager.Instance.currentAvatar != null)
                                 {
                                     getBird3d().SetActive(false);
-                                    SpriteRenderer avatar = progressAvatar.GetComponent<SpriteRenderer>();
+                                    SpriteRenderer avatarSprite = progressAvatar.GetComponent<SpriteRenderer>();
                                     SpriteRenderer frame = progressAvatar.transform.FindChild("Frame").GetComponent<SpriteRenderer>();
                                     
-                                    avatar.sprite = GameFacebookManager.Instance.currentAvatar;
+                                    avatarSprite.sprite = GameFacebookManager.Instance.currentAvatar;
                                     frame.enabled = true;
 
                                     // Scales the frame to the avatar's half-width, with a 22%
                                     // margin. For example, an avatar extent of 0.5 and a frame
                                     // extent of 0.4 give 1.25 * 1.22 = 1.525.
-                                    float avatar_size_factor = avatar.bounds.extents.x / frame.bounds.extents.x;
+                                    float avatar_size_factor = avatarSprite.bounds.extents.x / frame.bounds.extents.x;
                                     avatar_size_factor *= 1.22f;
                                     frame.transform.localScale = new Vector3(avatar_size_factor, avatar_size_factor, 1);
                                 }

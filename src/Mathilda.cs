@@ -76,7 +76,7 @@ public class Mathilda : UIPowerup
 		{
 			// Tiles with an unknown colour and coaches cannot be a source; the input stays open
 			// for another tap.
-			if (tile.TileColor!=TileColors.Unknown)
+			if (tile.TileColor!=TileColors.None)
 			{
 				if (tile.GetType()!=typeof(Coach))
 				{

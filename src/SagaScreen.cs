@@ -263,7 +263,7 @@ public class SagaScreen : SagaScreenBase
 
     protected void ShowSagaMenu()
     {
-        menu = UIManager.Instance.ShowWindow<SagaMenu>();
+        menu = UIManager.Instance.ShowWindow<SagaMenu>(null);
         anniversarySagaScreen.SetupAnniversaryButton(menu);
         menu.main_screen = this;
 
@@ -763,7 +763,7 @@ public class SagaScreen : SagaScreenBase
         buttonDust.transform.gameObject.GetComponentInChildren<DustContainer>().StopTutorial();
 
         isLoading = true;
-        DustTutorialWindow tutorial = UIManager.Instance.ShowDustTutorialWindow();
+        DustTutorialWindow tutorial = UIManager.Instance.ShowDustTutorialWindow(null, null);
 
         Animator anim = tutorial.GetComponentInChildren<Animator>();
 
@@ -821,7 +821,7 @@ public class SagaScreen : SagaScreenBase
             {
                 levels.GetLevelList().TryUnlockAnims(true);
             }
-        });
+        }, StoreMenu.TAB_DUST);
 
         store.dustCounter = buttonDust.gameObject;
         store.SetVisible();

@@ -852,7 +852,7 @@ public abstract class SagaScreenBase : MonoBehaviour
                 GlobalVars.context = "map1_store";
                 isLoading = false;
                 menu.SendToBackStoreButton();
-            });
+            }, null);
             buyLifes.dustCounter = buttonDust.gameObject;
         }
     }

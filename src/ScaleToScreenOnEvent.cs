@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ScaleToScreenOnEvent : MonoBehaviour
 {
-	public ScreenSizeListener.RescaleLevel rescaleLevel = ScreenSizeListener.RescaleLevel.Primary;
+	public ScreenSizeListener.RescaleLevel rescaleLevel = ScreenSizeListener.RescaleLevel.PRIMARY;
 	private int oldScreenWidth = -1;
 	private int oldScreenHeight = -1;
 
@@ -60,7 +60,7 @@ public class ScaleToScreenOnEvent : MonoBehaviour
 	private void Awake()
 	{
 		// Subscribed in Awake so a size change raised before Start is still received.
-		if (rescaleLevel == ScreenSizeListener.RescaleLevel.Primary) 
+		if (rescaleLevel == ScreenSizeListener.RescaleLevel.PRIMARY) 
 		{
 			Singleton<ScreenSizeListener>.Instance.OnScreenSizeChanged += OnScreenSizeChanged;
 		} 
@@ -76,7 +76,7 @@ public class ScaleToScreenOnEvent : MonoBehaviour
 		// gone.
 		if (Singleton<ScreenSizeListener>.HasInstance())
 		{
-			if (rescaleLevel == ScreenSizeListener.RescaleLevel.Primary) 
+			if (rescaleLevel == ScreenSizeListener.RescaleLevel.PRIMARY) 
 			{
 				Singleton<ScreenSizeListener>.Instance.OnScreenSizeChanged -= OnScreenSizeChanged;
 			}

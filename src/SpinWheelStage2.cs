@@ -636,10 +636,10 @@ public class SpinWheelStage2 : UIInteractiveWindow
 					// An unmatched power-up is logged with an empty type.
 					string type = string.Empty;
 					if(pups[0] == (int)HollidaysManager.special_powerup_id.HEART) type = "heart";
-					if(pups[0] == (int)Powerup.Types.UndoMove) type = "moves";
-					if(pups[0] == (int)Powerup.Types.ButterflyBomb) type = "butterfly";
-					if(pups[0] == (int)Powerup.Types.PowerupFactory) type = "wand";
-					if(pups[0] == (int)Powerup.Types.TwistRockets) type = "powerup";
+					if(pups[0] == (int)Powerup.Types.AddMoves) type = "moves";
+					if(pups[0] == (int)Powerup.Types.ButterflyTile) type = "butterfly";
+					if(pups[0] == (int)Powerup.Types.WishMagicTile) type = "wand";
+					if(pups[0] == (int)Powerup.Types.Arrows) type = "powerup";
 					
 					if(is_a_video_spin) {
 						if(pups[0] == (int)HollidaysManager.special_powerup_id.HEART) {

@@ -415,7 +415,7 @@ public class UIManager : Singleton<UIManager>
 
     public void ShowExitConfirmation(Action action = null)
     {
-        ShowWindow<ExitConfirm>(action);
+        ShowWindow<ExitAppConfirm>(action);
     }
 
     public void ShowLevelCompleteDialog(System.Action action = null)

@@ -219,20 +219,20 @@ public class UIScrollableText : UIInteractiveWindow {
         Vector3 worldPoint = Camera.main.ScreenToWorldPoint(e.position);
         RaycastHit2D hit = Physics2D.Raycast(new Vector2(worldPoint.x, worldPoint.y), Vector2.zero, 0f);
         if (hit.collider != null && hit.collider.gameObject != null) {
-            if (hit.collider.gameObject == scrollBar && e.type == UIInputEvent.Type.Up) { // tap on the bar
+            if (hit.collider.gameObject == scrollBar && e.type == UIInputEvent.POINTER_UP_EVENT) { // tap on the bar
                 JumpToBubble(e);
                 click_on_bar = true;
                 Singleton<UIInputManager>.Instance.ConsumeEvent(e);
                 return true;
             }
-            else if (hit.collider.gameObject == scrollBubble && e.type == UIInputEvent.Type.Down) { // tap on bubble
+            else if (hit.collider.gameObject == scrollBubble && e.type == UIInputEvent.POINTER_DOWN_EVENT) { // tap on bubble
                 bubble_grabbed = true;
                 Singleton<UIInputManager>.Instance.ConsumeEvent(e);
                 return true;
             }
         }
         // Dragging continues while grabbed even when the finger leaves the bubble's collider.
-        if (e.type == UIInputEvent.Type.Drag && bubble_grabbed) {
+        if (e.type == UIInputEvent.POINTER_DRAG_EVENT && bubble_grabbed) {
             JumpToBubble(e);
             bubble_grabbed = true;
             Singleton<UIInputManager>.Instance.ConsumeEvent(e);

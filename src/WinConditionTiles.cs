@@ -38,7 +38,7 @@ public class WinConditionTiles : WinCondition
                 t.GetType() == tileType
             ) && 
             (
-                tileColor == TileColors.NONE || (t is BaseTile && tileColor == (t as BaseTile).TileColor)
+                tileColor == TileColors.None || (t is BaseTile && tileColor == (t as BaseTile).TileColor)
             ))
         {
             currentAmount++;
@@ -51,7 +51,7 @@ public class WinConditionTiles : WinCondition
         // tiles.
         if (tileType == typeof(NormalTile) || t.GetType() == tileType)
         {
-            if (tileColor == TileColors.NONE || (t is BaseTile && tileColor == (t as BaseTile).TileColor))
+            if (tileColor == TileColors.None || (t is BaseTile && tileColor == (t as BaseTile).TileColor))
             {
                 amountRequired++;
             }

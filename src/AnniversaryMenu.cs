@@ -1,0 +1,6 @@
+/// <summary>
+/// The anniversary event's menu window.
+/// </summary>
+public class AnniversaryMenu : UIInteractiveWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Tells the player the wheel prize was fairy dust.
+/// </summary>
+public class YouWonFairyDust : UIInteractiveWindow
+{
+}
