@@ -152,7 +152,7 @@ namespace UnityEngine
         public static string persistentDataPath { get; private set; } = Path.Combine(Path.GetTempPath(), "headless-player");
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-        public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate = -1;
         public static string version = "1.0";
         public static string bundleIdentifier = "app.headless";

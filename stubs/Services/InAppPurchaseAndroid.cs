@@ -20,11 +20,12 @@ public class InAppPurchaseAndroid : InAppPurchase
 	}
 
 	/// <summary>
-	/// Purchases need the store, which is not available here.
+	/// Billing is offered on this device, so the options offer a restore; a buy still fails
+	/// because the product list never arrives.
 	/// </summary>
 	public override bool IsInAppPurchaseEnabled()
 	{
-		return false;
+		return true;
 	}
 
 	/// <summary>
