@@ -58,16 +58,7 @@ public class UIButton : MonoBehaviour {
         }
 
         if (down) {
-            down = false;
-
-            Animator anim = GetComponent<Animator>();
-            if (anim != null) {
-                SetAnimation(anim, false);
-            }
-            else {
-                transform.localScale = new Vector3(transform.localScale.x - 0.1f, transform.localScale.y - 0.1f, 1f);
-                SetSpriteColor(upSprite, Color.white);
-            }
+            Animator anim = Release();
 
             if (AudioManager.SoundList != null) {
                 Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.button_sfx, false, 1f);
@@ -88,17 +79,25 @@ public class UIButton : MonoBehaviour {
         }
 
         if (down) {
-            down = false;
-
-            Animator anim = GetComponent<Animator>();
-            if (anim != null) {
-                SetAnimation(anim, false);
-            }
-            else {
-                transform.localScale = new Vector3(transform.localScale.x - 0.1f, transform.localScale.y - 0.1f, 1f);
-                SetSpriteColor(upSprite, Color.white);
-            }
+            Release();
         }
+    }
+
+    /// <summary>
+    /// Undoes the look of the press; returns the button's Animator, if it has one.
+    /// </summary>
+    private Animator Release() {
+        down = false;
+
+        Animator anim = GetComponent<Animator>();
+        if (anim != null) {
+            SetAnimation(anim, false);
+        }
+        else {
+            transform.localScale = new Vector3(transform.localScale.x - 0.1f, transform.localScale.y - 0.1f, 1f);
+            SetSpriteColor(upSprite, Color.white);
+        }
+        return anim;
     }
 
     /// <summary>
