@@ -7,7 +7,9 @@
 //   TypeA TypeB                  components on the root (a line with no '=' or ':')
 //   field = value                a value for a serialized field of a root component
 //                                (numbers, true/false, enum names, text, (r,g,b,a), (x,y,z))
-//   field = [N] TypeA            an array field filled with N blank parts carrying TypeA
+//   field = [N] TypeA            an array field filled with N blank parts carrying TypeA (a part
+//                                already laid out by path as fieldI, e.g. Row/items0, is used as item I)
+//   field = null                 fields of that name on every part stay null (the code sets them)
 //   path : TypeA TypeB           a part at that path below the root (first segment may be a
 //                                field name, which then points at it), carrying those components
 // Every serialized field still left null (GameObject, Transform, a component or an array of
@@ -95,6 +97,7 @@ namespace UnityEngine
     public static class Placeholder
     {
         public const int Depth = 3;
+        private static readonly HashSet<string> leftNull = new HashSet<string>();
 
         internal static GameObject LoadPrefab(string file)
         {
@@ -123,12 +126,13 @@ namespace UnityEngine
                         foreach (string type in Words(line.Substring(colon + 1))) part.AddComponent(FindType(type, file));
                     }
                 }
-                foreach (string[] v in values) SetValue(root, v[0], v[1], file);
+                foreach (string[] v in values) if (v[1] == "null") leftNull.Add(v[0]); else SetValue(root, v[0], v[1], file);
                 Fill(root);
                 return root;
             }
             finally
             {
+                leftNull.Clear();
                 Runtime.buildingAssets--;
             }
         }
@@ -230,6 +234,7 @@ namespace UnityEngine
                     {
                         object current = f.GetValue(c);
                         if (current is Object ? (Object)current != null : current != null) continue;
+                        if (leftNull.Contains(f.Name)) continue;
                         object filled = Blank(f.FieldType, c.transform, f.Name, depth);
                         if (filled != null) f.SetValue(c, filled);
                     }
@@ -279,8 +284,9 @@ namespace UnityEngine
                     a.SetValue(BlankAsset(element, name + i), i);
                     continue;
                 }
-                Transform t = NewPart(name + i, owner, PartType(element));
-                foreach (Type x in extra) if (t.GetComponent(x) == null) t.gameObject.AddComponent(x);
+                // A part the prefab already laid out by path under that name is used (it may sit in a container).
+                Transform t = owner.Walk(true).FirstOrDefault(x => x != owner && x.name == name + i) ?? NewPart(name + i, owner, PartType(element));
+                foreach (Type x in extra.Prepend(PartType(element)).Where(x => x != typeof(Transform))) if (t.GetComponent(x) == null) t.gameObject.AddComponent(x);
                 Fill(t.gameObject, depth - 1);
                 a.SetValue(element == typeof(GameObject) ? t.gameObject : element == typeof(Transform) ? (object)t : t.GetComponent(element), i);
             }
