@@ -62,6 +62,28 @@ public class WindowTests
     }
 
     [Fact]
+    public void LevelPromptOpensWithTheDefaultCompanionDownAndPlaysOnItsDefaultButton()
+    {
+        Play.Start(Play.NewSaveFolder());
+        Play.PassFirstRun();
+        new GameObject("AnniversarySagaScreenLogic").AddComponent<AnniversarySagaScreen>();
+        LevelManager.SetCurrentLevel(1, LevelManager.LevelTypes.Normal);
+        LevelManager.GetCurrentLevel().canSelectCharacters = true;
+        Singleton<UIManager>.Instance.ShowLevelPrompt(() => defaulted++, () => closed++, 1);
+        HeadlessPlayer.Seconds(1f);
+        MousePowerUpDualStateButton[] toggles = Play.Top<LevelPlay>()._powerupButtonsStage2;
+        Assert.Equal(UIDualStateButton.State.Down, toggles[0].state);
+        Assert.Equal(UIDualStateButton.State.Up, toggles[1].state);
+        Assert.Equal(UIDualStateButton.State.Up, toggles[2].state);
+
+        Play.Tap("defaultButton");
+        HeadlessPlayer.Seconds(2f);
+        Assert.Equal(1, defaulted);
+        Assert.Equal(new[] { "MainMenu" }, Play.Windows());
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    [Fact]
     public void PointerDragGivesDownDragAndUpButNoClickWhileATapGivesAClick()
     {
         HeadlessPlayer.Init(AppContext.BaseDirectory, Play.NewSaveFolder(), 1280, 720);
