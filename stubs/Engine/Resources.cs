@@ -8,6 +8,7 @@
 //   field = value                a value for a serialized field of a root component
 //                                (numbers, true/false, enum names, text, (r,g,b,a), (x,y,z))
 //   field = [N] TypeA            an array field filled with N blank parts carrying TypeA
+//   field = [a, b/c] TypeA       an array field pointing at the parts at those paths (as below)
 //   path : TypeA TypeB           a part at that path below the root (first segment may be a
 //                                field name, which then points at it), carrying those components
 // Every serialized field still left null (GameObject, Transform, a component or an array of
@@ -188,9 +189,11 @@ namespace UnityEngine
                 if (value.StartsWith("["))
                 {
                     int close = value.IndexOf(']');
-                    int count = int.Parse(value.Substring(1, close - 1), CultureInfo.InvariantCulture);
+                    int count;
                     Type[] types = Words(value.Substring(close + 1)).Select(n => FindType(n, file)).ToArray();
-                    f.SetValue(c, PartArray(f.FieldType, count, root.transform, field, types));
+                    if (int.TryParse(value.Substring(1, close - 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out count))
+                        f.SetValue(c, PartArray(f.FieldType, count, root.transform, field, types));
+                    else f.SetValue(c, NamedArray(f.FieldType, root, Words(value.Substring(1, close - 1)).ToArray(), types));
                 }
                 else f.SetValue(c, Parse(f.FieldType, value));
                 return;
@@ -283,6 +286,19 @@ namespace UnityEngine
                 foreach (Type x in extra) if (t.GetComponent(x) == null) t.gameObject.AddComponent(x);
                 Fill(t.gameObject, depth - 1);
                 a.SetValue(element == typeof(GameObject) ? t.gameObject : element == typeof(Transform) ? (object)t : t.GetComponent(element), i);
+            }
+            return a;
+        }
+
+        private static Array NamedArray(Type arrayType, GameObject root, string[] paths, Type[] extra)
+        {
+            Type element = arrayType.GetElementType();
+            Array a = Array.CreateInstance(element, paths.Length);
+            for (int i = 0; i < paths.Length; i++)
+            {
+                GameObject part = PartAt(root, paths[i]);
+                foreach (Type x in extra) if (part.GetComponent(x) == null) part.AddComponent(x);
+                a.SetValue(element == typeof(GameObject) ? part : element == typeof(Transform) ? (object)part.transform : part.GetComponent(element) ?? part.AddComponent(element), i);
             }
             return a;
         }
