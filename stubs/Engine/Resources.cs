@@ -9,8 +9,9 @@
 //                                (numbers, true/false, enum names, text, (r,g,b,a), (x,y,z))
 //   field = [N] TypeA            an array field filled with N blank parts carrying TypeA
 //   field = [a, b/c] TypeA       an array field pointing at the parts at those paths (as below)
-//   path : TypeA TypeB           a part at that path below the root (first segment may be a
-//                                field name, which then points at it), carrying those components
+//   path : TypeA TypeB           a part at that path below the root (a segment may be the name
+//                                of a field of a component on the part above it, which then
+//                                points at it), carrying those components
 // Every serialized field still left null (GameObject, Transform, a component or an array of
 // them) is then filled with a blank part, to a fixed depth; Sprite, Material, Texture, Font and
 // AudioClip fields get blank assets.
@@ -160,7 +161,7 @@ namespace UnityEngine
                 if (next == null)
                 {
                     next = NewPart(segments[i], t, null);
-                    if (i == 0) Bind(root, segments[i], next.gameObject);
+                    Bind(t.gameObject, segments[i], next.gameObject);
                 }
                 t = next;
             }
