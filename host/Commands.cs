@@ -12,7 +12,7 @@ using UnityEngine;
 ///   tap NAME                      pointer down and up at that object's screen point (NAME may be a path a/b)
 ///   drag R,C R,C ...              pointer down on the first board cell, through the others, then up
 ///   escape                        press the Escape key
-///   state                         print the scene, the open windows (top first) and the player's state
+///   state                         print the scene, the open windows (top first), lives and dust
 ///   quit                          end the run
 /// Lines starting with # are comments.
 /// </summary>
@@ -144,6 +144,7 @@ public class Commands
         if (requested != null && requested != HeadlessPlayer.ActiveScene)
             yield return "requested scene: " + requested + (Scenes.All.Any(s => s.Key == requested) ? "" : " (not in this build)");
         yield return "windows: " + string.Join(", ", Windows());
+        yield return "lives: " + UserData.Instance.GetLives() + ", dust: " + UserData.Instance.GetFairyDust();
         yield return "time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s, frame " + Time.frameCount;
     }
 
