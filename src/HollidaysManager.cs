@@ -86,21 +86,9 @@ public class HollidaysManager
         hollidays.Clear();
         loaded = true;
 
-        TextAsset asset = Resources.Load<TextAsset>(DATA_FILE);
-        if (asset == null)
+        XmlDocument doc = XmlUtil.LoadResource(DATA_FILE);
+        if (doc == null)
         {
-            return;
-        }
-
-        XmlDocument doc = new XmlDocument();
-        doc.XmlResolver = null;
-        try
-        {
-            doc.LoadXml(asset.text);
-        }
-        catch (XmlException e)
-        {
-            Debug.LogWarning("HollidaysManager: cannot read " + DATA_FILE + ": " + e.Message);
             return;
         }
 

@@ -141,20 +141,9 @@ public class MainController : Singleton<MainController>
     private void LoadConfig()
     {
         config = new Dictionary<string, string>();
-        TextAsset asset = Resources.Load<TextAsset>(CONFIG_FILE);
-        if (asset == null)
+        XmlDocument doc = XmlUtil.LoadResource(CONFIG_FILE);
+        if (doc == null)
         {
-            return;
-        }
-        XmlDocument doc = new XmlDocument();
-        doc.XmlResolver = null;
-        try
-        {
-            doc.LoadXml(asset.text);
-        }
-        catch (XmlException e)
-        {
-            Debug.LogWarning("MainController: cannot read " + CONFIG_FILE + ": " + e.Message);
             return;
         }
         foreach (XmlNode node in doc.DocumentElement.ChildNodes)

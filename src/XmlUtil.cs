@@ -17,6 +17,28 @@ public class XmlUtil : MonoBehaviour {
 		return values ;
 	}
 
+	/// <summary>
+	/// Reads an XML text asset from Resources; null when it is missing or not well-formed (with a
+	/// warning). External entities are not fetched.
+	/// </summary>
+	public static XmlDocument LoadResource(string path)
+	{
+		TextAsset asset = Resources.Load<TextAsset>(path);
+		if (asset == null) return null;
+		XmlDocument doc = new XmlDocument();
+		doc.XmlResolver = null;
+		try
+		{
+			doc.LoadXml(asset.text);
+		}
+		catch (XmlException e)
+		{
+			Debug.LogWarning("Cannot read " + path + ": " + e.Message);
+			return null;
+		}
+		return doc;
+	}
+
 	public static XmlNode GetXMLNode(XmlDocument doc, string name)
 	{
 		// Searches only direct children and returns the first match, or null if none matches.
