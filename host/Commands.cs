@@ -12,7 +12,8 @@ using UnityEngine;
 ///   tap NAME                      pointer down and up at that object's screen point (NAME may be a path a/b)
 ///   drag R,C R,C ...              pointer down on the first board cell, through the others, then up
 ///   escape                        press the Escape key
-///   state                         print the scene, the open windows (top first), lives and dust
+///   state                         print the scene, the open windows (top first), lives and dust;
+///                                 in a level, the score, moves or time, goals and board
 ///   quit                          end the run
 /// Lines starting with # are comments.
 /// </summary>
@@ -125,16 +126,13 @@ public class Commands
     {
         string[] rc = rowCol.Split(',');
         int row = int.Parse(rc[0], CultureInfo.InvariantCulture), col = int.Parse(rc[1], CultureInfo.InvariantCulture);
-        GameObject boardObject = GameObject.Find("Board");
-        Component game = boardObject != null ? boardObject.GetComponent("ConnectGame") : null;
-        object board = game != null ? game.GetType().GetField("board")?.GetValue(game) : null;
-        MethodInfo localPos = board?.GetType().GetMethod("GetLocalPos", new[] { typeof(int), typeof(int) });
-        if (localPos == null)
+        ConnectGame game = Game();
+        if (game == null)
         {
             output.WriteLine("no board in play");
             return new Vector3(float.NaN, 0f, 0f);
         }
-        return boardObject.transform.TransformPoint((Vector3)localPos.Invoke(board, new object[] { row, col }));
+        return game.tileRoot.TransformPoint(game.board.GetLocalPos(row, col, 0f));
     }
 
     public IEnumerable<string> State()
@@ -144,8 +142,62 @@ public class Commands
         if (requested != null && requested != HeadlessPlayer.ActiveScene)
             yield return "requested scene: " + requested + (Scenes.All.Any(s => s.Key == requested) ? "" : " (not in this build)");
         yield return "windows: " + string.Join(", ", Windows());
+        ConnectGame game = Game();
+        if (game != null) foreach (string s in BoardState(game)) yield return s;
         yield return "lives: " + UserData.Instance.GetLives() + ", dust: " + UserData.Instance.GetFairyDust();
         yield return "time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s, frame " + Time.frameCount;
+    }
+
+    /// <summary>The game of the level scene, once its board is built.</summary>
+    public static ConnectGame Game()
+    {
+        GameObject boardObject = GameObject.Find("Board");
+        ConnectGame game = boardObject != null ? boardObject.GetComponent<ConnectGame>() : null;
+        return game != null && game.board != null ? game : null;
+    }
+
+    /// <summary>
+    /// The level: score, moves or time, goals, then the active rows of the board, a letter a cell:
+    /// the colour's initial for a plain tile (lower case for a special tile of that colour),
+    /// TileLetters for the other tiles, '.' for an empty cell and ' ' where there is no cell.
+    /// </summary>
+    public static IEnumerable<string> BoardState(ConnectGame game)
+    {
+        LevelData level = game.levelData;
+        string left = level.loseConditionMoves.Active ? "moves: " + level.loseConditionMoves.GetAmountRemaining()
+            : level.loseConditionTime.Active ? "time: " + level.loseConditionTime.GetAmountRemaining() + "s" : "no limit";
+        yield return "level " + LevelManager.CurrentLevelIndex() + ": score " + level.totalScore + ", " + left;
+        List<WinConditionTiles> goals = new List<WinConditionTiles>(level.winConditionsTiles);
+        for (int i = 0; i < level.NumDeeds(); i++) goals.Add(level.GetDeed(i).winConditionsTile);
+        List<string> shown = goals.Select(g => g.tileType.Name + (g.tileColor != TileColors.None ? " " + g.tileColor : "") + " " + g.AmountCompleted() + "/" + g.AmountRequired()).ToList();
+        foreach (WinCondition w in new WinCondition[] { level.winConditionLasso, level.winConditionWishMagic, level.winConditionSpreadableSlot })
+            if (w != null) shown.Add(w.GetType().Name.Replace("WinCondition", "") + " " + w.AmountCompleted() + "/" + w.AmountRequired());
+        if (shown.Count == 0) shown.Add("score " + level.winConditionScore.AmountCompleted() + "/" + level.winConditionScore.AmountRequired());
+        yield return "goals: " + string.Join(", ", shown);
+        Board board = game.board;
+        for (int row = board.StartActiveRows; row < board.StartActiveRows + board.ActiveRows; row++)
+        {
+            char[] cells = new char[board.Cols];
+            for (int col = 0; col < board.Cols; col++) cells[col] = Letter(board.TileAt(row, col), board.SlotAt(row, col) != null);
+            yield return "  " + string.Join(" ", cells);
+        }
+    }
+
+    private static readonly Dictionary<string, char> TileLetters = new Dictionary<string, char>
+    {
+        { "BlockerTile", '#' }, { "BlockerBreakTile", 'X' }, { "GoalTile", '$' }, { "AmberTile", 'A' }, { "CindyTile", 'C' },
+        { "PrinceTile", 'H' }, { "DeerTile", 'D' }, { "SpiderTile", 'S' }, { "SpreaderTile", 'W' }, { "WheelTile", 'L' },
+        { "ColorBombTile", '*' }, { "ReflectiveTileHorizontal", '-' }, { "ReflectiveTileVertical", '|' }, { "PortalTileIn", 'v' },
+        { "PortalTileOut", '^' }, { "LinkTile", 'K' }, { "ButterflyTile", 'F' }, { "EggTile", 'E' }, { "PumpkinTile", 'U' },
+    };
+
+    private static char Letter(BaseTile t, bool hasSlot)
+    {
+        if (t == null) return hasSlot ? '.' : ' ';
+        char letter;
+        if (TileLetters.TryGetValue(t.GetType().Name, out letter)) return letter;
+        char colour = t.TileColor == TileColors.None ? '?' : t.TileColor.ToString()[0];
+        return t.GetType() == typeof(NormalTile) ? colour : char.ToLowerInvariant(colour);
     }
 
     /// <summary>The open windows, top first (each new window sits nearer the camera).</summary>

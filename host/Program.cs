@@ -16,13 +16,14 @@ public static class Program
     public static int Main(string[] args)
     {
         string save = Path.Combine(Directory.GetCurrentDirectory(), "save");
-        int width = 1280, height = 720;
+        int width = 1280, height = 720, level = 0;
         TextReader commands = Console.In;
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])
             {
                 case "--data": save = args[++i]; break;
+                case "--level": level = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                 case "--size":
                     string[] wh = args[++i].Split('x');
                     width = int.Parse(wh[0]);
@@ -34,7 +35,13 @@ public static class Program
 
         HeadlessPlayer.Init(AppContext.BaseDirectory, save, width, height);
         foreach (KeyValuePair<string, Action> scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
-        if (Scenes.All.Count > 0) HeadlessPlayer.LoadScene(Scenes.All[0].Key);
+        if (level > 0)
+        {
+            // Straight into a level, as the map would start it.
+            LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
+            HeadlessPlayer.LoadScene(ConnectGame.GAME_SCENE);
+        }
+        else if (Scenes.All.Count > 0) HeadlessPlayer.LoadScene(Scenes.All[0].Key);
 
         Commands runner = new Commands(Console.Out);
         string line;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +14,7 @@ public static class Scenes
     public static readonly List<KeyValuePair<string, Action>> All = new List<KeyValuePair<string, Action>>
     {
         new KeyValuePair<string, Action>("intro", Intro),
+        new KeyValuePair<string, Action>(ConnectGame.GAME_SCENE, MixedScene),
     };
 
     public static void MainCamera()
@@ -61,5 +63,55 @@ public static class Scenes
         intro.wand = Part(root, "wand");
         Part(intro.wand, "SparksTime").AddComponent<ParticleSystem>();
         Part(intro.wand, "Stick");
+    }
+
+    /// <summary>
+    /// The level scene: the object "Board" with ConnectGame, which plays the current level, its HUD
+    /// (BoardVisuals) with the parts that script finds by path, and the power-up cameras.
+    /// </summary>
+    public static void MixedScene()
+    {
+        MainCamera();
+        new GameObject("PowersCamera").AddComponent<Camera>();
+        new GameObject("DimingMaskCamera").AddComponent<Camera>();
+
+        GameObject hud = new GameObject("BoardVisuals");
+        BoardVisuals visuals = hud.AddComponent<BoardVisuals>();
+        visuals.floatingTextPrefab = Resources.Load<GameObject>(ConnectGame.POOL_PREFABS + PoolId.FloatingText);
+        visuals.PowerupMenuLandscape = visuals.PowerupMenuPortrait = Resources.Load<GameObject>("Prefabs/PowerupMenu");
+        Part(hud, "UI_PauseLandscape");
+        Part(hud, "UI_PausePortrait");
+        GameObject rama = Part(hud, "rama");
+        GameObject center = Part(rama, "BoardCenter");
+        Part(Part(rama, "BoardFrame"), "ShinyBoardGlitter").AddComponent<ParticleSystem>();
+        foreach (string layout in new[] { "Landscape", "Portrait" })
+        {
+            GameObject ui = Part(rama, layout);
+            foreach (string text in new[] { "TextMoves", "TextScore", "TextScoreTitle" }) Part(ui, text).AddComponent<TextMesh>();
+            Part(Part(ui, "MovesContainer"), "TextMovesTitle").AddComponent<TextMesh>();
+            Part(ui, "PowerupMenuPosition");
+            Part(ui, "DustContainer");
+            // The board fits between these corners: 8 cells and a margin each way.
+            Part(ui, "BoardTopLeft").transform.localPosition = new Vector3(-5f, 5f, 0f);
+            Part(ui, "BoardBottomRight").transform.localPosition = new Vector3(5f, -5f, 0f);
+        }
+        GameObject goals = Part(hud, "Goals");
+        visuals.goalDisplay = Parts(goals, "goalText", 3).Select(g => g.AddComponent<TextMesh>()).ToArray();
+        visuals.goalIcon = Parts(goals, "goalIcon", 3).Select(g => g.GetComponent<SpriteRenderer>()).ToArray();
+        visuals.goalChek = Parts(goals, "goalCheck", 3).Select(g => g.GetComponent<SpriteRenderer>()).ToArray();
+        visuals.goalIconColors = new[] { "Orange", "Red", "Purple", "Green", "Blue" }.Select(Sprite.Blank).ToArray();
+        GameObject bar = Part(hud, "ScoreBar");
+        visuals.progressBar = Part(bar, "progress").AddComponent<ProgressBar>();
+        Parts(bar, "star", 4);
+
+        GameObject boardObject = new GameObject("Board");
+        ConnectGame game = boardObject.AddComponent<ConnectGame>();
+        game.boardVisuals = visuals;
+        game.tileRoot = center.transform;
+        // The tutorial parts show only in a tutorial.
+        game.tutorialPointer = Part(boardObject, "TutorialPointer").AddComponent<TutorialPointer>();
+        game.tutorialText = Part(boardObject, "TutorialText");
+        game.tutorialPointer.gameObject.SetActive(false);
+        game.tutorialText.SetActive(false);
     }
 }

@@ -72,8 +72,7 @@ public abstract class BaseBoard : MonoBehaviour
 	[NonSerialized]
 	public bool spread_slots = false;
 
-	[SerializeField]
-	protected Transform tileRoot;
+	public Transform tileRoot;
 
 	protected int lockCount = 0;
 	/// <summary>

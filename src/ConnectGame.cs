@@ -7,6 +7,25 @@ using System.Collections.Generic;
 /// The game played in the level scene, on the scene object named "Board". On top of the board
 /// services it holds the player's chain selection, the tutorial parts, the power-up in use and
 /// the ways out of the level: restart, back to the map, and going on after a failure was undone.
+///
+/// On start it builds the current level (LevelManager) on the board and runs its physics every
+/// physics tick. Level layer cells are tile-map values: 0 is empty, otherwise the tileset id plus
+/// one, with the flip bits (DeerPathSlot.SetSprite) in the top byte. Tileset ids:
+///   tiles:     0-5 plain tiles (TileSpawner.TileTypes: Orange, any colour, Red, Purple, Green,
+///              Blue), 6 BlockerTile, 7 BlockerBreakTile, 8 GoalTile, 9 AmberTile, 10 CindyTile,
+///              11 PrinceTile, 12 DeerTile, 13 SpiderTile, 14 SpreaderTile, 15 WheelTile,
+///              16 WheelTile rolling left, 18 ColorBombTile, 19 ReflectiveTileHorizontal,
+///              20 ReflectiveTileVertical, 21 PortalTileIn, 22 PortalTileOut, 23 LinkTile,
+///              24 ButterflyTile, 25 EggTile, 28-35 as TileSpawner.TileTypes (blinking, pumpkin,
+///              mystery tiles), 56-60 Coach and 61-65 TrappedTile in Orange, Red, Purple, Green,
+///              Blue.
+///   slots:     47 DeerPathSlot corner, 48 straight, 49 end, 50 NormalSlot, 51 BreakableSlot,
+///              52 LinkSlot, 53 HidingSlot, 54 SpreadableSlot, 55 SpawnerSlot, 80-84 ColorSlot in
+///              Orange, Red, Purple, Green, Blue.
+///   effects:   72 horizontal, 73 vertical, 74 cross line effect on the tile of the cell.
+///   fragments: 69 spool, 70 cloth, 71 ribbon; neighbouring cells of one value are one fragment.
+/// The n-th PortalTileIn, in reading order, leads to the n-th PortalTileOut. A stag walks the path
+/// of DeerPathSlots that starts beside it.
 /// </summary>
 public class ConnectGame : BaseBoard
 {
@@ -18,6 +37,31 @@ public class ConnectGame : BaseBoard
 	/// Seconds between two tiles when the whole board is cleared.
 	/// </summary>
 	public const float DESTROY_ALL_STEP = 0.03f;
+
+	public const uint FLIP_FLAGS = 0xE0000000;
+	public const int ID_BLOCKER = 6, ID_BLOCKER_BREAK = 7, ID_GOAL = 8, ID_AMBER = 9, ID_CINDY = 10, ID_PRINCE = 11,
+		ID_DEER = 12, ID_SPIDER = 13, ID_SPREADER = 14, ID_WHEEL = 15, ID_WHEEL_LEFT = 16, ID_COLOR_BOMB = 18,
+		ID_REFLECTIVE_H = 19, ID_REFLECTIVE_V = 20, ID_PORTAL_IN = 21, ID_PORTAL_OUT = 22, ID_LINK = 23,
+		ID_BUTTERFLY = 24, ID_EGG = 25, ID_COACH = 56, ID_TRAPPED = 61;
+	public const int ID_DEER_PATH = 47, ID_DEER_PATH_END = 49, ID_SLOT = 50, ID_BREAKABLE_SLOT = 51, ID_LINK_SLOT = 52,
+		ID_HIDING_SLOT = 53, ID_SPREADABLE_SLOT = 54, ID_SPAWNER_SLOT = 55, ID_COLOR_SLOT = 80;
+	public const int ID_LINE_H = 72, ID_LINE_V = 73, ID_CROSS = 74;
+	/// <summary>
+	/// The five tile colours, in the order of the coloured id ranges.
+	/// </summary>
+	protected static readonly TileColors[] COLORS = { TileColors.Orange, TileColors.Red, TileColors.Purple, TileColors.Green, TileColors.Blue };
+
+	/// <summary>
+	/// Pooled objects that are not board objects: their prefabs are in this Resources folder,
+	/// named after the pool.
+	/// </summary>
+	public const string POOL_PREFABS = "BoardObjects/Pooled/";
+
+	/// <summary>
+	/// Parts of the level scene that BoardVisuals is handed at start.
+	/// </summary>
+	public Transform characterRoot, characterRootLandscape, characterRootPortrait;
+	public Transform lightRoot, lightRootLandscape, lightRootPortrait;
 
 	public TutorialPointer tutorialPointer;
 	public GameObject tutorialText;
@@ -51,6 +95,441 @@ public class ConnectGame : BaseBoard
 	/// The chain being drawn, in order.
 	/// </summary>
 	protected List<BaseTile> selection = new List<BaseTile>();
+
+	protected TileSpawner tileSpawner = new TileSpawner();
+
+	/// <summary>
+	/// Builds the current level: the pools, BoardVisuals, the board from the level's layers and
+	/// the spawn rules of its columns.
+	/// </summary>
+	protected virtual void Start()
+	{
+		levelData = LevelManager.GetCurrentLevel();
+		if (levelData == null)
+		{
+			Debug.LogError("ConnectGame: no level to play");
+			return;
+		}
+		board = new Board(levelData.rows, levelData.cols, levelData.startActiveRows, levelData.activeRows, Vector2.one);
+		PrepareTilePrefabs();
+		CreatePools();
+		tileSpawner.clearTilePool();
+		tileSpawner.generateTilePool(board.Cols, levelData.spawnRule, levelData.fileName);
+
+		if (boardVisuals != null)
+		{
+			boardVisuals.board = board;
+			boardVisuals.cinderellaCharacter = cinderellaCharacter;
+			boardVisuals.characterRoot = characterRoot;
+			boardVisuals.characterRootLandscape = characterRootLandscape;
+			boardVisuals.characterRootPortrait = characterRootPortrait;
+			boardVisuals.lightRoot = lightRoot;
+			boardVisuals.lightRootLandscape = lightRootLandscape;
+			boardVisuals.lightRootPortrait = lightRootPortrait;
+			if (cinderellaCharacter != null && characterRoot != null)
+			{
+				cinderellaCharacter.transform.parent = characterRoot;
+			}
+			boardVisuals.InitWithLevelData(levelData);
+		}
+		BuildBoard();
+		if (boardVisuals != null)
+		{
+			boardVisuals.ScaleToScreen(true);
+		}
+		canSelect = true;
+	}
+
+	/// <summary>
+	/// One physics tick: every tile, from the bottom row up, falls, slides or moves on; then the
+	/// empty top cells are refilled. When nothing moves and cells stay empty, the next passes are
+	/// heavy ones, which let each tile take one free diagonal slide.
+	/// </summary>
+	protected virtual void FixedUpdate()
+	{
+		if (board == null)
+		{
+			return;
+		}
+		List<BaseTile> tiles = new List<BaseTile>();
+		for (int row = board.Rows - 1; row >= 0; row--)
+		{
+			for (int col = 0; col < board.Cols; col++)
+			{
+				BaseTile t = board.TileAt(row, col);
+				if (t != null && !tiles.Contains(t))
+				{
+					tiles.Add(t);
+				}
+			}
+		}
+		bool moving = false;
+		foreach (BaseTile t in tiles)
+		{
+			if (t != null)
+			{
+				t.UpdatePhysics(heavyPhysics);
+				moving |= t.State == BaseTile.STATE_FALLING || t.teleportingTile;
+			}
+		}
+		bool refilled = Refill();
+		if (!moving && !refilled)
+		{
+			heavyPhysics = HasEmptyCell();
+			if (!heavyPhysics)
+			{
+				board.RunOnAllTiles(t => t.hasSlided = false, false);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Each column's top cell, the first cell with a slot from the top of the active rows, gets a
+	/// new tile from the column's spawn rule when it is empty and nothing above can fall into it.
+	/// The tile appears a row above and falls in. True when a tile was spawned.
+	/// </summary>
+	protected bool Refill()
+	{
+		bool spawned = false;
+		for (int col = 0; col < board.Cols; col++)
+		{
+			int top = board.StartActiveRows;
+			while (top < board.StartActiveRows + board.ActiveRows && board.SlotAt(top, col) == null && board.TileAt(top, col) == null)
+			{
+				top++;
+			}
+			if (board.SlotAt(top, col) == null || board.TileAt(top, col) != null)
+			{
+				continue;
+			}
+			bool above = false;
+			for (int row = 0; row < top; row++)
+			{
+				above |= board.TileAt(row, col) != null;
+			}
+			if (!above)
+			{
+				SpawnTileType(tileSpawner.getTileAt(col), top, col, false);
+				spawned = true;
+			}
+		}
+		return spawned;
+	}
+
+	/// <summary>
+	/// True when a cell of the active rows with a slot has no tile.
+	/// </summary>
+	protected bool HasEmptyCell()
+	{
+		for (int row = board.StartActiveRows; row < board.StartActiveRows + board.ActiveRows; row++)
+		{
+			for (int col = 0; col < board.Cols; col++)
+			{
+				if (board.SlotAt(row, col) != null && board.TileAt(row, col) == null)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A tile of a TileSpawner type: a plain tile ("White" is any colour of the rule), a blinking
+	/// tile with two different colours, a pumpkin or a mystery tile.
+	/// </summary>
+	protected BaseTile SpawnTileType(TileSpawner.TileTypes type, int row, int col, bool placeInCell)
+	{
+		switch (type)
+		{
+		case TileSpawner.TileTypes.Blink:
+			BlinkingTile blink = SpawnTile<BlinkingTile>(row, col, TileColors.None, placeInCell);
+			TileColors first = tileSpawner.GetRandomColor(TileColors.None);
+			blink.setBlinkColors(first, tileSpawner.GetRandomColor(first));
+			return blink;
+		case TileSpawner.TileTypes.Pumpkin:
+			return SpawnTile<PumpkinTile>(row, col, TileColors.None, placeInCell);
+		case TileSpawner.TileTypes.Invalid:
+			return null;
+		}
+		string name = type.ToString();
+		bool mystery = name.StartsWith("MysteryTile");
+		name = mystery ? name.Substring("MysteryTile".Length) : name;
+		TileColors color = name == "White" ? tileSpawner.GetRandomColor(TileColors.None) : (TileColors)Enum.Parse(typeof(TileColors), name);
+		if (mystery)
+		{
+			return SpawnTile<MysteryTile>(row, col, color, placeInCell);
+		}
+		return SpawnTile<NormalTile>(row, col, color, placeInCell);
+	}
+
+	/// <summary>
+	/// Spawns the slots, back objects, tiles, effects and fragments of the level's layers, then
+	/// links portals, the stag's path and the fragments' slots.
+	/// </summary>
+	protected void BuildBoard()
+	{
+		Transform backRoot = new GameObject("Back").transform;
+		backRoot.parent = TileRoot;
+		backRoot.localPosition = Vector3.zero;
+		backRoot.localScale = Vector3.one;
+		bool evenRows = board.ActiveRows % 2 == 0;
+		bool evenCols = board.Cols % 2 == 0;
+		int backRow = (8 - board.ActiveRows + (evenRows ? 0 : 1)) / 2;
+		int backCol = (8 - board.Cols + (evenCols ? 0 : 1)) / 2;
+
+		for (int row = 0; row < board.Rows; row++)
+		{
+			for (int col = 0; col < board.Cols; col++)
+			{
+				int slotId = levelData.slotLayer != null ? LayerId(levelData.slotLayer, row, col) : ID_SLOT;
+				if (slotId >= 0)
+				{
+					SpawnSlot(slotId, row, col, levelData.slotLayer != null ? levelData.slotLayer[row, col] >> 24 : 0);
+					if (board.ValidTilePos(row, col))
+					{
+						TilePrefabs.SpawnBoardBackObject(backRoot, typeof(BackObject), row + backRow, col + backCol, evenRows, evenCols, SLOT_Z + 1f);
+					}
+				}
+				int tileId = levelData.tileLayer != null ? LayerId(levelData.tileLayer, row, col) : -1;
+				BaseTile t = null;
+				if (tileId >= 0)
+				{
+					t = SpawnLevelTile(tileId, row, col);
+				}
+				else if (levelData.tileLayer == null && board.SlotAt(row, col) != null && board.ValidTilePos(row, col))
+				{
+					t = SpawnTileType(tileSpawner.getNormalTileAt(col), row, col, true);
+				}
+				int effectId = levelData.effectLayer != null ? LayerId(levelData.effectLayer, row, col) : -1;
+				if (t != null && effectId >= ID_LINE_H && effectId <= ID_CROSS)
+				{
+					LineDestroyEffect effect = SpawnLineDestroyEffect(t.GridPos);
+					effect.GridPos = t.GridPos;
+					effect.SetDirections(effectId != ID_LINE_H, effectId != ID_LINE_V);
+					t.attachedEffect = effect;
+				}
+			}
+		}
+		LinkPortals();
+		LinkDeerPaths();
+		BuildFragments();
+	}
+
+	/// <summary>
+	/// The tileset id of a layer cell, -1 for an empty cell.
+	/// </summary>
+	protected static int LayerId(uint[,] layer, int row, int col)
+	{
+		return (int)(layer[row, col] & ~FLIP_FLAGS) - 1;
+	}
+
+	protected void SpawnSlot(int id, int row, int col, uint flags)
+	{
+		if (id >= ID_DEER_PATH && id <= ID_DEER_PATH_END)
+		{
+			SpawnTileSlot<DeerPathSlot>(row, col, TileColors.None).SetSprite((uint)id, flags);
+		}
+		else if (id >= ID_COLOR_SLOT && id < ID_COLOR_SLOT + COLORS.Length)
+		{
+			SpawnTileSlot<ColorSlot>(row, col, COLORS[id - ID_COLOR_SLOT]);
+		}
+		else
+		{
+			switch (id)
+			{
+			case ID_SLOT: SpawnTileSlot<NormalSlot>(row, col, TileColors.None); break;
+			case ID_BREAKABLE_SLOT: SpawnTileSlot<BreakableSlot>(row, col, TileColors.None); break;
+			case ID_LINK_SLOT: SpawnTileSlot<LinkSlot>(row, col, TileColors.None); break;
+			case ID_HIDING_SLOT: SpawnTileSlot<HidingSlot>(row, col, TileColors.None); break;
+			case ID_SPREADABLE_SLOT: SpawnTileSlot<SpreadableSlot>(row, col, TileColors.None); break;
+			case ID_SPAWNER_SLOT: SpawnTileSlot<SpawnerSlot>(row, col, TileColors.None); break;
+			default: Debug.LogError("[" + levelData.fileName + "] unknown slot id " + id + " at " + row + "," + col); break;
+			}
+		}
+	}
+
+	protected BaseTile SpawnLevelTile(int id, int row, int col)
+	{
+		if (id <= (int)TileSpawner.TileTypes.Blue || (id >= (int)TileSpawner.TileTypes.Blink && id <= (int)TileSpawner.TileTypes.MysteryTileBlue))
+		{
+			return SpawnTileType((TileSpawner.TileTypes)id, row, col, true);
+		}
+		if (id >= ID_COACH && id < ID_COACH + COLORS.Length)
+		{
+			return SpawnTile<Coach>(row, col, COLORS[id - ID_COACH], true);
+		}
+		if (id >= ID_TRAPPED && id < ID_TRAPPED + COLORS.Length)
+		{
+			return SpawnTile<TrappedTile>(row, col, COLORS[id - ID_TRAPPED], true);
+		}
+		switch (id)
+		{
+		case ID_BLOCKER: return SpawnTile<BlockerTile>(row, col, TileColors.None, true);
+		case ID_BLOCKER_BREAK: return SpawnTile<BlockerBreakTile>(row, col, TileColors.None, true);
+		case ID_GOAL: return SpawnTile<GoalTile>(row, col, TileColors.None, true);
+		case ID_AMBER: return SpawnTile<AmberTile>(row, col, TileColors.None, true);
+		case ID_CINDY: return SpawnTile<CindyTile>(row, col, TileColors.None, true);
+		case ID_PRINCE: return SpawnTile<PrinceTile>(row, col, TileColors.None, true);
+		case ID_DEER: return SpawnTile<DeerTile>(row, col, TileColors.None, true);
+		case ID_SPIDER: return SpawnTile<SpiderTile>(row, col, TileColors.None, true);
+		case ID_SPREADER: return SpawnTile<SpreaderTile>(row, col, TileColors.None, true);
+		case ID_WHEEL:
+		case ID_WHEEL_LEFT:
+			WheelTile wheel = SpawnTile<WheelTile>(row, col, TileColors.None, true);
+			wheel.left = id == ID_WHEEL_LEFT;
+			return wheel;
+		case ID_COLOR_BOMB: return SpawnTile<ColorBombTile>(row, col, TileColors.None, true);
+		case ID_REFLECTIVE_H: return SpawnTile<ReflectiveTileHorizontal>(row, col, TileColors.None, true);
+		case ID_REFLECTIVE_V: return SpawnTile<ReflectiveTileVertical>(row, col, TileColors.None, true);
+		case ID_PORTAL_IN: return SpawnTile<PortalTileIn>(row, col, TileColors.None, true);
+		case ID_PORTAL_OUT: return SpawnTile<PortalTileOut>(row, col, TileColors.None, true);
+		case ID_LINK: return SpawnTile<LinkTile>(row, col, TileColors.None, true);
+		case ID_BUTTERFLY: return SpawnTile<ButterflyTile>(row, col, TileColors.None, true);
+		case ID_EGG: return SpawnTile<EggTile>(row, col, TileColors.None, true);
+		}
+		Debug.LogError("[" + levelData.fileName + "] unknown tile id " + id + " at " + row + "," + col);
+		return null;
+	}
+
+	/// <summary>
+	/// The objects of a type on the board, in reading order.
+	/// </summary>
+	protected List<T> FindOnBoard<T>() where T : BaseTile
+	{
+		List<T> found = new List<T>();
+		board.RunOnAllTiles(t => { if (t is T) found.Add(t as T); }, false);
+		return found;
+	}
+
+	protected void LinkPortals()
+	{
+		List<PortalTileIn> ins = FindOnBoard<PortalTileIn>();
+		List<PortalTileOut> outs = FindOnBoard<PortalTileOut>();
+		if (ins.Count != outs.Count)
+		{
+			Debug.LogError("[" + levelData.fileName + "] " + ins.Count + " portal entrances for " + outs.Count + " exits");
+		}
+		for (int i = 0; i < ins.Count && i < outs.Count; i++)
+		{
+			ins[i].SetPortalOutLink(outs[i]);
+			outs[i].SetPortalInLink(ins[i]);
+		}
+	}
+
+	/// <summary>
+	/// Each stag's path: the DeerPathSlots from the one beside it (or under it) to the end, one
+	/// neighbouring cell after the other, indexed in that order.
+	/// </summary>
+	protected void LinkDeerPaths()
+	{
+		foreach (DeerTile deer in FindOnBoard<DeerTile>())
+		{
+			deer.pathSlots = new List<DeerPathSlot>();
+			GridCoord pos = deer.GridPos;
+			while (true)
+			{
+				DeerPathSlot next = null;
+				foreach (GridCoord n in new GridCoord[] { new GridCoord(pos.row - 1, pos.col), new GridCoord(pos.row + 1, pos.col), new GridCoord(pos.row, pos.col - 1), new GridCoord(pos.row, pos.col + 1) })
+				{
+					DeerPathSlot slot = board.SlotAt(n) as DeerPathSlot;
+					if (slot != null && n != deer.GridPos && !deer.pathSlots.Contains(slot))
+					{
+						next = slot;
+						break;
+					}
+				}
+				if (next == null)
+				{
+					break;
+				}
+				next.index = deer.pathSlots.Count;
+				deer.pathSlots.Add(next);
+				pos = next.GridPos;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Neighbouring fragment cells of one value make one fragment, placed on the first of them and
+	/// hidden under the HidingSlots of all of them.
+	/// </summary>
+	protected void BuildFragments()
+	{
+		if (levelData.fragmentLayer == null)
+		{
+			return;
+		}
+		bool[,] done = new bool[board.Rows, board.Cols];
+		for (int row = 0; row < board.Rows; row++)
+		{
+			for (int col = 0; col < board.Cols; col++)
+			{
+				int id = LayerId(levelData.fragmentLayer, row, col);
+				if (id < 0 || done[row, col])
+				{
+					continue;
+				}
+				PrepareTilePrefabs();
+				DressFragment fragment = (DressFragment)TilePrefabs.SpawnBoardObject(typeof(DressFragment), row, col, SLOT_Z - 0.5f, TileColors.None);
+				fragment.board = board;
+				fragment.baseBoard = this;
+				fragment.GridPos = new GridCoord(row, col);
+				fragment.type = id;
+				Stack<GridCoord> open = new Stack<GridCoord>();
+				open.Push(new GridCoord(row, col));
+				done[row, col] = true;
+				while (open.Count > 0)
+				{
+					GridCoord c = open.Pop();
+					fragment.size++;
+					HidingSlot slot = board.SlotAt(c) as HidingSlot;
+					if (slot != null)
+					{
+						fragment.AddSlot(slot);
+					}
+					foreach (GridCoord n in new GridCoord[] { new GridCoord(c.row - 1, c.col), new GridCoord(c.row + 1, c.col), new GridCoord(c.row, c.col - 1), new GridCoord(c.row, c.col + 1) })
+					{
+						if (n.row >= 0 && n.row < board.Rows && n.col >= 0 && n.col < board.Cols && !done[n.row, n.col] && LayerId(levelData.fragmentLayer, n.row, n.col) == id)
+						{
+							done[n.row, n.col] = true;
+							open.Push(n);
+						}
+					}
+				}
+				fragment.SetGraphics();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Creates every pool: board effects from the board object prefabs, floating texts from
+	/// BoardVisuals, the others from POOL_PREFABS.
+	/// </summary>
+	protected void CreatePools()
+	{
+		foreach (PoolId id in Enum.GetValues(typeof(PoolId)))
+		{
+			GameObject prefab;
+			switch (id)
+			{
+			case PoolId.LineDestroyer: prefab = BoardObjectPrefab(typeof(LineDestroyEffect)); break;
+			case PoolId.TemporarySubstitutionEffect: prefab = BoardObjectPrefab(typeof(TemporarySubstitutionEffect)); break;
+			case PoolId.FloatingText: prefab = boardVisuals != null ? boardVisuals.floatingTextPrefab : null; break;
+			default: prefab = null; break;
+			}
+			if (prefab == null)
+			{
+				prefab = Resources.Load<GameObject>(POOL_PREFABS + id);
+			}
+			if (prefab == null)
+			{
+				Debug.LogError("ConnectGame: no prefab for pool " + id);
+				continue;
+			}
+			ObjectPoolManager.Instance.CreatePool(id, prefab, POOL_CAPACITY);
+		}
+	}
 
 	/// <summary>
 	/// Starts the current level again from its file, in a freshly loaded game scene.

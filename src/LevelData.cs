@@ -33,6 +33,13 @@ public class Deed
 ///     its own properties (text, mask, needsMagicShape, forcePowerup with a Powerup.Types name,
 ///     skipByTap, rainbow, forceChangePowerUp, forceChangePowerUp1, forceChangePowerUp2) and a
 ///     &lt;data encoding="csv"&gt; grid of the cell values TutorialStepData reads, row by row.
+/// The board: the map's width and height are its columns and rows; the properties
+///   startActiveRows (default 0) and activeRows (default the rows below it) give the rows in play,
+///   and spawn is TileSpawner's rule string, one rule per column. The layers "tiles", "slots",
+///   "effects" and "fragments" are csv grids of tile-map cell values: 0 for an empty cell, else
+///   the tileset id plus one, with the flip bits on top (ConnectGame reads the ids). Without a
+///   slots layer every cell has a plain slot; without a tiles layer every slot starts with a
+///   tile drawn from its column's spawn rule.
 /// </summary>
 public class LevelData
 {
@@ -81,6 +88,20 @@ public class LevelData
 	/// The rate-the-app prompt may follow this level.
 	/// </summary>
 	public bool isRateLevel;
+
+	public string fileName;
+	public int rows;
+	public int cols;
+	public int startActiveRows;
+	public int activeRows;
+	public string spawnRule = string.Empty;
+	/// <summary>
+	/// Cell values of the board layers, [row, col]; null for a layer the file does not have.
+	/// </summary>
+	public uint[,] tileLayer;
+	public uint[,] slotLayer;
+	public uint[,] effectLayer;
+	public uint[,] fragmentLayer;
 
 	protected List<TutorialStepData> tutorialSteps = new List<TutorialStepData>();
 	protected int currentTutorialStep;
@@ -191,6 +212,9 @@ public class LevelData
 		}
 
 		LevelData level = new LevelData();
+		level.fileName = fileName;
+		level.cols = int.Parse(GetAttribute(map, "width"));
+		level.rows = int.Parse(GetAttribute(map, "height"));
 		XmlNode properties = XmlUtil.GetXMLNode(map, "properties");
 		if (properties != null)
 		{
@@ -202,9 +226,27 @@ public class LevelData
 		}
 		foreach (XmlNode node in map.ChildNodes)
 		{
-			if (node.Name == "layer" && GetAttribute(node, "name") == "tutorial")
+			if (node.Name != "layer")
 			{
+				continue;
+			}
+			switch (GetAttribute(node, "name"))
+			{
+			case "tutorial":
 				level.tutorialSteps.Add(ReadTutorialStep(node, fileName));
+				break;
+			case "tiles":
+				level.tileLayer = ReadLayerData(node, fileName);
+				break;
+			case "slots":
+				level.slotLayer = ReadLayerData(node, fileName);
+				break;
+			case "effects":
+				level.effectLayer = ReadLayerData(node, fileName);
+				break;
+			case "fragments":
+				level.fragmentLayer = ReadLayerData(node, fileName);
+				break;
 			}
 		}
 		return level;
@@ -213,6 +255,9 @@ public class LevelData
 	protected void ReadProperties(XmlNode properties, string fileName)
 	{
 		levelTitle = GetString(properties, "title", levelTitle);
+		startActiveRows = GetInt(properties, "startActiveRows", 0);
+		activeRows = GetInt(properties, "activeRows", rows - startActiveRows);
+		spawnRule = GetString(properties, "spawn", spawnRule);
 
 		int moves = GetInt(properties, "moves", -1);
 		if (moves >= 0)
@@ -325,20 +370,29 @@ public class LevelData
 			step.forceChangePowerUp2 = GetBool(properties, "forceChangePowerUp2", false);
 		}
 
+		step.layerData = ReadLayerData(layer, fileName);
+		return step;
+	}
+
+	/// <summary>
+	/// The layer's csv cells as [row, col], row by row.
+	/// </summary>
+	protected static uint[,] ReadLayerData(XmlNode layer, string fileName)
+	{
 		int width = int.Parse(GetAttribute(layer, "width"));
 		int height = int.Parse(GetAttribute(layer, "height"));
-		step.layerData = new uint[height, width];
+		uint[,] cells = new uint[height, width];
 		XmlNode data = XmlUtil.GetXMLNode(layer, "data");
-		string[] cells = data != null ? data.InnerText.Split(new char[] { ',', ' ', '\r', '\n', '\t' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
-		if (cells.Length != width * height)
+		string[] values = data != null ? data.InnerText.Split(new char[] { ',', ' ', '\r', '\n', '\t' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+		if (values.Length != width * height)
 		{
-			Debug.LogError("[" + fileName + "] tutorial layer has " + cells.Length + " cells, expected " + width * height);
+			Debug.LogError("[" + fileName + "] layer " + GetAttribute(layer, "name") + " has " + values.Length + " cells, expected " + width * height);
 		}
-		for (int i = 0; i < cells.Length && i < width * height; i++)
+		for (int i = 0; i < values.Length && i < width * height; i++)
 		{
-			step.layerData[i / width, i % width] = uint.Parse(cells[i]);
+			cells[i / width, i % width] = uint.Parse(values[i]);
 		}
-		return step;
+		return cells;
 	}
 
 	protected static string GetAttribute(XmlNode node, string name)

@@ -190,7 +190,7 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 
         /// <summary>A blank placeholder sprite one unit square, for art that can't be had.</summary>
-        internal static Sprite Blank(string name)
+        public static Sprite Blank(string name)
         {
             return Create(new Texture2D(100, 100) { name = name }, new Rect(0f, 0f, 100f, 100f), new Vector2(50f, 50f), 100f);
         }
