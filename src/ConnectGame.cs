@@ -110,6 +110,8 @@ public class ConnectGame : BaseBoard
 			Debug.LogError("ConnectGame: no level to play");
 			return;
 		}
+		// The music plays on in the level; tiles read the sound list that the audio manager loads.
+		Singleton<AudioManager>.Instance.PlayMusic();
 		board = new Board(levelData.rows, levelData.cols, levelData.startActiveRows, levelData.activeRows, Vector2.one);
 		PrepareTilePrefabs();
 		CreatePools();

@@ -23,6 +23,17 @@ internal static class Play
         HeadlessPlayer.LoadScene(Scenes.All[0].Key);
     }
 
+    /// <summary>A fresh start straight into a level, as the start's --level option opens it, run until the board has settled.</summary>
+    public static ConnectGame StartLevel(string saveFolder, int level)
+    {
+        HeadlessPlayer.Init(AppContext.BaseDirectory, saveFolder, 1280, 720);
+        foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
+        LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
+        HeadlessPlayer.LoadScene(ConnectGame.GAME_SCENE);
+        HeadlessPlayer.Seconds(1f);
+        return Commands.Game();
+    }
+
     /// <summary>First run: continue past the purchase notice, type age 20 on the age gate and confirm, wait for the menu.</summary>
     public static void PassFirstRun()
     {
