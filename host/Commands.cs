@@ -157,8 +157,8 @@ public class Commands
     }
 
     /// <summary>
-    /// The level: score, moves or time, goals, then the active rows of the board, a letter a cell:
-    /// the colour's initial for a plain tile (lower case for a special tile of that colour),
+    /// The level: score, moves or time, goals, then the active rows of the board, each after its row number, a letter a cell:
+    /// the colour's initial for a plain tile (lower case for a special tile of that colour, or one carrying an effect),
     /// TileLetters for the other tiles, '.' for an empty cell and ' ' where there is no cell.
     /// </summary>
     public static IEnumerable<string> BoardState(ConnectGame game)
@@ -179,7 +179,7 @@ public class Commands
         {
             char[] cells = new char[board.Cols];
             for (int col = 0; col < board.Cols; col++) cells[col] = Letter(board.TileAt(row, col), board.SlotAt(row, col) != null);
-            yield return "  " + string.Join(" ", cells);
+            yield return row.ToString(CultureInfo.InvariantCulture).PadLeft(3) + "| " + string.Join(" ", cells);
         }
     }
 
@@ -197,7 +197,7 @@ public class Commands
         char letter;
         if (TileLetters.TryGetValue(t.GetType().Name, out letter)) return letter;
         char colour = t.TileColor == TileColors.None ? '?' : t.TileColor.ToString()[0];
-        return t.GetType() == typeof(NormalTile) ? colour : char.ToLowerInvariant(colour);
+        return t.GetType() == typeof(NormalTile) && t.attachedEffect == null ? colour : char.ToLowerInvariant(colour);
     }
 
     /// <summary>The open windows, top first (each new window sits nearer the camera).</summary>

@@ -108,6 +108,10 @@ public static class Scenes
         ConnectGame game = boardObject.AddComponent<ConnectGame>();
         game.boardVisuals = visuals;
         game.tileRoot = center.transform;
+        game.selectionTextures = Enum.GetNames(typeof(TileColors)).Select(n => (Texture)new Texture2D(1, 1) { name = n }).ToArray();
+        GameObject hint = Part(boardObject, "SelectionHint");
+        game.selectionHint = hint.AddComponent<SelectionHint>();
+        game.selectionHint.arrowMarkers = Parts(hint, "arrow", 4);
         // The tutorial parts show only in a tutorial.
         game.tutorialPointer = Part(boardObject, "TutorialPointer").AddComponent<TutorialPointer>();
         game.tutorialText = Part(boardObject, "TutorialText");

@@ -221,8 +221,9 @@ public abstract class BaseBoard : MonoBehaviour
 	public void BreakTile(BaseTile t, bool playSound = true, bool animateSadface = true, bool useAnimation = true,
 	                      bool destroy = true, bool asMatch = false, bool activate = true)
 	{
-		// A tile already on its way out is not broken a second time.
-		if (t == null || t.isBeingDestroyed)
+		// A tile already on its way out is not broken a second time, and one outside the rows in
+		// play (inactive) takes no part in the game.
+		if (t == null || t.isBeingDestroyed || !t.active)
 		{
 			return;
 		}

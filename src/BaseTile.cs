@@ -473,9 +473,8 @@ public abstract class BaseTile : BoardObject {
 	public virtual void UpdateTileVisuals() { }
 
 	IEnumerator Bounce() {
-        // Random.Range with int bounds excludes the upper bound, so the last sound in the list is
-        // never chosen.
-        int maxSize = AudioManager.SoundList.tile_fall_sfx.Length - 1;
+        // Random.Range with int bounds excludes the upper bound, so any sound of the list may play.
+        int maxSize = AudioManager.SoundList.tile_fall_sfx.Length;
         Singleton<AudioManager>.Instance.PlaySfx(
             AudioManager.SoundList.tile_fall_sfx[UnityEngine.Random.Range(0, maxSize)], false, 1);
         

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// The game played in the level scene, on the scene object named "Board". On top of the board
@@ -58,6 +59,30 @@ public class ConnectGame : BaseBoard
 	public const string POOL_PREFABS = "BoardObjects/Pooled/";
 
 	/// <summary>
+	/// A shorter chain is cancelled. Chains this long earn a line, a cross or a colour bomb, laid
+	/// as an egg on the chain's last cell; a chain of BIG_CHAIN shows a banner.
+	/// </summary>
+	public const int MIN_CHAIN = 3, LINE_CHAIN = 6, CROSS_CHAIN = 9, BOMB_CHAIN = 12, BIG_CHAIN = 8;
+	/// <summary>
+	/// A drag this far (in cells) off the straight line to an orthogonal neighbour reaches the
+	/// diagonal neighbour instead, when that tile has diagonalPriority.
+	/// </summary>
+	public const float DIAGONAL_ZONE = 0.3f;
+	/// <summary>
+	/// Chain back to the first tile from this length on closes a loop (a lasso).
+	/// </summary>
+	public const int LOOP_CHAIN = 4;
+
+	/// <summary>
+	/// Texture of the selection line, per TileColors value.
+	/// </summary>
+	public Texture[] selectionTextures;
+	/// <summary>
+	/// Marks the special the chain being drawn would earn.
+	/// </summary>
+	public SelectionHint selectionHint;
+
+	/// <summary>
 	/// Parts of the level scene that BoardVisuals is handed at start.
 	/// </summary>
 	public Transform characterRoot, characterRootLandscape, characterRootPortrait;
@@ -97,6 +122,19 @@ public class ConnectGame : BaseBoard
 	protected List<BaseTile> selection = new List<BaseTile>();
 
 	protected TileSpawner tileSpawner = new TileSpawner();
+	protected List<SelectionSegment> segments = new List<SelectionSegment>();
+	protected bool loopClosed = false;
+	/// <summary>
+	/// The last physics tick moved and spawned nothing; cleared by every change of the board.
+	/// </summary>
+	protected bool physicsSettled = false;
+	/// <summary>
+	/// A move was made and the turn end has not run yet, or is running.
+	/// </summary>
+	protected bool turnPending = false;
+	protected bool turnRunning = false;
+	protected int spreadersAtMove = 0;
+	protected int evolvedStars = 0;
 
 	/// <summary>
 	/// Builds the current level: the pools, BoardVisuals, the board from the level's layers and
@@ -139,7 +177,409 @@ public class ConnectGame : BaseBoard
 		{
 			boardVisuals.ScaleToScreen(true);
 		}
-		canSelect = true;
+		// The input manager is made now, so it reads the pointer from the first frame on.
+		Singleton<UIInputManager>.Instance.UpdateInput();
+	}
+
+	/// <summary>
+	/// Fires the queued effects, takes the player's chain, runs the turn end once a move has
+	/// settled, and keeps the HUD up to date.
+	/// </summary>
+	protected override void Update()
+	{
+		base.Update();
+		if (board == null)
+		{
+			return;
+		}
+		canSelect = CanTakeInput() && selection.Count == 0;
+		HandleChainInput();
+		if (turnPending && !turnRunning && IsSettled())
+		{
+			StartCoroutine(EndTurn());
+		}
+		Deed deed = levelData.CurrentDeed();
+		if (deed != null && deed.winConditionsTile.IsComplete() && boardVisuals != null)
+		{
+			boardVisuals.ChangeDeed();
+		}
+		if (boardVisuals != null)
+		{
+			boardVisuals.UpdateScoreDisplay();
+			if (levelData.numStars > evolvedStars && boardVisuals.boardEvolution != null)
+			{
+				evolvedStars++;
+				boardVisuals.boardEvolution.Evolve();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Board settled, unlocked, no effect waiting, nothing falling.
+	/// </summary>
+	protected bool IsSettled()
+	{
+		return physicsSettled && !IsLocked && effectsToTrigger.Count == 0 && IsBoardStable();
+	}
+
+	protected bool CanTakeInput()
+	{
+		return !userInputBlocked && !levelFailed && !UIPowerup.bPowerupInUse && touchedPowerup == null &&
+			!turnPending && IsSettled();
+	}
+
+	/// <summary>
+	/// The board cell under a screen point; it may lie off the board.
+	/// </summary>
+	protected GridCoord CellAtScreen(Vector3 screenPos)
+	{
+		return board.GetCoord(TileRoot.InverseTransformPoint(Camera.main.ScreenToWorldPoint(screenPos)));
+	}
+
+	protected bool TutorialAllows(GridCoord cell)
+	{
+		TutorialStepData step = tutorialActive && levelData != null ? levelData.CurrentTutorialData() : null;
+		return step == null || step.CanSelectTile(cell);
+	}
+
+	/// <summary>
+	/// A press on a tile starts a chain, a drag extends or shortens it, a release plays it.
+	/// </summary>
+	protected void HandleChainInput()
+	{
+		UIInputManager input = Singleton<UIInputManager>.Instance;
+		if (selection.Count == 0)
+		{
+			UIInputEvent down = input.GetDownEvent();
+			if (down == null || !CanTakeInput())
+			{
+				return;
+			}
+			GridCoord cell = CellAtScreen(down.position);
+			BaseTile t = board.ValidTilePos(cell) ? board.TileAt(cell) : null;
+			if (t != null && t.canBeFirstSelection && !t.isBeingDestroyed && TutorialAllows(cell))
+			{
+				input.ConsumeEvent(down);
+				loopClosed = false;
+				AddToChain(t);
+			}
+			return;
+		}
+		UIInputEvent drag = input.GetDragEvent();
+		if (drag != null)
+		{
+			input.ConsumeEvent(drag);
+			DragTo(drag.position);
+		}
+		UIInputEvent up = input.GetUpEvent();
+		if (up != null)
+		{
+			input.ConsumeEvent(up);
+			ReleaseChain();
+		}
+	}
+
+	/// <summary>
+	/// Onto the previous tile the chain shortens; onto a neighbour (diagonals too) that can join it
+	/// grows; back onto its first tile it closes a loop.
+	/// </summary>
+	protected void DragTo(Vector3 screenPos)
+	{
+		BaseTile last = selection[selection.Count - 1];
+		Vector3 local = TileRoot.InverseTransformPoint(Camera.main.ScreenToWorldPoint(screenPos));
+		GridCoord cell = PreferDiagonal(board.GetCoord(local), local, last.GridPos);
+		if (cell == last.GridPos)
+		{
+			return;
+		}
+		if (selection.Count > 1 && cell == selection[selection.Count - 2].GridPos)
+		{
+			selection.RemoveAt(selection.Count - 1);
+			loopClosed = false;
+			RemoveSegment();
+			ChainChanged();
+			return;
+		}
+		if (Math.Abs(cell.row - last.GridPos.row) > 1 || Math.Abs(cell.col - last.GridPos.col) > 1 || !board.ValidTilePos(cell))
+		{
+			return;
+		}
+		BaseTile t = board.TileAt(cell);
+		if (t != null && t == selection[0] && selection.Count >= LOOP_CHAIN)
+		{
+			loopClosed = true;
+		}
+		else if (t != null && !selection.Contains(t) && CanJoin(t))
+		{
+			AddToChain(t);
+		}
+	}
+
+	/// <summary>
+	/// A drag into an orthogonal neighbour near its corner takes the diagonal neighbour there
+	/// when that tile has diagonalPriority and can join the chain.
+	/// </summary>
+	protected GridCoord PreferDiagonal(GridCoord cell, Vector3 local, GridCoord from)
+	{
+		int dr = cell.row - from.row;
+		int dc = cell.col - from.col;
+		if (Math.Abs(dr) + Math.Abs(dc) != 1)
+		{
+			return cell;
+		}
+		Vector3 center = board.GetLocalPos(cell.row, cell.col, 0f);
+		float offCol = (local.x - center.x) / board.TileSpacing.x;
+		float offRow = (center.y - local.y) / board.TileSpacing.y;
+		GridCoord diagonal = dr == 0 ? new GridCoord(cell.row + Math.Sign(offRow), cell.col) : new GridCoord(cell.row, cell.col + Math.Sign(offCol));
+		BaseTile t = board.TileAt(diagonal);
+		bool nearCorner = Mathf.Abs(dr == 0 ? offRow : offCol) > DIAGONAL_ZONE;
+		return nearCorner && t != null && t.diagonalPriority && !selection.Contains(t) && CanJoin(t) ? diagonal : cell;
+	}
+
+	/// <summary>
+	/// Matchable, of the chain's colour (colourless tiles join any chain), allowed by the tutorial.
+	/// The prince only starts chains.
+	/// </summary>
+	protected bool CanJoin(BaseTile t)
+	{
+		TileColors color = ChainColor();
+		return t.canBeMatched && t.active && !t.isBeingDestroyed && !(t is PrinceTile) && TutorialAllows(t.GridPos) &&
+			(color == TileColors.None || t.TileColor == TileColors.None || t.TileColor == color);
+	}
+
+	protected void AddToChain(BaseTile t)
+	{
+		selection.Add(t);
+		if (selection.Count > 1)
+		{
+			AddSegment(selection[selection.Count - 2], t);
+		}
+		AudioClip[] clips = AudioManager.SoundList != null ? AudioManager.SoundList.tile_connected_sfx : null;
+		if (clips != null && clips.Length > 0)
+		{
+			Singleton<AudioManager>.Instance.PlaySfx(clips[Math.Min(selection.Count, clips.Length) - 1], true);
+		}
+		ChainChanged();
+	}
+
+	/// <summary>
+	/// A chain led by the prince is his path, and he takes its colour.
+	/// </summary>
+	protected void ChainChanged()
+	{
+		PrinceTile prince = selection[0] as PrinceTile;
+		if (prince != null)
+		{
+			prince.ClearPath();
+			for (int i = 1; i < selection.Count; i++)
+			{
+				prince.AddToPath(selection[i].GridPos);
+			}
+			TileColors color = TileColors.None;
+			for (int i = 1; i < selection.Count && color == TileColors.None; i++)
+			{
+				color = selection[i].TileColor;
+			}
+			prince.OnSelection(color);
+		}
+		UpdateSelectionHighlight();
+	}
+
+	protected void AddSegment(BaseTile from, BaseTile to)
+	{
+		ObjectPool pool = ObjectPoolManager.Instance.GetPool(PoolId.SelectionSegment);
+		if (pool == null)
+		{
+			return;
+		}
+		SelectionSegment segment = pool.Spawn(from.transform.position, Quaternion.identity, true).GetComponent<SelectionSegment>();
+		segment.SetPoints(from.transform.position + Vector3.back, to.transform.position + Vector3.back);
+		segment.SetModeNormal();
+		int color = (int)ChainColor();
+		if (selectionTextures != null && color < selectionTextures.Length)
+		{
+			segment.SetColor(selectionTextures[color]);
+		}
+		segments.Add(segment);
+	}
+
+	protected void RemoveSegment()
+	{
+		if (segments.Count > 0)
+		{
+			segments[segments.Count - 1].DelayedDestroy();
+			segments.RemoveAt(segments.Count - 1);
+		}
+	}
+
+	/// <summary>
+	/// The special a chain of this many tiles earns: its line directions, or a bomb.
+	/// </summary>
+	protected void EarnedSpecial(List<BaseTile> chain, out bool vertical, out bool horizontal, out bool bomb)
+	{
+		int rows = chain.Max(t => t.GridPos.row) - chain.Min(t => t.GridPos.row);
+		int cols = chain.Max(t => t.GridPos.col) - chain.Min(t => t.GridPos.col);
+		bomb = chain.Count >= BOMB_CHAIN;
+		bool cross = chain.Count >= CROSS_CHAIN && !bomb;
+		bool line = chain.Count >= LINE_CHAIN && !bomb;
+		horizontal = cross || (line && cols >= rows);
+		vertical = cross || (line && cols < rows);
+	}
+
+	/// <summary>
+	/// Plays the chain: too short, it is dropped. Otherwise it counts a move, its tiles break as a
+	/// match (their effects fire, their neighbours are hit) and score, and the special it earned is
+	/// hatched on its last cell. A chain led by the prince is walked by him instead.
+	/// </summary>
+	protected void ReleaseChain()
+	{
+		List<BaseTile> chain = new List<BaseTile>(selection);
+		chain.RemoveAll(t => t == null);
+		while (segments.Count > 0)
+		{
+			RemoveSegment();
+		}
+		if (chain.Count < MIN_CHAIN)
+		{
+			LeaveSelectionMode(true);
+			return;
+		}
+		TileColors color = ChainColor();
+		bool vertical, horizontal, bomb;
+		EarnedSpecial(chain, out vertical, out horizontal, out bomb);
+		selection.Clear();
+		LeaveSelectionMode(false);
+
+		moved = true;
+		physicsSettled = false;
+		turnPending = true;
+		spreadersAtMove = FindOnBoard<SpreaderTile>().Count;
+		if (levelData.loseConditionMoves.Active)
+		{
+			levelData.loseConditionMoves.RegisterMove();
+		}
+
+		PrinceTile prince = chain[0] as PrinceTile;
+		if (prince != null)
+		{
+			prince.Selected = false;
+			prince.vertival_line_destroyer = vertical;
+			prince.horizontal_line_destroyer = horizontal;
+			prince.butterfly = bomb;
+			prince.StartMoving();
+		}
+		else
+		{
+			Color scoreColor = color != TileColors.None ? scoreBonusColors[(int)color - 1] : Color.white;
+			foreach (BaseTile t in chain)
+			{
+				Vector3 pos = t.transform.position;
+				BreakTile(t, true, true, true, true, true, true);
+				SpawnTileScoreText(pos, t.tileScore, scoreColor);
+			}
+			if (vertical || horizontal || bomb)
+			{
+				GridCoord cell = chain[chain.Count - 1].GridPos;
+				EggTile egg = SpawnTile<EggTile>(cell.row, cell.col, TileColors.None, true);
+				egg.spawnColor = bomb ? TileColors.None : color;
+				egg.SetDirections(vertical, horizontal);
+				egg.Hatch();
+			}
+		}
+		if (loopClosed && levelData.winConditionLasso != null)
+		{
+			levelData.winConditionLasso.OnLassoCompleted();
+		}
+		loopClosed = false;
+		if (chain.Count >= BIG_CHAIN)
+		{
+			ShowBigText(Locale.GetString("FEEDBACK_CASCADE"));
+		}
+		UpdateSelectionHighlight();
+	}
+
+	protected void ShowBigText(string text)
+	{
+		ObjectPool pool = ObjectPoolManager.Instance.GetPool(PoolId.BigFloatingText);
+		if (pool == null || boardVisuals == null)
+		{
+			return;
+		}
+		GameObject banner = pool.Spawn(boardVisuals.BoardCenter + Vector3.back * 5f, Quaternion.identity, true);
+		FlavourTextAnim anim = banner.GetComponentInChildren<FlavourTextAnim>();
+		if (anim != null && anim.text != null)
+		{
+			anim.text.text = text;
+		}
+	}
+
+	/// <summary>
+	/// What the board's objects do once a move has settled, kind after kind, each waiting for the
+	/// board to settle again: blinking tiles change colour, pumpkins shrink or burst, spiders count
+	/// down or jump, rolled wheels roll, the stag walks, a paw print spreads when none was broken
+	/// in the move, and mirrors are re-armed.
+	/// </summary>
+	protected IEnumerator EndTurn()
+	{
+		turnRunning = true;
+		yield return StartCoroutine(Act<BlinkingTile>(t => t.blinkColor(), true));
+		yield return StartCoroutine(Act<PumpkinTile>(t => { t.DeflatePumpkin(); t.StartPumpkin(); }, false));
+		foreach (SpiderTile spider in FindOnBoard<SpiderTile>())
+		{
+			spider.jumped = false;
+		}
+		yield return StartCoroutine(Act<SpiderTile>(t => t.StartSpider(), false));
+		yield return StartCoroutine(Act<WheelTile>(t => t.StartMoving(), false));
+		yield return StartCoroutine(Act<DeerTile>(t => t.StartMoving(), false));
+		List<SpreaderTile> spreaders = FindOnBoard<SpreaderTile>().FindAll(t => t.CanSpread(false));
+		if (spreaders.Count > 0 && FindOnBoard<SpreaderTile>().Count >= spreadersAtMove)
+		{
+			spreaders[UnityEngine.Random.Range(0, spreaders.Count)].Spread(false);
+			yield return StartCoroutine(WaitSettled());
+		}
+		foreach (ReflectiveTile mirror in FindOnBoard<ReflectiveTile>())
+		{
+			if (mirror.reflected)
+			{
+				mirror.UpdateReflector();
+			}
+		}
+		turnPending = false;
+		turnRunning = false;
+		UpdateSelectionHighlight();
+	}
+
+	/// <summary>
+	/// Lets every tile of a kind act, one after the other or all together, then waits for the
+	/// board to settle.
+	/// </summary>
+	protected IEnumerator Act<T>(Action<T> act, bool together) where T : BaseTile
+	{
+		foreach (T t in FindOnBoard<T>())
+		{
+			if (t != null && !t.isBeingDestroyed)
+			{
+				act(t);
+				if (!together)
+				{
+					yield return StartCoroutine(WaitSettled());
+				}
+			}
+		}
+		yield return StartCoroutine(WaitSettled());
+	}
+
+	/// <summary>
+	/// Waits a physics tick, then until the board has settled.
+	/// </summary>
+	protected IEnumerator WaitSettled()
+	{
+		physicsSettled = false;
+		do
+		{
+			yield return null;
+		}
+		while (!IsSettled());
 	}
 
 	/// <summary>
@@ -175,7 +615,8 @@ public class ConnectGame : BaseBoard
 			}
 		}
 		bool refilled = Refill();
-		if (!moving && !refilled)
+		physicsSettled = !moving && !refilled;
+		if (physicsSettled)
 		{
 			heavyPhysics = HasEmptyCell();
 			if (!heavyPhysics)
@@ -650,19 +1091,10 @@ public class ConnectGame : BaseBoard
 		{
 			return null;
 		}
-		Vector3 world = Camera.main.ScreenToWorldPoint(ev.position);
-		GridCoord cell = board.GetCoord(TileRoot.InverseTransformPoint(world));
-		if (!board.ValidTilePos(cell))
+		GridCoord cell = CellAtScreen(ev.position);
+		if (!board.ValidTilePos(cell) || !TutorialAllows(cell))
 		{
 			return null;
-		}
-		if (tutorialActive && levelData != null)
-		{
-			TutorialStepData step = levelData.CurrentTutorialData();
-			if (step != null && !step.CanSelectTile(cell))
-			{
-				return null;
-			}
 		}
 		BaseTile t = board.TileAt(cell);
 		if (t != null)
@@ -761,6 +1193,46 @@ public class ConnectGame : BaseBoard
 			if (t.attachedEffect is LineDestroyEffect)
 			{
 				(t.attachedEffect as LineDestroyEffect).Preview();
+			}
+			else if (t.attachedEffect is TemporarySubstitutionEffect)
+			{
+				(t.attachedEffect as TemporarySubstitutionEffect).Preview();
+			}
+		}
+
+		// Each coach shows what it would have left: one connection less for every chain tile of
+		// its colour beside it.
+		foreach (Coach coach in FindOnBoard<Coach>())
+		{
+			coach.EndTempSubstractConnections();
+			int hits = selection.Count(t => t.TileColor == coach.TileColor &&
+				Math.Abs(t.GridPos.row - coach.GridPos.row) + Math.Abs(t.GridPos.col - coach.GridPos.col) == 1);
+			if (hits > 0)
+			{
+				coach.TempSubstractConnections(hits);
+			}
+		}
+
+		if (selectionHint != null)
+		{
+			bool vertical = false, horizontal = false, bomb = false;
+			if (selecting)
+			{
+				EarnedSpecial(selection, out vertical, out horizontal, out bomb);
+				BaseTile last = selection[selection.Count - 1];
+				selectionHint.transform.position = last.transform.position;
+			}
+			if (bomb)
+			{
+				selectionHint.SetCircle();
+			}
+			else if (vertical || horizontal)
+			{
+				selectionHint.SetLine(vertical, horizontal);
+			}
+			else
+			{
+				selectionHint.SetDisabled();
 			}
 		}
 	}

@@ -97,6 +97,8 @@ public class Sword : UIPowerup
 
     protected IEnumerator UpdateSword(GameObject sword, Vector3 finalPos)
     {
+        // The sword sweeps along the row as its tiles break.
+        LeanTween.move(sword, finalPos, moveDelay * tilesToBreak.Count);
         ParticleSystem trail = sword.GetComponentInChildren<ParticleSystem>();
         if (trail != null)
         {

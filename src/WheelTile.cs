@@ -123,7 +123,7 @@ public class WheelTile : NormalTile
 			return true;
 		}
 
-		if(type == typeof(ReflectiveTile))
+		if(t is ReflectiveTile)
 		{
 			return false;
 		}
@@ -149,8 +149,8 @@ public class WheelTile : NormalTile
 			return false;
 		}
 
-		// Exact type compare, so any type not listed, including subclasses of listed types, counts
-		// as breakable.
+		// Exact type compare (mirrors aside), so any type not listed, including subclasses of
+		// listed types, counts as breakable.
 		return true;
 	}
 
@@ -196,7 +196,7 @@ public class WheelTile : NormalTile
 			return;
 		}
 
-		if(type == typeof(ReflectiveTile))
+		if(t is ReflectiveTile)
 		{
 			return;
 		}

@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A move on the board: a chain drawn with the start's drag command, what it breaks and scores, and what the board does after it.</summary>
+public class MoveTests
+{
+    private static readonly Commands commands = new Commands(System.IO.TextWriter.Null);
+
+    private static void Drag(params string[] cells)
+    {
+        commands.Run("drag " + string.Join(" ", cells));
+        HeadlessPlayer.Seconds(3f);
+    }
+
+    [Fact]
+    public void AChainOfThreeRedTilesBreaksThemScoresAndCountsOneMove()
+    {
+        // Level 2 lays three red tiles in row 3, columns 2-4.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);
+        BaseTile[] reds = { game.board.TileAt(3, 2), game.board.TileAt(3, 3), game.board.TileAt(3, 4) };
+        Assert.All(reds, t => Assert.Equal(TileColors.Red, t.TileColor));
+
+        Drag("3,2", "3,3", "3,4");
+
+        Assert.All(reds, t => Assert.True(t == null));
+        Assert.Equal(19, game.levelData.loseConditionMoves.GetAmountRemaining());
+        Assert.Equal(3, game.levelData.winConditionsTiles[0].currentAmount);
+        Assert.Equal(300, game.levelData.totalScore);
+        Assert.True(game.moved);
+    }
+
+    [Fact]
+    public void AChainAcrossTwoColoursOrOfTwoTilesIsNotPlayed()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);
+        BaseTile blue = game.board.TileAt(2, 3);
+        Assert.Equal(TileColors.Blue, blue.TileColor);
+
+        // Red, red, then the blue above: the blue can't join, and two tiles are too few.
+        Drag("3,2", "3,3", "2,3");
+
+        Assert.NotNull(game.board.TileAt(3, 2));
+        Assert.Same(blue, game.board.TileAt(2, 3));
+        Assert.Equal(20, game.levelData.loseConditionMoves.GetAmountRemaining());
+        Assert.Equal(0, game.levelData.totalScore);
+        Assert.False(game.moved);
+    }
+
+    [Fact]
+    public void AHorizontalLineEffectClearsItsRow()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 6);
+        BaseTile carrier = null;
+        game.board.RunOnAllTiles(t => { if (t.attachedEffect is LineDestroyEffect e && e.horizontal && !e.vertical) carrier = t; }, true);
+        int row = carrier.GridPos.row;
+        List<BaseTile> before = Enumerable.Range(0, game.board.Cols).Select(c => game.board.TileAt(row, c)).ToList();
+
+        game.BreakTile(carrier);
+        HeadlessPlayer.Seconds(3f);
+
+        Assert.All(before, t => Assert.True(t == null));
+        Assert.True(game.levelData.totalScore >= 100 * before.Count);
+    }
+
+    [Fact]
+    public void BreakingATileOnSootCountsTheSlotForItsGoal()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 4);
+        WinConditionTiles soot = game.levelData.winConditionsTiles.Single(g => g.tileType == typeof(BreakableSlot));
+        GridCoord cell = null;
+        for (int r = 0; r < game.board.Rows && cell == null; r++)
+            for (int c = 0; c < game.board.Cols && cell == null; c++)
+                if (game.board.SlotAt(r, c) is BreakableSlot) cell = new GridCoord(r, c);
+
+        game.BreakTile(game.board.TileAt(cell));
+        HeadlessPlayer.Seconds(1f);
+
+        Assert.Equal(1, soot.currentAmount);
+        Assert.IsNotType<BreakableSlot>(game.board.SlotAt(cell));
+    }
+
+    [Fact]
+    public void SpidersCountUpAndPumpkinsShrinkAtTheTurnEnd()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 19);
+        List<SpiderTile> spiders = Kind<SpiderTile>(game);
+        int[] levels = spiders.Select(s => s.level).ToArray();
+        PlayAnyChainAwayFrom(game, spiders.Cast<BaseTile>().ToList());
+        Assert.Equal(levels.Select(l => l + 1), spiders.Select(s => s.level));
+
+        game = Play.StartLevel(Play.NewSaveFolder(), 20);
+        List<PumpkinTile> pumpkins = Kind<PumpkinTile>(game);
+        levels = pumpkins.Select(p => p.level).ToArray();
+        PlayAnyChainAwayFrom(game, pumpkins.Cast<BaseTile>().ToList());
+        Assert.Equal(levels.Select(l => System.Math.Max(l - 1, 1)), pumpkins.Select(p => p.level));
+    }
+
+    private static List<T> Kind<T>(ConnectGame game) where T : BaseTile
+    {
+        List<T> found = new List<T>();
+        game.board.RunOnAllTiles(t => { if (t is T) found.Add((T)t); }, true);
+        Assert.NotEmpty(found);
+        return found;
+    }
+
+    /// <summary>Plays a chain of three plain tiles of one colour, none of them beside the given tiles.</summary>
+    private static void PlayAnyChainAwayFrom(ConnectGame game, List<BaseTile> avoid)
+    {
+        Board b = game.board;
+        bool Free(int r, int c) => b.TileAt(r, c) != null && b.TileAt(r, c).GetType() == typeof(NormalTile) && b.TileAt(r, c).attachedEffect == null &&
+            avoid.All(a => System.Math.Abs(a.GridPos.row - r) + System.Math.Abs(a.GridPos.col - c) > 1);
+        var cells = Enumerable.Range(b.StartActiveRows, b.ActiveRows).SelectMany(r => Enumerable.Range(0, b.Cols).Select(c => new GridCoord(r, c)))
+            .Where(x => Free(x.row, x.col)).ToList();
+        bool Next(GridCoord x, GridCoord y) => x != y && System.Math.Abs(x.row - y.row) <= 1 && System.Math.Abs(x.col - y.col) <= 1 && b.TileAt(x).TileColor == b.TileAt(y).TileColor;
+        foreach (GridCoord x in cells)
+            foreach (GridCoord y in cells.Where(y => Next(x, y)))
+                foreach (GridCoord z in cells.Where(z => z != x && Next(y, z)))
+                {
+                    int movesLeft = game.levelData.loseConditionMoves.GetAmountRemaining();
+                    Drag(new[] { x, y, z }.Select(g => g.row + "," + g.col).ToArray());
+                    Assert.Equal(movesLeft - 1, game.levelData.loseConditionMoves.GetAmountRemaining());
+                    return;
+                }
+        Assert.Fail("no chain of three on the board");
+    }
+}
