@@ -212,11 +212,11 @@ public abstract class BaseBoard : MonoBehaviour
 	/// <summary>
 	/// Breaks a tile. playSound plays a break sound. animateSadface lets the tile burst as it
 	/// goes; without it the tile goes silently. useAnimation sends the tile's selection butterfly
-	/// to the score bar, where its score is added on arrival. destroy calls TriggerDestroy (a
-	/// tile with layers, traps or a level only loses one). asMatch hits the cell as a chain
-	/// would: the blockers on the four sides and a colour or link slot under it. activate fires
-	/// what the tile carries: its attached effect, a mirror, a colour bomb. A tile destroyed
-	/// without activate gives its attached effect back unused.
+	/// to the score bar, where its score is added on arrival; without it such a tile scores at
+	/// once. destroy calls TriggerDestroy (a tile with layers, traps or a level only loses one).
+	/// asMatch hits the cell as a chain would: the blockers on the four sides and a colour or
+	/// link slot under it. activate fires what the tile carries: its attached effect, a mirror, a
+	/// colour bomb. A tile destroyed without activate gives its attached effect back unused.
 	/// </summary>
 	public void BreakTile(BaseTile t, bool playSound = true, bool animateSadface = true, bool useAnimation = true,
 	                      bool destroy = true, bool asMatch = false, bool activate = true)
@@ -269,6 +269,11 @@ public abstract class BaseBoard : MonoBehaviour
 		if (useAnimation)
 		{
 			FlyButterfly(t);
+		}
+		else if (destroy && t.selectedButterfly != null)
+		{
+			// A tile with a butterfly scores only through it, so without the flight it scores now.
+			AddTileScore(t.tileScore);
 		}
 
 		if (destroy)
