@@ -157,7 +157,7 @@ public class Commands
     }
 
     /// <summary>
-    /// The level: score, moves or time, goals, then the active rows of the board, each after its row number, a letter a cell:
+    /// The level: score, stars, moves or time, what is saved for it, goals, then the active rows of the board, each after its row number, a letter a cell:
     /// the colour's initial for a plain tile (lower case for a special tile of that colour, or one carrying an effect),
     /// TileLetters for the other tiles, '.' for an empty cell and ' ' where there is no cell.
     /// </summary>
@@ -166,7 +166,10 @@ public class Commands
         LevelData level = game.levelData;
         string left = level.loseConditionMoves.Active ? "moves: " + level.loseConditionMoves.GetAmountRemaining()
             : level.loseConditionTime.Active ? "time: " + level.loseConditionTime.GetAmountRemaining() + "s" : "no limit";
-        yield return "level " + LevelManager.CurrentLevelIndex() + ": score " + level.totalScore + ", " + left;
+        int index = LevelManager.CurrentLevelIndex() - 1;
+        UserData user = UserData.Instance;
+        yield return "level " + (index + 1) + ": score " + level.totalScore + ", stars " + level.NumStars() + ", " + left +
+            "; saved: score " + user.GetLevelScore(LevelManager.CurrentLevelIsFGM(), user.GetLevelsStage(), index) + ", stars " + user.GetLevelStars(index) + ", last level unlocked " + user.lastLevelUnlocked;
         List<WinConditionTiles> goals = new List<WinConditionTiles>(level.winConditionsTiles);
         for (int i = 0; i < level.NumDeeds(); i++) goals.Add(level.GetDeed(i).winConditionsTile);
         List<string> shown = goals.Select(g => g.tileType.Name + (g.tileColor != TileColors.None ? " " + g.tileColor : "") + " " + g.AmountCompleted() + "/" + g.AmountRequired()).ToList();

@@ -35,12 +35,7 @@ public static class Program
 
         HeadlessPlayer.Init(AppContext.BaseDirectory, save, width, height);
         foreach (KeyValuePair<string, Action> scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
-        if (level > 0)
-        {
-            // Straight into a level, as the map would start it.
-            LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
-            HeadlessPlayer.LoadScene(ConnectGame.GAME_SCENE);
-        }
+        if (level > 0) OpenLevel(level);
         else if (Scenes.All.Count > 0) HeadlessPlayer.LoadScene(Scenes.All[0].Key);
 
         Commands runner = new Commands(Console.Out);
@@ -50,5 +45,13 @@ public static class Program
             if (!runner.Run(line)) break;
         }
         return 0;
+    }
+
+    /// <summary>Straight into a level, with the player's progress read as the intro reads it, and the level set as the map sets it.</summary>
+    public static void OpenLevel(int level)
+    {
+        if (!UserData.Instance.Load("userdata.dat")) UserData.Instance.Load("userdatab.dat");
+        LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
+        HeadlessPlayer.LoadScene(ConnectGame.GAME_SCENE);
     }
 }

@@ -79,8 +79,8 @@ public static class Scenes
         BoardVisuals visuals = hud.AddComponent<BoardVisuals>();
         visuals.floatingTextPrefab = Resources.Load<GameObject>(ConnectGame.POOL_PREFABS + PoolId.FloatingText);
         visuals.PowerupMenuLandscape = visuals.PowerupMenuPortrait = Resources.Load<GameObject>("Prefabs/PowerupMenu");
-        Part(hud, "UI_PauseLandscape");
-        Part(hud, "UI_PausePortrait");
+        Part(Part(hud, "UI_PauseLandscape"), "PauseButton").AddComponent<UIButton>();
+        Part(Part(hud, "UI_PausePortrait"), "PauseButton").AddComponent<UIButton>();
         GameObject rama = Part(hud, "rama");
         GameObject center = Part(rama, "BoardCenter");
         Part(Part(rama, "BoardFrame"), "ShinyBoardGlitter").AddComponent<ParticleSystem>();

@@ -135,6 +135,16 @@ public class ConnectGame : BaseBoard
 	protected bool turnRunning = false;
 	protected int spreadersAtMove = 0;
 	protected int evolvedStars = 0;
+	protected bool won = false;
+	/// <summary>
+	/// The life a level takes when it starts has been given back or kept for good.
+	/// </summary>
+	protected bool lifeSettled = false;
+
+	/// <summary>
+	/// Seconds between the line effects that the moves left fire after a win.
+	/// </summary>
+	public const float BONUS_STEP = 0.2f;
 
 	/// <summary>
 	/// Builds the current level: the pools, BoardVisuals, the board from the level's layers and
@@ -171,12 +181,24 @@ public class ConnectGame : BaseBoard
 				cinderellaCharacter.transform.parent = characterRoot;
 			}
 			boardVisuals.InitWithLevelData(levelData);
+			foreach (string name in new string[] { "UI_PauseLandscape", "UI_PausePortrait" })
+			{
+				Transform pause = boardVisuals.transform.Find(name);
+				UIButton button = pause != null ? pause.GetComponentInChildren<UIButton>(true) : null;
+				if (button != null)
+				{
+					button.OnPress += Pause;
+				}
+			}
 		}
 		BuildBoard();
 		if (boardVisuals != null)
 		{
 			boardVisuals.ScaleToScreen(true);
 		}
+		// A level takes a life as it starts; a won level, or one left before any move, gives it back.
+		lifeSettled = UserData.Instance.GetLives() <= 0;
+		UserData.Instance.AddLives(-1, false, true);
 		// The input manager is made now, so it reads the pointer from the first frame on.
 		Singleton<UIInputManager>.Instance.UpdateInput();
 	}
@@ -193,7 +215,27 @@ public class ConnectGame : BaseBoard
 			return;
 		}
 		canSelect = CanTakeInput() && selection.Count == 0;
-		HandleChainInput();
+		bool windowOpen = Singleton<UIManager>.Instance.HasActiveWindow();
+		if (!windowOpen && !won && !levelFailed)
+		{
+			HandleHudInput();
+			HandleChainInput();
+			if (levelData.loseConditionTime.Active)
+			{
+				levelData.loseConditionTime.Tick(Time.deltaTime);
+			}
+			if (!turnPending && IsSettled() && !UIPowerup.bPowerupInUse && touchedPowerup == null)
+			{
+				if (levelData.CheckWinCondition())
+				{
+					StartCoroutine(Win());
+				}
+				else if (levelData.loseConditionMoves.IsComplete() || levelData.loseConditionTime.IsComplete())
+				{
+					LevelLost();
+				}
+			}
+		}
 		if (turnPending && !turnRunning && IsSettled())
 		{
 			StartCoroutine(EndTurn());
@@ -224,8 +266,153 @@ public class ConnectGame : BaseBoard
 
 	protected bool CanTakeInput()
 	{
-		return !userInputBlocked && !levelFailed && !UIPowerup.bPowerupInUse && touchedPowerup == null &&
+		return !userInputBlocked && !won && !levelFailed && !UIPowerup.bPowerupInUse && touchedPowerup == null &&
 			!turnPending && IsSettled();
+	}
+
+	/// <summary>
+	/// Escape, or a tap on the HUD's pause button, opens the pause menu.
+	/// </summary>
+	protected void HandleHudInput()
+	{
+		if (Input.GetKeyDown(KeyCode.Escape))
+		{
+			Pause();
+			return;
+		}
+		UIInputManager input = Singleton<UIInputManager>.Instance;
+		UIInputEvent click = input.GetClickEvent();
+		if (click == null || boardVisuals == null || selection.Count > 0)
+		{
+			return;
+		}
+		Vector3 world = Camera.main.ScreenToWorldPoint(click.position);
+		foreach (RaycastHit2D hit in Physics2D.RaycastAll(new Vector2(world.x, world.y), Vector2.zero, 0f))
+		{
+			UIButton button = hit.collider.GetComponent<UIButton>();
+			if (button != null && button.enabled && button.transform.IsChildOf(boardVisuals.transform))
+			{
+				input.ConsumeEvent(click);
+				button.OnDown();
+				button.OnPressed();
+				return;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Wired to the HUD's pause buttons by the scene.
+	/// </summary>
+	public void Pause()
+	{
+		LeaveSelectionMode(true);
+		Singleton<UIManager>.Instance.ShowInGameMenu(0f);
+	}
+
+	/// <summary>
+	/// The level is won: the free fall (unless the prince's has begun it), the moves left fired as
+	/// line effects from random plain tiles, the board's last growth, then the result is saved and
+	/// the level-complete window leads back to the map.
+	/// </summary>
+	protected IEnumerator Win()
+	{
+		won = true;
+		userInputBlocked = true;
+		LeaveSelectionMode(true);
+		if (boardVisuals != null && !boardVisuals.FreeFall)
+		{
+			boardVisuals.OnFreeFall();
+			bool closed = false;
+			Singleton<UIManager>.Instance.ShowWinMessage(Locale.GetString("WIN_SHORT_FREE_FALL"), () => closed = true);
+			while (!closed)
+			{
+				yield return null;
+			}
+		}
+		while (levelData.loseConditionMoves.Active && levelData.loseConditionMoves.GetAmountRemaining() > 0)
+		{
+			levelData.loseConditionMoves.RegisterMove();
+			List<BaseTile> plain = FindOnBoard<BaseTile>().FindAll(t => t.GetType() == typeof(NormalTile) && t.attachedEffect == null && t.active && !t.isBeingDestroyed);
+			if (plain.Count == 0)
+			{
+				break;
+			}
+			BaseTile tile = plain[UnityEngine.Random.Range(0, plain.Count)];
+			LineDestroyEffect effect = SpawnLineDestroyEffect(tile.GridPos);
+			effect.GridPos = tile.GridPos;
+			effect.SetRandomDir();
+			tile.attachedEffect = effect;
+			BreakTile(tile);
+			yield return new WaitForSeconds(BONUS_STEP);
+		}
+		yield return StartCoroutine(WaitSettled());
+		if (boardVisuals != null && boardVisuals.boardEvolution != null)
+		{
+			boardVisuals.boardEvolution.EvolveAll();
+		}
+		// The last butterflies reach the score bar.
+		yield return new WaitForSeconds(BUTTERFLY_TRAVEL_TIME);
+		SaveResult();
+		Singleton<UIManager>.Instance.ShowLevelCompleteDialog(ReturnToSagaScreen);
+	}
+
+	/// <summary>
+	/// The best score and stars of the level, the next level unlocked when this was the last one,
+	/// and on a fairy-godmother level the power-up its stars earn. The map reads the flags set here.
+	/// </summary>
+	protected void SaveResult()
+	{
+		UserData user = UserData.Instance;
+		int index = LevelManager.CurrentLevelIndex() - 1;
+		bool fgm = LevelManager.CurrentLevelIsFGM();
+		int stars = levelData.starMilestones.Take(3).Count(m => levelData.totalScore >= m);
+		levelData.numStars = stars;
+		if (levelData.totalScore > user.GetLevelScore(fgm, user.GetLevelsStage(), index))
+		{
+			user.SetLevelScore(fgm, user.GetLevelsStage(), index, levelData.totalScore);
+		}
+		if (stars > user.GetLevelStars(index))
+		{
+			user.SetLevelStars(index, stars);
+		}
+		bool unlocked = user.lastLevelUnlocked == index + 1;
+		if (unlocked)
+		{
+			user.lastLevelUnlocked++;
+		}
+		if (fgm && stars < levelData.powerupRewards.Length)
+		{
+			PowerupManager.Instance.AddPowerup(PowerupManager.Instance.GetTypeByString(levelData.powerupRewards[stars]), 1);
+		}
+		user.Save(true);
+		GlobalVars.finishedLevel = true;
+		GlobalVars.newUnlockedLevel = unlocked;
+		GlobalVars.unlockNextLevelAnim = unlocked;
+	}
+
+	/// <summary>
+	/// Out of moves or time: the continue offer. Going on undoes the failure; giving up leads to
+	/// the level-failed window and back to the map.
+	/// </summary>
+	protected void LevelLost()
+	{
+		levelFailed = true;
+		userInputBlocked = true;
+		LeaveSelectionMode(true);
+		Singleton<UIManager>.Instance.ShowInteractiveWindow<UsePowerup>(null, UndoLevelFailed);
+	}
+
+	/// <summary>
+	/// Once a level is left or restarted, the life it took is given back when giveBack is set,
+	/// or kept.
+	/// </summary>
+	protected void GiveLifeBack(bool giveBack)
+	{
+		if (!lifeSettled && giveBack)
+		{
+			UserData.Instance.AddLives(1, false, true);
+		}
+		lifeSettled = true;
 	}
 
 	/// <summary>
@@ -979,6 +1166,7 @@ public class ConnectGame : BaseBoard
 	/// </summary>
 	public void RestartLevel()
 	{
+		GiveLifeBack(!moved && !levelFailed);
 		LevelManager.ReloadCurrentLevel();
 		MainController.Instance.StartSceneTransition(GAME_SCENE);
 	}
@@ -988,6 +1176,7 @@ public class ConnectGame : BaseBoard
 	/// </summary>
 	public void ReturnToSagaScreen()
 	{
+		GiveLifeBack(won || (!moved && !levelFailed));
 		string sagaType = PlayerPrefs.GetString("LastSagaType");
 		MainController.Instance.StartSceneTransition(sagaType == "EndlessSagaScreen" ? ENDLESS_SAGA_SCENE : SAGA_SCENE);
 	}

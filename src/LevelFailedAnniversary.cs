@@ -188,16 +188,8 @@ public class LevelFailedAnniversary : UIInteractiveWindow
 				Singleton<MoPubWrapper>.Instance.ShowInterstitial(MoPubWrapper.Location.GiveUp);
 
 			UserData.Instance.UpdateLives();
+			// The fail and the attempt were counted by UsePowerup when the player gave up there.
 			GameObject.Find("Board").GetComponent<ConnectGame>().ReturnToSagaScreen();
-
-			int levelNumber = LevelManager.CurrentLevelIndex();
-			// The fail and attempt counters take a zero-based level number, one below
-			// CurrentLevelIndex.
-			UserData.Instance.IncreaseLevelFails(levelNumber - 1);
-			
-			//NOTIFICATION FAIL CONDITION OF THE CURRENT LEVEL
-			Analytics.LogGameActionFail();
-			UserData.Instance.IncreaseLevelAttempts(levelNumber - 1);
 		});
     }
 

@@ -18,18 +18,23 @@ internal static class Play
     /// <summary>A fresh start of the program on this save folder: every object of an earlier run is gone.</summary>
     public static void Start(string saveFolder)
     {
-        HeadlessPlayer.Init(AppContext.BaseDirectory, saveFolder, 1280, 720);
-        foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
+        NewProcess(saveFolder);
         HeadlessPlayer.LoadScene(Scenes.All[0].Key);
+    }
+
+    /// <summary>As a new run of the program: the engine, and the player's progress, which lives in a static of the game.</summary>
+    private static void NewProcess(string saveFolder)
+    {
+        HeadlessPlayer.Init(AppContext.BaseDirectory, saveFolder, 1280, 720);
+        typeof(UserData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
     }
 
     /// <summary>A fresh start straight into a level, as the start's --level option opens it, run until the board has settled.</summary>
     public static ConnectGame StartLevel(string saveFolder, int level)
     {
-        HeadlessPlayer.Init(AppContext.BaseDirectory, saveFolder, 1280, 720);
-        foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
-        LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
-        HeadlessPlayer.LoadScene(ConnectGame.GAME_SCENE);
+        NewProcess(saveFolder);
+        Program.OpenLevel(level);
         HeadlessPlayer.Seconds(1f);
         return Commands.Game();
     }

@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The end of a level: a win saved, a loss and its continue offer, the pause menu and the life a level takes.</summary>
+public class LevelEndTests
+{
+    private static readonly Commands commands = new Commands(System.IO.TextWriter.Null);
+
+    private static void Run(string line, float seconds)
+    {
+        commands.Run(line);
+        HeadlessPlayer.Seconds(seconds);
+    }
+
+    [Fact]
+    public void AWonLevelSavesItsScoreAndStarsAndUnlocksTheNext()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);
+        UserData.Instance.lastLevelUnlocked = 2;
+        // Level 2's three reds in row 3 meet a goal of three.
+        game.levelData.winConditionsTiles[0].amountRequired = 3;
+
+        Run("drag 3,2 3,3 3,4", 30f);
+
+        Assert.Equal(new[] { "LevelComplete" }, Play.Windows());
+        Assert.Equal(0, game.levelData.loseConditionMoves.GetAmountRemaining());
+        UserData user = UserData.Instance;
+        Assert.Equal(game.levelData.totalScore, user.GetLevelScore(false, user.GetLevelsStage(), 1));
+        Assert.Equal(System.Linq.Enumerable.Count(game.levelData.starMilestones, m => game.levelData.totalScore >= m), user.GetLevelStars(1));
+        Assert.Equal(3, user.lastLevelUnlocked);
+        Assert.True(GlobalVars.unlockNextLevelAnim);
+
+        Run("tap continueButton", 3f);
+        Assert.Equal("saga", HeadlessPlayer.RequestedScene);
+        Assert.Equal(GlobalVars.maxLives, user.GetLives());
+    }
+
+    [Fact]
+    public void OutOfMovesOffersAContinueThatAddsMovesAndGivingUpCostsALife()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);
+        PowerupManager.Instance.AddPowerup(Powerup.Types.AddMoves, 1);
+        game.levelData.loseConditionMoves.Init(1);
+
+        Run("drag 3,2 3,3 3,4", 4f);
+        Assert.Equal(new[] { "UsePowerup" }, Play.Windows());
+
+        Run("tap yesButton", 3f);
+        Assert.Empty(Play.Windows());
+        Assert.Equal(5, game.levelData.loseConditionMoves.GetAmountRemaining());
+        Assert.Equal(0, PowerupManager.Instance.GetPowerupCount(Powerup.Types.AddMoves));
+
+        game.levelData.loseConditionMoves.Init(0);
+        HeadlessPlayer.Seconds(1f);
+        Run("tap noButton", 3f);
+        Assert.Equal(new[] { "LevelFailed" }, Play.Windows());
+        Assert.Equal(1, UserData.Instance.GetLevelFails(1));
+        Run("tap closeButton", 3f);
+        Assert.Equal("saga", HeadlessPlayer.RequestedScene);
+        Assert.Equal(GlobalVars.maxLives - 1, UserData.Instance.GetLives());
+    }
+
+    [Fact]
+    public void LeavingFromThePauseMenuCostsALifeOnlyAfterAMove()
+    {
+        string folder = Play.NewSaveFolder();
+        Play.StartLevel(folder, 2);
+        Play.Escape();
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal(new[] { "InGameMenu" }, Play.Windows());
+        Run("tap buttonExitGame", 3f);
+        Assert.Equal(GlobalVars.maxLives, UserData.Instance.GetLives());
+
+        Play.StartLevel(folder, 2);
+        Run("drag 3,2 3,3 3,4", 3f);
+        Run("tap PauseButton", 1f);
+        Run("tap buttonExitGame", 8f);
+        Assert.Equal("saga", HeadlessPlayer.RequestedScene);
+        Assert.Equal(GlobalVars.maxLives - 1, UserData.Instance.GetLives());
+    }
+}
