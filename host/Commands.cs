@@ -9,7 +9,8 @@ using UnityEngine;
 /// <summary>
 /// The start's typed commands, one a line:
 ///   frames N | seconds S          run N frames, or S seconds of frames
-///   tap NAME                      pointer down and up at that object's screen point (NAME may be a path a/b)
+///   tap NAME | tap R,C            pointer down and up at that object's screen point (NAME may be a path a/b),
+///                                 or at board cell R,C
 ///   drag R,C R,C ...              pointer down on the first board cell, through the others, then up
 ///   escape                        press the Escape key
 ///   state                         print the scene, the open windows (top first), lives and dust;
@@ -63,13 +64,24 @@ public class Commands
 
     public void Tap(string name)
     {
+        if (System.Text.RegularExpressions.Regex.IsMatch(name, @"^\d+,\d+$"))
+        {
+            Vector3 cell = Cell(name);
+            if (float.IsNaN(cell.x)) return;
+            Press(ScreenPoint(cell));
+            return;
+        }
         GameObject target = Find(name);
         if (target == null)
         {
             output.WriteLine("no active object named " + name);
             return;
         }
-        Vector3 point = ScreenPoint(Center(target));
+        Press(ScreenPoint(Center(target)));
+    }
+
+    private static void Press(Vector3 point)
+    {
         HeadlessPlayer.PointerDown(point);
         HeadlessPlayer.Frame();
         HeadlessPlayer.PointerUp(point);

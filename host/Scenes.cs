@@ -115,6 +115,9 @@ public static class Scenes
         // The tutorial parts show only in a tutorial.
         game.tutorialPointer = Part(boardObject, "TutorialPointer").AddComponent<TutorialPointer>();
         game.tutorialText = Part(boardObject, "TutorialText");
+        game.tutorialText.AddComponent<TextMesh>();
+        game.tutorialMask = Part(boardObject, "TutorialMask").AddComponent<TutorialMask>();
+        game.tutorialMask.holePrefab = Resources.Load<GameObject>("Prefabs/TutorialMaskHole");
         game.tutorialPointer.gameObject.SetActive(false);
         game.tutorialText.SetActive(false);
     }

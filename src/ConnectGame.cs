@@ -196,6 +196,12 @@ public class ConnectGame : BaseBoard
 		{
 			boardVisuals.ScaleToScreen(true);
 		}
+		if (levelData.NumTutorialSteps() > 0)
+		{
+			tutorialActive = true;
+			// A frame later, once the HUD has built the power-up bar a step may point at.
+			StartCoroutine(ShowTutorialStepLater());
+		}
 		// A level takes a life as it starts; a won level, or one left before any move, gives it back.
 		lifeSettled = UserData.Instance.GetLives() <= 0;
 		UserData.Instance.AddLives(-1, false, true);
@@ -220,6 +226,10 @@ public class ConnectGame : BaseBoard
 		{
 			HandleHudInput();
 			HandleChainInput();
+			if (touchedPowerup != null)
+			{
+				touchedPowerup.UpdatePowerup();
+			}
 			if (levelData.loseConditionTime.Active)
 			{
 				levelData.loseConditionTime.Tick(Time.deltaTime);
@@ -282,13 +292,26 @@ public class ConnectGame : BaseBoard
 		}
 		UIInputManager input = Singleton<UIInputManager>.Instance;
 		UIInputEvent click = input.GetClickEvent();
-		if (click == null || boardVisuals == null || selection.Count > 0)
+		if (click == null || boardVisuals == null || selection.Count > 0 || !IsSettled() || turnPending)
 		{
+			return;
+		}
+		if (tutorialActive && levelData.CurrentTutorialData().skipByTap)
+		{
+			input.ConsumeEvent(click);
+			NextTutorialStep();
 			return;
 		}
 		Vector3 world = Camera.main.ScreenToWorldPoint(click.position);
 		foreach (RaycastHit2D hit in Physics2D.RaycastAll(new Vector2(world.x, world.y), Vector2.zero, 0f))
 		{
+			UIPowerup powerup = hit.collider.GetComponent<UIPowerup>();
+			if (powerup != null && !UIPowerup.bPowerupInUse && powerup.transform.IsChildOf(boardVisuals.transform))
+			{
+				input.ConsumeEvent(click);
+				TouchPowerup(powerup);
+				return;
+			}
 			UIButton button = hit.collider.GetComponent<UIButton>();
 			if (button != null && button.enabled && button.transform.IsChildOf(boardVisuals.transform))
 			{
@@ -298,6 +321,37 @@ public class ConnectGame : BaseBoard
 				return;
 			}
 		}
+	}
+
+	/// <summary>
+	/// A tap on a power-up arms it, a second tap disarms it; arming another one disarms the first.
+	/// An armed power-up with none owned opens its store page instead.
+	/// </summary>
+	protected void TouchPowerup(UIPowerup powerup)
+	{
+		UIPowerup armed = touchedPowerup;
+		if (armed != null)
+		{
+			touchedPowerup = null;
+			armed.ActivateIcon(false);
+			if (armed == powerup)
+			{
+				return;
+			}
+		}
+		if (PowerupManager.Instance.GetPowerupCount(powerup.powerupId) <= 0 && !TutorialForces(powerup.powerupId))
+		{
+			Singleton<UIManager>.Instance.ShowPowerUpStoreMenu(null, powerup.powerupId);
+			return;
+		}
+		touchedPowerup = powerup;
+		powerup.Activate(this);
+	}
+
+	protected bool TutorialForces(Powerup.Types id)
+	{
+		TutorialStepData step = tutorialActive ? levelData.CurrentTutorialData() : null;
+		return step != null && step.forcePowerup && step.forcePowerupType == id;
 	}
 
 	/// <summary>
@@ -672,6 +726,10 @@ public class ConnectGame : BaseBoard
 				egg.SetDirections(vertical, horizontal);
 				egg.Hatch();
 			}
+		}
+		if (tutorialActive && !levelData.CurrentTutorialData().forcePowerup)
+		{
+			NextTutorialStep();
 		}
 		if (loopClosed && levelData.winConditionLasso != null)
 		{
@@ -1247,6 +1305,9 @@ public class ConnectGame : BaseBoard
 			Unlock();
 		}
 		userInputBlocked = false;
+		physicsSettled = false;
+		turnPending = true;
+		spreadersAtMove = FindOnBoard<SpreaderTile>().Count;
 	}
 
 	/// <summary>
@@ -1258,10 +1319,9 @@ public class ConnectGame : BaseBoard
 		{
 			return;
 		}
-		TutorialStepData step = levelData.CurrentTutorialData();
-		if (step != null && step.forcePowerup && step.forcePowerupType == id && !levelData.NextTutorialStep())
+		if (TutorialForces(id))
 		{
-			EndTutorial();
+			NextTutorialStep();
 		}
 	}
 
@@ -1461,6 +1521,107 @@ public class ConnectGame : BaseBoard
 			}
 		}
 		return TileColors.None;
+	}
+
+	/// <summary>
+	/// The current step is done: the next one is shown, or the tutorial ends.
+	/// </summary>
+	protected void NextTutorialStep()
+	{
+		if (levelData.NextTutorialStep())
+		{
+			ShowTutorialStep();
+		}
+		else
+		{
+			EndTutorial();
+		}
+	}
+
+	/// <summary>
+	/// Shows a tutorial step: the pointer walks its path of cells, its text shows, the mask dims
+	/// all but the part of the HUD it points at (moves, goals or a power-up), and the character
+	/// waits in tutorial mode.
+	/// </summary>
+	protected void ShowTutorialStep()
+	{
+		TutorialStepData step = levelData.CurrentTutorialData();
+		int points = step.GetMaxPath();
+		if (tutorialPointer != null)
+		{
+			if (points > 0)
+			{
+				tutorialPointer.Init(points);
+				for (int i = 0; i < points; i++)
+				{
+					GridCoord cell = step.GetPathCoord(i);
+					Vector3 world = TileRoot.TransformPoint(board.GetLocalPos(cell.row, cell.col, EFFECT_Z));
+					Transform parent = tutorialPointer.transform.parent;
+					tutorialPointer.SetPoint(i, parent != null ? parent.InverseTransformPoint(world) : world);
+				}
+				tutorialPointer.Restart();
+			}
+			else
+			{
+				tutorialPointer.Disable();
+			}
+		}
+		if (tutorialText != null)
+		{
+			tutorialText.SetActive(!string.IsNullOrEmpty(step.text));
+			TextMesh text = tutorialText.GetComponentInChildren<TextMesh>(true);
+			if (text != null && !string.IsNullOrEmpty(step.text))
+			{
+				text.text = Locale.GetString(step.text);
+			}
+		}
+		GameObject masked = TutorialMaskedObject(step.mask);
+		if (tutorialMask != null)
+		{
+			if (masked != null)
+			{
+				tutorialMask.Activate(masked);
+			}
+			else
+			{
+				tutorialMask.InActivate();
+			}
+		}
+		if (cinderellaCharacter != null)
+		{
+			cinderellaCharacter.SetTutorialMode(true);
+		}
+		UpdateSelectionHighlight();
+	}
+
+	protected IEnumerator ShowTutorialStepLater()
+	{
+		yield return null;
+		ShowTutorialStep();
+	}
+
+	/// <summary>
+	/// The part of the HUD in the layout shown that a step's mask leaves clear, or null.
+	/// </summary>
+	protected GameObject TutorialMaskedObject(int mask)
+	{
+		if (boardVisuals == null || mask < 0)
+		{
+			return null;
+		}
+		bool landscape = Screen.width > Screen.height;
+		switch (mask)
+		{
+		case TutorialStepData.MOVES_MASK:
+			TextMesh moves = landscape ? boardVisuals.moveDisplayLandscape : boardVisuals.moveDisplayPortrait;
+			return moves != null ? moves.gameObject : null;
+		case TutorialStepData.OBJECTIVES_MASK:
+			return boardVisuals.goalIcon.Length > 0 && boardVisuals.goalIcon[0] != null ? boardVisuals.goalIcon[0].gameObject : null;
+		default:
+			UIPowerupManager menu = landscape ? boardVisuals.powerupMenuLandscape : boardVisuals.powerupMenuPortrait;
+			UIPowerup powerup = menu != null ? menu.GetUiPowerUp(mask - TutorialStepData.POWER1_MASK) : null;
+			return powerup != null ? powerup.gameObject : null;
+		}
 	}
 
 	protected void EndTutorial()
