@@ -11,7 +11,8 @@ using UnityEngine;
 ///   frames N | seconds S          run N frames, or S seconds of frames
 ///   tap NAME | tap R,C            pointer down and up at that object's screen point (NAME may be a path a/b),
 ///                                 or at board cell R,C
-///   drag R,C R,C ...              pointer down on the first board cell, through the others, then up
+///   drag P P ...                  pointer down on the first point, through the others (a frame
+///                                 each), then up; a point is a board cell R,C or an object NAME
 ///   escape                        press the Escape key
 ///   state                         print the scene, the open windows (top first), lives and dust;
 ///                                 in a level, the score, moves or time, goals and board
@@ -45,7 +46,7 @@ public class Commands
                 Tap(string.Join(" ", words.Skip(1)));
                 return true;
             case "drag":
-                Drag(words.Skip(1).Select(Cell).ToList());
+                Drag(words.Skip(1).Select(Point).ToList());
                 return true;
             case "escape":
                 HeadlessPlayer.Key(KeyCode.Escape);
@@ -131,6 +132,16 @@ public class Commands
     {
         Vector3 s = Camera.main.WorldToScreenPoint(world);
         return new Vector3(s.x, s.y, 0f);
+    }
+
+    /// <summary>A board cell "row,col", or else the centre of the object of that name.</summary>
+    private Vector3 Point(string word)
+    {
+        if (System.Text.RegularExpressions.Regex.IsMatch(word, @"^\d+,\d+$")) return Cell(word);
+        GameObject target = Find(word);
+        if (target != null) return Center(target);
+        output.WriteLine("no active object named " + word);
+        return new Vector3(float.NaN, 0f, 0f);
     }
 
     /// <summary>The world point of board cell "row,col", through the board the game has in play.</summary>

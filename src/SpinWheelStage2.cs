@@ -588,6 +588,7 @@ public class SpinWheelStage2 : UIInteractiveWindow
 
 		string[] stuff = new string[1];
 		stuff[0] = fp.powerupName;
+		winningItems = stuff;
 		_fairyDustWon = 0;
 		
 		if(is_a_freemoves_spin) {
