@@ -23,6 +23,8 @@ public static class Scenes
         go.tag = "MainCamera";
         go.transform.position = new Vector3(0f, 0f, -200f);
         go.AddComponent<Camera>().orthographicSize = 5f;
+        // The debug capture (S key) each scene carries on its camera.
+        go.AddComponent<Screenshot>();
     }
 
     private static GameObject Part(GameObject parent, string name)
@@ -40,10 +42,21 @@ public static class Scenes
         return parts;
     }
 
-    /// <summary>The start-up scene: the logo sequence (Intro), the store object, the SDK objects.</summary>
+    /// <summary>
+    /// The start-up scene: the logo sequence (Intro), fitted to the screen on the size listener's
+    /// events, the store object, the SDK objects and the debug readouts (frame rate, on-screen log),
+    /// which keep themselves across scene loads.
+    /// </summary>
     public static void Intro()
     {
         MainCamera();
+
+        GameObject fps = new GameObject("FPSDisplay");
+        fps.AddComponent<TextMesh>();
+        fps.AddComponent<FPSDisplay>();
+        GameObject screenDebug = new GameObject("ScreenDebug");
+        screenDebug.AddComponent<TextMesh>();
+        screenDebug.AddComponent<ScreenDebug>();
 
         new GameObject("InAppPurchase").AddComponent<InAppPurchase>();
 
@@ -56,12 +69,15 @@ public static class Scenes
 
         GameObject root = new GameObject("Intro");
         Intro intro = root.AddComponent<Intro>();
+        root.AddComponent<ScaleToScreenOnEvent>();
         intro.kochava = kochava.AddComponent<Kochava>();
         // The gems and butterflies appear in pairs from the outside in, so five of each.
         intro.gems = Parts(root, "gem", 5);
         intro.butterflies = Parts(root, "butterfly", 5);
         intro.wand = Part(root, "wand");
-        Part(intro.wand, "SparksTime").AddComponent<ParticleSystem>();
+        GameObject sparks = Part(intro.wand, "SparksTime");
+        sparks.AddComponent<ParticleSystem>();
+        sparks.AddComponent<ParticleScaler>();
         Part(intro.wand, "Stick");
     }
 
@@ -83,7 +99,10 @@ public static class Scenes
         Part(Part(hud, "UI_PausePortrait"), "PauseButton").AddComponent<UIButton>();
         GameObject rama = Part(hud, "rama");
         GameObject center = Part(rama, "BoardCenter");
-        Part(Part(rama, "BoardFrame"), "ShinyBoardGlitter").AddComponent<ParticleSystem>();
+        GameObject glitter = Part(Part(rama, "BoardFrame"), "ShinyBoardGlitter");
+        glitter.AddComponent<ParticleSystem>();
+        // The HUD is scaled to the screen; the particles follow that scale.
+        glitter.AddComponent<ParticleScaler>();
         foreach (string layout in new[] { "Landscape", "Portrait" })
         {
             GameObject ui = Part(rama, layout);

@@ -433,7 +433,8 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
     {
         FacebookLog(" OnLeaderboardComplete Result: " + result);
 
-        if (result != null)
+        // A failed request leaves the lists as they were, as GetMyUserDataCallback does.
+        if (result != null && result.ResultDictionary != null && result.Error == null)
         {
             IDictionary<string, object> dictionary = result.ResultDictionary;
             List<object> boardData = dictionary["data"] as List<object>;

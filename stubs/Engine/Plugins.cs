@@ -4,7 +4,7 @@
 // plug-ins' code: it was written from the names and call shapes the scripts use (see
 // shared/analysis/unity-api.md sections 2.3-2.7). Nothing here touches the network or returns
 // canned data: the social SDK is never logged in and every request it gets fails with
-// Error == "not available".
+// Error == "not available", one log line each.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -132,21 +132,29 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            callback?.Invoke(new UnavailableResult("login (read permissions)"));
+            Refuse(callback, "login (read permissions)");
         }
 
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            callback?.Invoke(new UnavailableResult("login (publish permissions)"));
+            Refuse(callback, "login (publish permissions)");
         }
 
         public static void LogOut()
         {
         }
 
+        /// <summary>Logs the request as refused, then calls back with the failed result.</summary>
+        static void Refuse<T>(FacebookDelegate<T> callback, string request) where T : IResult
+        {
+            UnavailableResult result = new UnavailableResult(request);
+            Debug.Log(result.ToString());
+            callback?.Invoke((T)(IResult)result);
+        }
+
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            callback?.Invoke(new UnavailableResult(method + " " + query));
+            Refuse(callback, method + " " + query);
         }
 
         public static void FeedShare(
@@ -159,7 +167,7 @@ namespace Facebook.Unity
             string mediaSource = "",
             FacebookDelegate<IShareResult> callback = null)
         {
-            callback?.Invoke(new UnavailableResult("feed share"));
+            Refuse(callback, "feed share");
         }
 
         /// <summary>Mobile-only calls.</summary>
@@ -167,7 +175,7 @@ namespace Facebook.Unity
         {
             public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
             {
-                callback?.Invoke(new UnavailableResult("app invite"));
+                Refuse(callback, "app invite");
             }
         }
     }
