@@ -47,10 +47,11 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Straight into a level, with the player's progress read as the intro reads it, and the level set as the map sets it.</summary>
+    /// <summary>Straight into a level, with the player's progress read as the intro reads it, the store object the intro leaves, and the level set as the map sets it.</summary>
     public static void OpenLevel(int level)
     {
         if (!UserData.Instance.Load("userdata.dat")) UserData.Instance.Load("userdatab.dat");
+        new GameObject("InAppPurchase").AddComponent<InAppPurchase>();
         LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
         HeadlessPlayer.LoadScene(ConnectGame.GAME_SCENE);
     }

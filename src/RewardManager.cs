@@ -4,7 +4,7 @@ using System.Xml;
 
 /// <summary>
 /// Lazily created singleton holding the fixed level unlock table and the chapter star rewards read
-/// from config. Unlocked flags live only in this instance, so they reset when the process restarts.
+/// from config. A chapter reward once given is also kept in the player preferences.
 /// </summary>
 public class RewardManager {
 	private static RewardManager instance;
@@ -210,9 +210,11 @@ public class RewardManager {
 	/// </summary>
 	public bool RewardCheck(int chapter = 0, bool ball = false) {		
 		for(int i=0; i<chapterRewards.Count; i++) {
-			if (!chapterRewards[i].Unlocked && chapterRewards[i].chapter == chapter && ball == chapterRewards[i].ball && chapterRewards[i].Threshold <= GetChapterStars(chapter, ball)) { 
+			string given = "ChapterReward" + chapterRewards[i].chapter + (chapterRewards[i].ball ? "ball" : "") + "_" + chapterRewards[i].Threshold;
+			if (!chapterRewards[i].Unlocked && PlayerPrefs.GetInt(given) == 0 && chapterRewards[i].chapter == chapter && ball == chapterRewards[i].ball && chapterRewards[i].Threshold <= GetChapterStars(chapter, ball)) { 
 				ActiveReward = chapterRewards[i];
 				chapterRewards[i].Unlocked = true;
+				PlayerPrefs.SetInt(given, 1);
 				ActivateReward(ActiveReward);							
 				return true;			
 			}

@@ -583,7 +583,7 @@ public class UIManager : Singleton<UIManager>
     public void ShowPromo(PromoEntry promo, Action close_action = null, Action default_action = null )
     {
         // Each product is tested separately. A promo for any other product opens no window, and
-        // close_action never runs.
+        // close_action runs at once.
         if (promo.product == InAppPurchase.Product.FGM)
         {
             Promo window = CreateWindow<Promo>();
@@ -591,6 +591,7 @@ public class UIManager : Singleton<UIManager>
             window.Init(promo);
             if (null != default_action) window.OnDefaultButton += default_action;
             if (null != close_action) window.OnWindowClosed += close_action;
+            return;
         }
 
         if (promo.product == InAppPurchase.Product.ballPackage)
@@ -599,23 +600,22 @@ public class UIManager : Singleton<UIManager>
             window.Init(promo);
             if (null != default_action) window.OnDefaultButton += default_action;
             if (null != close_action) window.OnWindowClosed += close_action;
+            return;
         }
 
 
-        if (promo.product == InAppPurchase.Product.endlessPackage)
+        // The endless sale is skipped once the highest unlocked level is above 710.
+        if (promo.product == InAppPurchase.Product.endlessPackage && UserData.Instance.getMaxLastLevelUnlocked() <= 710)
         {
-            // The endless sale is skipped, with no callback, once the highest unlocked level is
-            // above 710.
-            if (UserData.Instance.getMaxLastLevelUnlocked() > 710)
-                return;
-
-
             EndlessSagaSale window = CreateWindow<EndlessSagaSale>();
 
             window.Init(promo);
             if (null != default_action) window.OnDefaultButton += default_action;
             if (null != close_action) window.OnWindowClosed += close_action;
+            return;
         }
+
+        if (null != close_action) close_action();
     }
 
     public void ShowDailySpin(int stage, Action close_action = null, Action default_action = null)

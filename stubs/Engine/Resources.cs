@@ -10,9 +10,11 @@
 //   field = [N] TypeA            an array field filled with N blank parts carrying TypeA
 //   field = [a, b/c] TypeA       an array field pointing at the parts at those paths (as below)
 //   field = null                 fields of that name on every part stay null (the code sets them)
+//   path/field = value           the same, for a field of a component on the part at that path
 //   path : TypeA TypeB           a part at that path below the root (a segment may be the name
 //                                of a field of a component on the part above it, which then
-//                                points at it), carrying those components
+//                                points at it), carrying those components; the word off makes
+//                                the part start inactive
 // Every serialized field still left null (GameObject, Transform, a component or an array of
 // them) is then filled with a blank part, to a fixed depth; Sprite, Material, Texture, Font and
 // AudioClip fields get blank assets.
@@ -124,10 +126,16 @@ namespace UnityEngine
                     else
                     {
                         GameObject part = PartAt(root, line.Substring(0, colon).Trim());
-                        foreach (string type in Words(line.Substring(colon + 1))) part.AddComponent(FindType(type, file));
+                        foreach (string type in Words(line.Substring(colon + 1)))
+                            if (type == "off") part.SetActive(false); else part.AddComponent(FindType(type, file));
                     }
                 }
-                foreach (string[] v in values) if (v[1] == "null") leftNull.Add(v[0]); else SetValue(root, v[0], v[1], file);
+                foreach (string[] v in values)
+                {
+                    int slash = v[0].LastIndexOf('/');
+                    if (v[1] == "null") leftNull.Add(v[0]);
+                    else SetValue(slash < 0 ? root : PartAt(root, v[0].Substring(0, slash)), v[0].Substring(slash + 1), v[1], file);
+                }
                 Fill(root);
                 return root;
             }
