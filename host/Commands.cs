@@ -15,7 +15,8 @@ using UnityEngine;
 ///                                 each), then up; a point is a board cell R,C or an object NAME
 ///   escape                        press the Escape key
 ///   state                         print the scene, the open windows (top first), lives and dust;
-///                                 in a level, the score, moves or time, goals and board
+///                                 in a level, the score, moves or time, goals and board;
+///                                 on a map, the chapter shown and its levels' stars and locks
 ///   quit                          end the run
 /// Lines starting with # are comments.
 /// </summary>
@@ -167,6 +168,8 @@ public class Commands
         yield return "windows: " + string.Join(", ", Windows());
         ConnectGame game = Game();
         if (game != null) foreach (string s in BoardState(game)) yield return s;
+        SagaScreenBase map = UnityEngine.Object.FindObjectsOfType<SagaScreenBase>().FirstOrDefault(m => m.IsSagaEnabled());
+        if (map != null) foreach (string s in MapState(map)) yield return s;
         yield return "lives: " + UserData.Instance.GetLives() + ", dust: " + UserData.Instance.GetFairyDust();
         yield return "time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s, frame " + Time.frameCount;
     }
@@ -207,6 +210,18 @@ public class Commands
             for (int col = 0; col < board.Cols; col++) cells[col] = Letter(board.TileAt(row, col), board.SlotAt(row, col) != null);
             yield return row.ToString(CultureInfo.InvariantCulture).PadLeft(3) + "| " + string.Join(" ", cells);
         }
+    }
+
+    /// <summary>
+    /// The map shown: its screen, chapter, stage and last level unlocked, then each level of the
+    /// chapter with its stars, or "locked", or "hidden" (not released, or past the level files).
+    /// </summary>
+    public static IEnumerable<string> MapState(SagaScreenBase map)
+    {
+        LevelList list = map.levels.GetComponentInChildren<LevelList>();
+        if (list == null) yield break;
+        yield return "map: " + map.GetType().Name + ", chapter " + (map.levels.ActiveChapterNo + 1) + ", stage " + UserData.Instance.GetLevelsStage() + ", last level unlocked " + UserData.Instance.lastLevelUnlocked;
+        yield return "levels: " + string.Join(", ", list.icons.Select(i => i.levelNum + " " + (!i.gameObject.activeSelf || !i.IsVisible() ? "hidden" : i.isLocked ? "locked" : i.numStars + " stars")));
     }
 
     private static readonly Dictionary<string, char> TileLetters = new Dictionary<string, char>

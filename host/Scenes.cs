@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -15,6 +16,8 @@ public static class Scenes
     {
         new KeyValuePair<string, Action>("intro", Intro),
         new KeyValuePair<string, Action>(ConnectGame.GAME_SCENE, MixedScene),
+        new KeyValuePair<string, Action>(ConnectGame.SAGA_SCENE, Saga),
+        new KeyValuePair<string, Action>(ConnectGame.ENDLESS_SAGA_SCENE, EndlessSaga),
     };
 
     public static void MainCamera()
@@ -139,5 +142,147 @@ public static class Scenes
         game.tutorialMask.holePrefab = Resources.Load<GameObject>("Prefabs/TutorialMaskHole");
         game.tutorialPointer.gameObject.SetActive(false);
         game.tutorialText.SetActive(false);
+    }
+
+    /// <summary>
+    /// The main map (SagaScreen), normal and ball: the screen object "SagaScreenLogic" with its map
+    /// (SagaMap: background halves, the wipe's copies of them, tutorial mask, FGM arrow) holding
+    /// Levels, which instantiates the chapter shown; the anniversary screen; the chapters Levels
+    /// instantiates, kept under an inactive root as the scene's prefab references. SagaScreen shows
+    /// the menu bar (SagaMenu) itself.
+    /// </summary>
+    public static void Saga()
+    {
+        MainCamera();
+        StoreObject();
+        GameObject root = new GameObject("SagaScreenLogic");
+        SagaScreen screen = root.AddComponent<SagaScreen>();
+        screen.tutorial_text = Part(root, "TutorialText").AddComponent<TextMesh>();
+        screen.tutorial_text.gameObject.SetActive(false);
+        screen.sagaMap = Map(root);
+        screen.levels = Part(screen.sagaMap.gameObject, "Levels").AddComponent<Levels>();
+        screen.levels.ChapterList = Chapters();
+        // A top and a bottom background for each chapter.
+        screen.levels.ChapterBackground = Enumerable.Range(0, 2 * screen.levels.ChapterList.Length).Select(i => Sprite.Blank("chapter" + i)).ToArray();
+        screen.anniversarySagaScreen = Anniversary();
+        // The level lists make their avatars and particle themselves; the icons are in the chapters.
+        Placeholder.LeaveNull("endlessSagaMap", "progressAvatar", "unlockParticle", "courage_container", "itemPrefab");
+    }
+
+    /// <summary>
+    /// The endless map (EndlessSagaScreen on "EndlessSagaScreenLogic"): its map (EndlessSagaMap) holds
+    /// Levels, whose one chapter is itself; the screen builds the backdrop and the level icons from
+    /// its data (Resources EndlessSaga, EndlessSagaLevels) into the background root and
+    /// ChapterLevels. The menu bar is a scene object here; the anniversary screen as on the main map.
+    /// </summary>
+    public static void EndlessSaga()
+    {
+        MainCamera();
+        StoreObject();
+        GameObject root = new GameObject("EndlessSagaScreenLogic");
+        EndlessSagaScreen screen = root.AddComponent<EndlessSagaScreen>();
+        GameObject map = Part(root, "EndlessSagaMap");
+        screen.endlessSagaMap = map.AddComponent<EndlessSagaMap>();
+        screen.levels = Part(map, "Levels").AddComponent<Levels>();
+        screen.levels.ChapterList = new[] { screen.levels.gameObject };
+        GameObject list = Part(screen.levels.gameObject, "ChapterLevels");
+        LevelListParts(list.AddComponent<LevelList>());
+        SetField(screen, "_levelsRoot", list.transform);
+        SetField(screen, "_backgroundRoot", Part(map, "Background").transform);
+        screen.anniversarySagaScreen = Anniversary();
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UIPrefabs/Dialogs/SagaMenu"), new Vector3(0f, 0f, -20f), Quaternion.identity);
+        Placeholder.LeaveNull("sagaMap", "endlessSagaMap", "progressAvatar", "unlockParticle", "courage_container");
+    }
+
+    /// <summary>The store object, as in the start-up scene (a second one, once the first is kept, removes itself).</summary>
+    private static void StoreObject()
+    {
+        new GameObject("InAppPurchase").AddComponent<InAppPurchase>();
+    }
+
+    /// <summary>A private serialized field, set as the scene file sets it.</summary>
+    private static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    /// <summary>The main map's pannable map, its background halves, their copies the chapter wipe fades, the tutorial mask and the FGM arrow (both hidden).</summary>
+    private static SagaMap Map(GameObject screen)
+    {
+        GameObject go = Part(screen, "SagaMap");
+        SagaMap map = go.AddComponent<SagaMap>();
+        map.topImage = Part(go, "Top").GetComponent<SpriteRenderer>();
+        map.bottomImage = Part(go, "Bottom").GetComponent<SpriteRenderer>();
+        GameObject wipe = Part(go, "Transition");
+        map.transitionTopImage = Part(wipe, "Top").GetComponent<SpriteRenderer>();
+        map.transitionBottomImage = Part(wipe, "Bottom").GetComponent<SpriteRenderer>();
+        map.transitionTopImage.enabled = map.transitionBottomImage.enabled = false;
+        map.tutorialMask = Part(go, "TutorialMask").AddComponent<TutorialMask>();
+        map.tutorialMask.holePrefab = Resources.Load<GameObject>("Prefabs/TutorialMaskHole");
+        map.tutorialMask.gameObject.SetActive(false);
+        map.FGMArrow = Part(go, "FGMArrow");
+        map.FGMArrow.SetActive(false);
+        return map;
+    }
+
+    /// <summary>
+    /// The anniversary event's screen "AnniversarySagaScreenLogic", which the level prompt and the
+    /// map switch look up; with no event it stays off, and so does its map.
+    /// </summary>
+    private static AnniversarySagaScreen Anniversary()
+    {
+        GameObject root = new GameObject("AnniversarySagaScreenLogic");
+        AnniversarySagaScreen screen = root.AddComponent<AnniversarySagaScreen>();
+        screen.sagaMap = Part(root, "SagaMap").AddComponent<SagaMap>();
+        screen.levels = Part(screen.sagaMap.gameObject, "Levels").AddComponent<Levels>();
+        return screen;
+    }
+
+    /// <summary>
+    /// The main map's chapters: the normal map's 11 (levels 1-10, then 30 a chapter up to 310) and
+    /// the ball map's from index 11 on (40 a chapter, 311-710). In each, ChapterLevels holds the
+    /// level icons, which ItemsOnSpline lays one unit apart up the chapter's CameraPath (the path
+    /// the chapter intro pans), in a column right of the menu bar's buttons.
+    /// </summary>
+    private static GameObject[] Chapters()
+    {
+        GameObject prefabs = new GameObject("Chapters");
+        prefabs.SetActive(false);
+        List<GameObject> chapters = new List<GameObject>();
+        for (int first = 1; first <= UserData.MAX_LEVELS; )
+        {
+            int count = chapters.Count == 0 ? 10 : first < 311 ? 30 : 40;
+            GameObject chapter = Part(prefabs, "Chapter" + (chapters.Count + 1));
+            GameObject list = Part(chapter, "ChapterLevels");
+            LevelListParts(list.AddComponent<LevelList>());
+            GameObject path = Part(chapter, "CameraPath");
+            Transform start = Part(path, "0").transform, end = Part(path, "1").transform;
+            start.localPosition = new Vector3(8.5f, -(count - 1) / 2f, 0f);
+            end.localPosition = new Vector3(8.5f, (count - 1) / 2f, 0f);
+            list.AddComponent<ItemsOnSpline>().path = new[] { start, end };
+            for (int level = first; level < first + count; level++) Icon(list, level);
+            chapters.Add(chapter);
+            first += count;
+        }
+        return chapters.ToArray();
+    }
+
+    /// <summary>A chapter's level list: the avatars and unlock particle it places, and a star sprite for each count 1-3.</summary>
+    private static void LevelListParts(LevelList list)
+    {
+        list.progressAvatarPrefab = list.playerAvatarPrefab = Resources.Load<GameObject>("Prefabs/MapAvatar");
+        list.unlockParticlePrefab = Resources.Load<GameObject>("Prefabs/UnlockParticle");
+        list.starIcons = Enumerable.Range(0, 4).Select(i => Sprite.Blank("stars" + i)).ToArray();
+    }
+
+    /// <summary>A level's icon, named after its level ("Level5") so a tap can name it: its number text, its stars and the collider taps hit.</summary>
+    private static void Icon(GameObject list, int level)
+    {
+        GameObject go = Part(list, "Level" + level);
+        go.AddComponent<BoxCollider2D>();
+        LevelIcon icon = go.AddComponent<LevelIcon>();
+        icon.levelNum = level;
+        icon.levelText = Part(go, "levelText").AddComponent<TextMesh>();
+        Part(go, "stars");
     }
 }

@@ -452,10 +452,10 @@ public class EndlessSagaScreen : SagaScreenBase {
 		sagaMap.transitionTopImage.transform.parent.transform.position = sagaMap.transform.position;
 		sagaMap.transitionTopImage.transform.parent.transform.localScale = sagaMap.transform.localScale;
 		
-		levels.JumpToChapter(chapter);
-
-		// Compared after the jump, so this holds when the target is the chapter now shown.
+		// Compared before the jump, while ActiveChapterNo is still the chapter left.
 		bool prev = chapter <= levels.ActiveChapterNo;
+
+		levels.JumpToChapter(chapter);
 
 		if (prev) {
 			sagaMap.transitionTopImage.material.SetFloat("_a_factor", 0.0f);
@@ -732,7 +732,8 @@ public class EndlessSagaScreen : SagaScreenBase {
 		// almost nothing.
 		shoe.transform.position = menu.theBallButton.transform.position - Vector3.forward*10.0f + Vector3.up*0.2f;
 		shoe.transform.localScale = Vector3.one*0.001f;
-		shoe.transform.Find("slipper").rotation.SetEulerAngles(270, 180, 0);
+		// rotation is a copy, so the new one is set whole.
+		shoe.transform.Find("slipper").rotation = Quaternion.Euler(270, 180, 0);
 		shoe.GetComponentInChildren<RotateMe>().enabled = false;
 		shoe.GetComponentInChildren<RotateMe>().interpolate = true;
 

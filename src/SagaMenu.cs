@@ -153,6 +153,11 @@ public class SagaMenu : UIInteractiveWindow
 		{
 			box.enabled = enable;
 		}
+		// The chapters past the last unlocked one stay shut.
+		if (enable)
+		{
+			UpdateChaptersVis();
+		}
 	}
 
 	/// <summary>

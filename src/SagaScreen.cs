@@ -1097,11 +1097,10 @@ public class SagaScreen : SagaScreenBase
         sagaMap.transitionTopImage.transform.parent.transform.position = sagaMap.transform.position;
         sagaMap.transitionTopImage.transform.parent.transform.localScale = sagaMap.transform.localScale;
 
-        levels.JumpToChapter(chapter);
-
-        // This is computed after JumpToChapter, so it compares the target with the new active
-        // chapter and is true whenever the jump landed on the target.
+        // Compared before the jump, while ActiveChapterNo is still the chapter left.
         bool prev = chapter <= levels.ActiveChapterNo;
+
+        levels.JumpToChapter(chapter);
 
         if (prev)
         {
@@ -1436,7 +1435,8 @@ public class SagaScreen : SagaScreenBase
 
         shoe.transform.position = menu.theBallButton.transform.position - Vector3.forward * 10 + Vector3.up * 0.2f;
         shoe.transform.localScale = Vector3.one * 0.001f;
-        shoe.transform.Find("slipper").rotation.SetEulerAngles(270, 180, 0);
+        // rotation is a copy, so the new one is set whole.
+        shoe.transform.Find("slipper").rotation = Quaternion.Euler(270, 180, 0);
         shoe.GetComponentInChildren<RotateMe>().enabled = false;
         shoe.GetComponentInChildren<RotateMe>().interpolate = true;
 

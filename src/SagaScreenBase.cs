@@ -725,8 +725,8 @@ public abstract class SagaScreenBase : MonoBehaviour
         bool IsInProgress = false;
         foreach (AMPServerManagerBase serverManager in OnlineContentServerManager.Instance.dlAssetsServerManagers)
         {
-            // Matches on FileName, while DownloadContentAsync selects managers by FolderName.
-            if (bundles.Contains(serverManager.FileName))
+            // Bundles are named as DownloadContentAsync selects their managers, by FolderName.
+            if (bundles.Contains(serverManager.FolderName))
                 IsInProgress = IsInProgress || serverManager.IsInProgress;
         }
         return IsInProgress;

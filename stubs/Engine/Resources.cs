@@ -8,7 +8,8 @@
 //   field = value                a value for a serialized field of a root component
 //                                (numbers, true/false, enum names, text, (r,g,b,a), (x,y,z))
 //   field = [N] TypeA            an array field filled with N blank parts carrying TypeA
-//   field = [a, b/c] TypeA       an array field pointing at the parts at those paths (as below)
+//   field = [a, b/c] TypeA       an array field pointing at the parts at those paths (as below);
+//                                for a field that is not an array, the one part ("." is the root)
 //   field = null                 fields of that name on every part stay null (the code sets them)
 //   path/field = value           the same, for a field of a component on the part at that path
 //   path : TypeA TypeB           a part at that path below the root (a segment may be the name
@@ -17,7 +18,8 @@
 //                                the part start inactive
 // Every serialized field still left null (GameObject, Transform, a component or an array of
 // them) is then filled with a blank part, to a fixed depth; Sprite, Material, Texture, Font and
-// AudioClip fields get blank assets.
+// AudioClip fields get blank assets. A scene builder names the fields its scene leaves null with
+// Placeholder.LeaveNull.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -101,6 +103,25 @@ namespace UnityEngine
     {
         public const int Depth = 3;
         private static readonly HashSet<string> leftNull = new HashSet<string>();
+        private static readonly HashSet<string> leftNullInScene = new HashSet<string>();
+
+        /// <summary>For a scene builder: fields of these names stay null in the scene it builds, as "field = null" in a prefab file.</summary>
+        public static void LeaveNull(params string[] fields) { leftNullInScene.UnionWith(fields); }
+
+        /// <summary>Fills the roots of a scene just built, then forgets the fields its builder left null.</summary>
+        internal static void FillScene(IEnumerable<GameObject> roots)
+        {
+            leftNull.UnionWith(leftNullInScene);
+            try
+            {
+                foreach (GameObject root in roots) Fill(root);
+            }
+            finally
+            {
+                leftNull.Clear();
+                leftNullInScene.Clear();
+            }
+        }
 
         internal static GameObject LoadPrefab(string file)
         {
@@ -164,6 +185,7 @@ namespace UnityEngine
 
         private static GameObject PartAt(GameObject root, string path)
         {
+            if (path == ".") return root;
             Transform t = root.transform;
             string[] segments = path.Split('/');
             for (int i = 0; i < segments.Length; i++)
@@ -203,7 +225,9 @@ namespace UnityEngine
                     int close = value.IndexOf(']');
                     int count;
                     Type[] types = Words(value.Substring(close + 1)).Select(n => FindType(n, file)).ToArray();
-                    if (int.TryParse(value.Substring(1, close - 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out count))
+                    if (!f.FieldType.IsArray)
+                        f.SetValue(c, NamedArray(f.FieldType.MakeArrayType(), root, Words(value.Substring(1, close - 1)).ToArray(), types).GetValue(0));
+                    else if (int.TryParse(value.Substring(1, close - 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out count))
                         f.SetValue(c, PartArray(f.FieldType, count, root.transform, field, types));
                     else f.SetValue(c, NamedArray(f.FieldType, root, Words(value.Substring(1, close - 1)).ToArray(), types));
                 }

@@ -347,24 +347,28 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>There is no network here: every request is done at once and failed.</summary>
+    /// <summary>There is no network here: every request fails, on the frame after it is made.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
+        private readonly int frame;
+
         public WWW(string url)
         {
             this.url = url;
+            frame = Time.frameCount;
             Debug.Log("WWW: no network for " + url);
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return true; } }
+        /// <summary>As in the engine, a request is not done in the frame that made it.</summary>
+        public bool isDone { get { return Time.frameCount > frame; } }
         public string error { get { return "No network connection (headless)"; } }
         public string text { get { return ""; } }
         public byte[] bytes { get { return new byte[0]; } }
         public float progress { get { return 1f; } }
         public Texture2D texture { get { return null; } }
         public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
-        public override bool keepWaiting { get { return false; } }
+        public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { }
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
     }

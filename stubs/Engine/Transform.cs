@@ -90,6 +90,8 @@ namespace UnityEngine
         {
             if (p == this.m_Parent && !ReferenceEquals(p, null)) return;
             if (ReferenceEquals(p, null) && m_Parent == null) return;
+            // As in the engine, a transform can't become its own parent or a child of its children.
+            if (!ReferenceEquals(p, null) && p.IsChildOf(this)) return;
             bool wasActive = gameObject.activeInHierarchy;
             Vector3 pos = position;
             Quaternion rot = rotation;

@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The maps: the chapter shown, level taps and the prompt, the ball levels' sale, a won level back on the map, the endless map's data.</summary>
+public class MapTests
+{
+    /// <summary>The map shown, its chapter's level list.</summary>
+    private static LevelList ChapterLevels()
+    {
+        return UnityEngine.Object.FindObjectsOfType<SagaScreenBase>().First(m => m.IsSagaEnabled()).levels.GetLevelList();
+    }
+
+    private static LevelIcon Icon(int level)
+    {
+        return ChapterLevels().icons.First(i => i.levelNum == level);
+    }
+
+    /// <summary>A player past the first run, with this progress on the normal map, presses Play on the main menu.</summary>
+    private static void OpenTheMap(string save, int lastLevelUnlocked)
+    {
+        Play.Start(save);
+        Play.PassFirstRun();
+        OpenTheMap(lastLevelUnlocked);
+    }
+
+    private static void OpenTheMap(int lastLevelUnlocked)
+    {
+        GlobalVars.unlockNextLevelAnim = GlobalVars.newUnlockedLevel = false;
+        GlobalVars.mapZoom = 1f;
+        UserData.Instance.lastLevelUnlocked = lastLevelUnlocked;
+        UserData.Instance.Save();
+        Play.Tap("buttonPlay");
+        HeadlessPlayer.Seconds(8f);
+        Assert.Equal("saga", HeadlessPlayer.ActiveScene);
+    }
+
+    [Fact]
+    public void TheMapShowsTheChapterOfTheLastUnlockedLevelWithItsStarsAndLocks()
+    {
+        Play.Start(Play.NewSaveFolder());
+        Play.PassFirstRun();
+        for (int level = 1; level < 13; level++) UserData.Instance.SetLevelStars(level - 1, level % 3 + 1);
+        OpenTheMap(13);
+
+        Assert.Equal(1, UnityEngine.Object.FindObjectOfType<SagaScreen>().levels.ActiveChapterNo);
+        Assert.Equal(Enumerable.Range(11, 30), ChapterLevels().icons.Select(i => i.levelNum));
+        Assert.Equal(new[] { 3, 1 }, new[] { Icon(11).numStars, Icon(12).numStars });
+        Assert.False(Icon(13).isLocked);
+        Assert.True(Icon(14).isLocked);
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    [Fact]
+    public void ALockedLevelDoesNotOpenThePromptAnUnlockedOneDoes()
+    {
+        OpenTheMap(Play.NewSaveFolder(), 1);
+        Assert.Equal(new[] { "SagaMenu" }, Play.Windows());
+
+        Play.Tap("Level2");
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal(new[] { "SagaMenu" }, Play.Windows());
+
+        Play.Tap("Level1");
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal(new[] { "LevelPlay", "SagaMenu" }, Play.Windows());
+        Assert.Equal(1, LevelManager.CurrentLevelIndex());
+        Play.Tap("defaultButton");
+        HeadlessPlayer.Seconds(4f);
+        Assert.Equal(ConnectGame.GAME_SCENE, HeadlessPlayer.ActiveScene);
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    [Fact]
+    public void ABallLevelWithoutThePackOpensItsSaleAndStaysShut()
+    {
+        // The ball levels released (only levels 1-20 ship): the game's data with level files up to
+        // the first ball level, whose icon shows only when its file is there.
+        string data = Path.Combine(Play.NewSaveFolder(), "data");
+        CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), Path.Combine(data, "Resources"));
+        string level1 = File.ReadAllText(Path.Combine(data, "Resources", "levels", "level1.xml"));
+        for (int level = 21; level <= 311; level++) File.WriteAllText(Path.Combine(data, "Resources", "levels", "level" + level + ".xml"), level1);
+        HeadlessPlayer.Init(data, Play.NewSaveFolder(), 1280, 720);
+        typeof(UserData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
+        HeadlessPlayer.LoadScene(Scenes.All[0].Key);
+        Play.PassFirstRun();
+
+        // The normal map done, the ball map's first chapter last played.
+        UserData.Instance.SetLevelsStage(UserData.LevelStage.Ball);
+        UserData.Instance.lastLevelUnlocked = 311;
+        UserData.Instance.SetLevelsStage(UserData.LevelStage.Normal);
+        PlayerPrefs.SetInt(SagaScreen.LAST_CHAPTER, 11);
+        PlayerPrefs.SetInt(SagaScreen.LAST_UNLOCKED_CHAPTER, 11);
+        OpenTheMap(310);
+        Assert.Equal(311, ChapterLevels().icons[0].levelNum);
+
+        Play.Tap("Level311");
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal("TheBallSale", Play.Windows()[0]);
+        Play.Tap("buyButton");
+        HeadlessPlayer.Seconds(1f);
+        Assert.False(UserData.Instance.BallWasUnlocked());
+        Assert.DoesNotContain("LevelPlay", Play.Windows());
+        Assert.True(Icon(312).isLocked);
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    private static void CopyFolder(string from, string to)
+    {
+        foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(dir.Replace(from, to));
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(file, file.Replace(from, to));
+    }
+
+    [Fact]
+    public void AWonLevelComesBackToTheMapWithItsStarsAndTheNextLevelUnlocked()
+    {
+        OpenTheMap(Play.NewSaveFolder(), 2);
+        Play.Tap("Level2");
+        HeadlessPlayer.Seconds(1f);
+        Play.Tap("defaultButton");
+        HeadlessPlayer.Seconds(4f);
+        ConnectGame game = Commands.Game();
+        // Level 2's three reds in row 3 meet a goal of three.
+        game.levelData.winConditionsTiles[0].amountRequired = 3;
+        new Commands(TextWriter.Null).Run("drag 3,2 3,3 3,4");
+        HeadlessPlayer.Seconds(30f);
+        Play.Tap("continueButton");
+        HeadlessPlayer.Seconds(8f);
+
+        Assert.Equal("saga", HeadlessPlayer.ActiveScene);
+        int stars = UserData.Instance.GetLevelStars(1);
+        Assert.True(stars > 0);
+        Assert.Equal(stars, Icon(2).numStars);
+        Assert.Equal(3, UserData.Instance.lastLevelUnlocked);
+        Assert.False(Icon(3).isLocked);
+        // The unlock walks to level 3, whose prompt then opens.
+        Assert.Equal("LevelPlay", Play.Windows()[0]);
+        Assert.Equal(3, LevelManager.CurrentLevelIndex());
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    [Fact]
+    public void TheEndlessMapLoadsItsLevelsFromItsDataAndItsFirstLevelNeedsThePack()
+    {
+        Play.Start(Play.NewSaveFolder());
+        Play.PassFirstRun();
+        UserData.Instance.SetLevelsStage(UserData.LevelStage.EndlessSaga);
+        GlobalVars.unlockNextLevelAnim = GlobalVars.newUnlockedLevel = false;
+        Play.Tap("buttonPlay");
+        HeadlessPlayer.Seconds(8f);
+        Assert.Equal("EndlessSaga", HeadlessPlayer.ActiveScene);
+
+        LevelObject[] data = JsonHelper.FromJson<LevelObject>(Resources.Load<TextAsset>("EndlessSagaLevels").text);
+        Assert.Equal(data.Select(d => d.levelNum), ChapterLevels().icons.Select(i => i.levelNum));
+        Assert.Equal(data[0].position.y, ChapterLevels().icons[0].transform.localPosition.y, 3);
+        Assert.False(ChapterLevels().icons[0].isLocked);
+        Assert.True(ChapterLevels().icons[1].isLocked);
+
+        // The sales as the normal map loads them when it opens.
+        PromoManager.Instance.RefreshPromos();
+        Vector3 point = Camera.main.WorldToScreenPoint(ChapterLevels().icons[0].GetComponent<Collider2D>().bounds.center);
+        HeadlessPlayer.PointerDown(point);
+        HeadlessPlayer.Frame();
+        HeadlessPlayer.PointerUp(point);
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal("EndlessSagaSale", Play.Windows()[0]);
+        Assert.False(UserData.Instance.EndlessSagaMapWasUnlocked());
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+}
