@@ -170,7 +170,9 @@ public class Commands
         if (game != null) foreach (string s in BoardState(game)) yield return s;
         SagaScreenBase map = UnityEngine.Object.FindObjectsOfType<SagaScreenBase>().FirstOrDefault(m => m.IsSagaEnabled());
         if (map != null) foreach (string s in MapState(map)) yield return s;
-        yield return "lives: " + UserData.Instance.GetLives() + ", dust: " + UserData.Instance.GetFairyDust();
+        yield return "lives: " + UserData.Instance.GetLives() + ", dust: " + UserData.Instance.GetFairyDust() + ", power-ups: " +
+            string.Join(" ", Enum.GetValues(typeof(Powerup.Types)).Cast<Powerup.Types>().Where(t => t != Powerup.Types.Count && UserData.Instance.GetPowerupCount(t) > 0)
+                .Select(t => t + " " + UserData.Instance.GetPowerupCount(t)).DefaultIfEmpty("none"));
         yield return "time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s, frame " + Time.frameCount;
     }
 
