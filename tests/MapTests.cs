@@ -76,16 +76,9 @@ public class MapTests
     [Fact]
     public void ABallLevelWithoutThePackOpensItsSaleAndStaysShut()
     {
-        // The ball levels released (only levels 1-20 ship): the game's data with level files up to
-        // the first ball level, whose icon shows only when its file is there.
-        string data = Path.Combine(Play.NewSaveFolder(), "data");
-        CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), Path.Combine(data, "Resources"));
-        string level1 = File.ReadAllText(Path.Combine(data, "Resources", "levels", "level1.xml"));
-        for (int level = 21; level <= 311; level++) File.WriteAllText(Path.Combine(data, "Resources", "levels", "level" + level + ".xml"), level1);
-        HeadlessPlayer.Init(data, Play.NewSaveFolder(), 1280, 720);
-        typeof(UserData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
-        HeadlessPlayer.LoadScene(Scenes.All[0].Key);
+        // The ball levels released: level files up to the first ball level, whose icon shows only
+        // when its file is there.
+        Play.Start(Play.NewSaveFolder(), Play.DataWithLevelsUpTo(311));
         Play.PassFirstRun();
 
         // The normal map done, the ball map's first chapter last played.
@@ -106,13 +99,6 @@ public class MapTests
         Assert.DoesNotContain("LevelPlay", Play.Windows());
         Assert.True(Icon(312).isLocked);
         Assert.Equal(0, HeadlessPlayer.ExceptionCount);
-    }
-
-    private static void CopyFolder(string from, string to)
-    {
-        foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(dir.Replace(from, to));
-        Directory.CreateDirectory(to);
-        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(file, file.Replace(from, to));
     }
 
     [Fact]

@@ -16,16 +16,32 @@ internal static class Play
     }
 
     /// <summary>A fresh start of the program on this save folder: every object of an earlier run is gone.</summary>
-    public static void Start(string saveFolder)
+    public static void Start(string saveFolder, string dataFolder = null)
     {
-        NewProcess(saveFolder);
+        NewProcess(saveFolder, dataFolder);
         HeadlessPlayer.LoadScene(Scenes.All[0].Key);
     }
 
-    /// <summary>As a new run of the program: the engine, and the player's progress, which lives in a static of the game.</summary>
-    private static void NewProcess(string saveFolder)
+    /// <summary>
+    /// The game's data with level files up to last (only levels 1-20 ship; the others are copies of
+    /// level 1), for maps and prompts that show only levels whose file is there.
+    /// </summary>
+    public static string DataWithLevelsUpTo(int last)
     {
-        HeadlessPlayer.Init(AppContext.BaseDirectory, saveFolder, 1280, 720);
+        string from = Path.Combine(AppContext.BaseDirectory, "Resources");
+        string data = Path.Combine(NewSaveFolder(), "data");
+        string to = Path.Combine(data, "Resources");
+        foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(dir.Replace(from, to));
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(file, file.Replace(from, to));
+        string level1 = File.ReadAllText(Path.Combine(to, "levels", "level1.xml"));
+        for (int level = 21; level <= last; level++) File.WriteAllText(Path.Combine(to, "levels", "level" + level + ".xml"), level1);
+        return data;
+    }
+
+    /// <summary>As a new run of the program: the engine, and the player's progress, which lives in a static of the game.</summary>
+    private static void NewProcess(string saveFolder, string dataFolder = null)
+    {
+        HeadlessPlayer.Init(dataFolder ?? AppContext.BaseDirectory, saveFolder, 1280, 720);
         typeof(UserData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
     }
