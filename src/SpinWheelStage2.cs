@@ -1242,10 +1242,8 @@ public class SpinWheelStage2 : UIInteractiveWindow
 
 	protected override void OnDestroy ()
 	{
-		// autoshowTimer ends at 0, so the next CanBeDisplayedWithAutoShow call returns true.
+		// Once closed, the wheel shows by itself again only after an hour.
 		autoshowTimer = 3600f;
-
-		autoshowTimer = 0;
 
 		if(MoPubWrapper.HasInstance()) {
 			MoPubWrapper.Instance.OnVideoFinished -= OnVideoFinished;

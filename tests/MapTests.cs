@@ -85,9 +85,11 @@ public class MapTests
         UserData.Instance.SetLevelsStage(UserData.LevelStage.Ball);
         UserData.Instance.lastLevelUnlocked = 311;
         UserData.Instance.SetLevelsStage(UserData.LevelStage.Normal);
+        UserData.Instance.SetStoreTutorial1(true);
         PlayerPrefs.SetInt(SagaScreen.LAST_CHAPTER, 11);
         PlayerPrefs.SetInt(SagaScreen.LAST_UNLOCKED_CHAPTER, 11);
         OpenTheMap(310);
+        Play.CloseMapPopups();
         Assert.Equal(311, ChapterLevels().icons[0].levelNum);
 
         Play.Tap("Level311");

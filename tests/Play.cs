@@ -67,6 +67,22 @@ internal static class Play
         HeadlessPlayer.Seconds(6f);
     }
 
+    /// <summary>
+    /// Closes the windows the map opens by itself after its start (a promotion, the daily wheel);
+    /// the prompt of the last unlocked level, which the chapter's intro opens, stays.
+    /// </summary>
+    public static void CloseMapPopups()
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            HeadlessPlayer.Seconds(2f);
+            if (Windows().Length == 0 || Windows()[0] == "SagaMenu" || Windows()[0] == "LevelPlay") continue;
+            // The back key goes to the window on top alone.
+            Escape();
+        }
+        HeadlessPlayer.Seconds(1f);
+    }
+
     public static void Tap(string name)
     {
         if (Commands.Find(name) == null) throw new InvalidOperationException("nothing to tap named " + name);

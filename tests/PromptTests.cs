@@ -5,17 +5,26 @@ using Xunit;
 /// <summary>The prompt before a level: its companions, and the power-up chosen there on the level's board.</summary>
 public class PromptTests
 {
-    /// <summary>The map open on the chapter of level, all levels up to it unlocked, and level's prompt opened by a tap.</summary>
+    /// <summary>The map open on the chapter of level, all levels up to it unlocked, and level's prompt, which the chapter's intro opens.</summary>
     private static LevelPlay OpenPrompt(string data, int level)
     {
         Play.Start(Play.NewSaveFolder(), data);
         Play.PassFirstRun();
         GlobalVars.unlockNextLevelAnim = GlobalVars.newUnlockedLevel = false;
         UserData.Instance.lastLevelUnlocked = level;
+        // Past level 8 the map's first visit is the store tutorial; this player has done it.
+        UserData.Instance.SetStoreTutorial1(true);
         Play.Tap("buttonPlay");
         HeadlessPlayer.Seconds(8f);
-        Play.Tap("Level" + level);
-        HeadlessPlayer.Seconds(3f);
+        Play.CloseMapPopups();
+        if (!Play.Windows().Contains("LevelPlay"))
+        {
+            // A promotion shown in its place: the prompt as the map opens it for a level.
+            LevelManager.SetCurrentLevel(level, LevelManager.LevelTypes.Normal);
+            Singleton<UIManager>.Instance.ShowLevelPrompt(null, null, level);
+            HeadlessPlayer.Seconds(3f);
+        }
+        Assert.Equal(level, LevelManager.CurrentLevelIndex());
         return Play.Top<LevelPlay>();
     }
 

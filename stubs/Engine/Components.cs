@@ -482,6 +482,8 @@ namespace UnityEngine
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
         public bool applyRootMotion;
+        /// <summary>The state the controller runs until Play is called (placeholders name it in place of the controller asset).</summary>
+        public string entryState;
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
@@ -503,7 +505,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_Name = state, m_Time = (Time.time - stateStart) * speed, m_Length = 1f };
+            return new AnimatorStateInfo { m_Name = state ?? entryState, m_Time = (Time.time - stateStart) * speed, m_Length = 1f };
         }
 
         public bool IsInTransition(int layerIndex) { return false; }

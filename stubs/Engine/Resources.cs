@@ -218,7 +218,8 @@ namespace UnityEngine
         {
             foreach (Component c in root.components)
             {
-                FieldInfo f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == field);
+                // An engine component's public field (never filled with blanks) may be given a value too.
+                FieldInfo f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == field) ?? c.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance);
                 if (f == null) continue;
                 if (value.StartsWith("["))
                 {

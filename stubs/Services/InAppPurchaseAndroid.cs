@@ -1,27 +1,28 @@
 // Plain stand-in for the platform store's billing service, written for headless runs. No store is
-// reachable: the product list never arrives, purchases fail and a restore finds no purchases.
+// reachable: the product list is the game's default one, every purchase fails and a restore finds
+// no purchases.
 using UnityEngine;
 
 /// <summary>
 /// Store billing. The base class's Awake sets the instance, loads the products and asks for the
-/// product list; the list never arrives, so the default names and prices are used and real-money
-/// purchases stay unavailable. This class never grants a product itself.
+/// product list, which is answered with the default names and prices; a purchase always fails.
+/// This class never grants a product itself.
 /// </summary>
 public class InAppPurchaseAndroid : InAppPurchase
 {
 	/// <summary>
-	/// Asks the store for its product list. The store cannot be reached: the default product
-	/// information is used and the list stays not received.
+	/// Asks the store for its product list: the answer is the default product information.
 	/// </summary>
 	public override void RetrieveProductList()
 	{
 		BuildDefaultIAP();
-		Debug.Log("InAppPurchaseAndroid: no store here; the product list is not received, default prices are used");
+		productListReceived = true;
+		Debug.Log("InAppPurchaseAndroid: no store here; the product list holds the default names and prices");
 	}
 
 	/// <summary>
-	/// Billing is offered on this device, so the options offer a restore; a buy still fails
-	/// because the product list never arrives.
+	/// Billing is offered on this device, so the options offer a restore and the store its money
+	/// packs; a buy still fails.
 	/// </summary>
 	public override bool IsInAppPurchaseEnabled()
 	{

@@ -17,6 +17,7 @@ public class RateThisApp
 	/// </summary>
 	public bool CanShowAppRater(bool force, int level = 0)
 	{
+		Debug.Log("RateThisApp: asked whether the rating prompt may show; no app store here, so not");
 		return false;
 	}
 
