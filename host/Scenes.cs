@@ -165,8 +165,19 @@ public static class Scenes
         // A top and a bottom background for each chapter.
         screen.levels.ChapterBackground = Enumerable.Range(0, 2 * screen.levels.ChapterList.Length).Select(i => Sprite.Blank("chapter" + i)).ToArray();
         screen.anniversarySagaScreen = Anniversary();
+        // The map's critters, which play an animation when tapped, at its left edge.
+        Critter<Deer>(screen.sagaMap.gameObject, new Vector3(-8f, -3f, 0f));
+        Critter<Stag>(screen.sagaMap.gameObject, new Vector3(-8f, 3f, 0f));
         // The level lists make their avatars and particle themselves; the icons are in the chapters.
         Placeholder.LeaveNull("endlessSagaMap", "progressAvatar", "unlockParticle", "courage_container", "itemPrefab");
+    }
+
+    private static void Critter<T>(GameObject map, Vector3 position) where T : Pokeable
+    {
+        GameObject critter = Part(map, typeof(T).Name);
+        critter.transform.localPosition = position;
+        critter.AddComponent<Animator>();
+        critter.AddComponent<T>().collider = critter.AddComponent<BoxCollider2D>();
     }
 
     /// <summary>
