@@ -66,20 +66,8 @@ public class Commands
 
     public void Tap(string name)
     {
-        if (System.Text.RegularExpressions.Regex.IsMatch(name, @"^\d+,\d+$"))
-        {
-            Vector3 cell = Cell(name);
-            if (float.IsNaN(cell.x)) return;
-            Press(ScreenPoint(cell));
-            return;
-        }
-        GameObject target = Find(name);
-        if (target == null)
-        {
-            output.WriteLine("no active object named " + name);
-            return;
-        }
-        Press(ScreenPoint(Center(target)));
+        Vector3 point = Point(name);
+        if (!float.IsNaN(point.x)) Press(ScreenPoint(point));
     }
 
     private static void Press(Vector3 point)

@@ -1106,6 +1106,14 @@ public class ConnectGame : BaseBoard
 	}
 
 	/// <summary>
+	/// The cells above, below, left and right of a cell.
+	/// </summary>
+	protected static GridCoord[] Neighbours(GridCoord c)
+	{
+		return new GridCoord[] { new GridCoord(c.row - 1, c.col), new GridCoord(c.row + 1, c.col), new GridCoord(c.row, c.col - 1), new GridCoord(c.row, c.col + 1) };
+	}
+
+	/// <summary>
 	/// Each stag's path: the DeerPathSlots from the one beside it (or under it) to the end, one
 	/// neighbouring cell after the other, indexed in that order.
 	/// </summary>
@@ -1118,7 +1126,7 @@ public class ConnectGame : BaseBoard
 			while (true)
 			{
 				DeerPathSlot next = null;
-				foreach (GridCoord n in new GridCoord[] { new GridCoord(pos.row - 1, pos.col), new GridCoord(pos.row + 1, pos.col), new GridCoord(pos.row, pos.col - 1), new GridCoord(pos.row, pos.col + 1) })
+				foreach (GridCoord n in Neighbours(pos))
 				{
 					DeerPathSlot slot = board.SlotAt(n) as DeerPathSlot;
 					if (slot != null && n != deer.GridPos && !deer.pathSlots.Contains(slot))
@@ -1176,7 +1184,7 @@ public class ConnectGame : BaseBoard
 					{
 						fragment.AddSlot(slot);
 					}
-					foreach (GridCoord n in new GridCoord[] { new GridCoord(c.row - 1, c.col), new GridCoord(c.row + 1, c.col), new GridCoord(c.row, c.col - 1), new GridCoord(c.row, c.col + 1) })
+					foreach (GridCoord n in Neighbours(c))
 					{
 						if (n.row >= 0 && n.row < board.Rows && n.col >= 0 && n.col < board.Cols && !done[n.row, n.col] && LayerId(levelData.fragmentLayer, n.row, n.col) == id)
 						{

@@ -38,11 +38,17 @@ internal static class Play
         return data;
     }
 
+    /// <summary>Drops a plain singleton of the game (its static "instance"), as a new run of the program would.</summary>
+    public static void Forget(Type singleton)
+    {
+        singleton.GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
     /// <summary>As a new run of the program: the engine, and the player's progress, which lives in a static of the game.</summary>
     private static void NewProcess(string saveFolder, string dataFolder = null)
     {
         HeadlessPlayer.Init(dataFolder ?? AppContext.BaseDirectory, saveFolder, 1280, 720);
-        typeof(UserData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Forget(typeof(UserData));
         foreach (var scene in Scenes.All) HeadlessPlayer.RegisterScene(scene.Key, scene.Value);
     }
 

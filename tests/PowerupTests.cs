@@ -62,7 +62,7 @@ public class PowerupTests : IDisposable
     public void Dispose()
     {
         // The companion pick is a static of the game: leave the bar as other tests expect it.
-        typeof(PowerupManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Play.Forget(typeof(PowerupManager));
         UIPowerup.bPowerupInUse = false;
     }
 

@@ -97,7 +97,7 @@ public class StoreTests
     public void AChaptersStarsGiveTheirRewardOnce()
     {
         string save = Play.NewSaveFolder();
-        typeof(RewardManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Play.Forget(typeof(RewardManager));
         Play.Start(save);
         Play.PassFirstRun();
         // Chapter 1 is levels 1-10; its reward wants 20 stars.
@@ -108,7 +108,7 @@ public class StoreTests
         Assert.Equal(20, UserData.Instance.GetFairyDust());
         Assert.False(RewardManager.Instance.RewardCheck(1));
 
-        typeof(RewardManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Play.Forget(typeof(RewardManager));
         Play.Start(save);
         HeadlessPlayer.Seconds(1f);
         Assert.False(RewardManager.Instance.RewardCheck(1));
