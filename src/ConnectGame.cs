@@ -579,12 +579,13 @@ public class ConnectGame : BaseBoard
 
 	/// <summary>
 	/// Matchable, of the chain's colour (colourless tiles join any chain), allowed by the tutorial.
-	/// The prince only starts chains.
+	/// The prince only starts chains; Cindy only ends one he leads.
 	/// </summary>
 	protected bool CanJoin(BaseTile t)
 	{
 		TileColors color = ChainColor();
-		return t.canBeMatched && t.active && !t.isBeingDestroyed && !(t is PrinceTile) && TutorialAllows(t.GridPos) &&
+		bool cindy = t is CindyTile && selection[0] is PrinceTile;
+		return (t.canBeMatched || cindy) && !(selection[selection.Count - 1] is CindyTile) && t.active && !t.isBeingDestroyed && !(t is PrinceTile) && TutorialAllows(t.GridPos) &&
 			(color == TileColors.None || t.TileColor == TileColors.None || t.TileColor == color);
 	}
 
@@ -714,6 +715,10 @@ public class ConnectGame : BaseBoard
 			Color scoreColor = color != TileColors.None ? scoreBonusColors[(int)color - 1] : Color.white;
 			foreach (BaseTile t in chain)
 			{
+				if (t is ColorBombTile)
+				{
+					(t as ColorBombTile).targetColor = color;
+				}
 				Vector3 pos = t.transform.position;
 				BreakTile(t, true, true, true, true, true, true);
 				SpawnTileScoreText(pos, t.tileScore, scoreColor);

@@ -171,8 +171,8 @@ public class PrinceTile : NormalTile
             if(nextTile != null && nextTile is CindyTile)
             {
                 Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.prince_combine_sfx, true);
-                // The Prince is taken off the board's list of objects but stays in the grid on
-                // Cindy's cell for the win animation.
+                // The Prince is taken off the board's list of objects (counted once for the goal,
+                // never broken again) but stays in the grid on Cindy's cell for the win animation.
                 baseBoard.OnBoardObjectDestroyed(this);
                 backColor.gameObject.SetActive(false);
                 
@@ -185,6 +185,7 @@ public class PrinceTile : NormalTile
                 this.canBeFirstSelection = false;
                 this.canBeMatched = false;
                 this.canBeMoved = false;
+                this.canBeDestroyed = false;
 
                 cindy = nextTile as CindyTile; // save the cindy tile to destroy later after animation of winning
                 nextTile = null; // so that the code will not try to re-handle the next tile

@@ -36,6 +36,28 @@ public class LevelEndTests
     }
 
     [Fact]
+    public void ThePrincesChainEndingOnCindyWinsTheLevel()
+    {
+        // Level 15 lays the prince at 11,3; Cindy is brought to 8,3 and the two cells between laid red.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 15);
+        UserData.Instance.lastLevelUnlocked = 15;
+        Assert.IsType<PrinceTile>(game.board.TileAt(11, 3));
+        for (int row = 8; row <= 10; row++) Object.Destroy(game.board.TileAt(row, 3).gameObject);
+        game.SpawnTile<CindyTile>(8, 3, TileColors.None, true);
+        game.SpawnTile<NormalTile>(9, 3, TileColors.Red, true);
+        game.SpawnTile<NormalTile>(10, 3, TileColors.Red, true);
+
+        Run("drag 11,3 10,3 9,3 8,3", 30f);
+
+        Assert.Equal(1, game.levelData.winConditionsTiles[0].AmountCompleted());
+        Assert.Equal(new[] { "LevelComplete" }, Play.Windows());
+        UserData user = UserData.Instance;
+        Assert.Equal(game.levelData.totalScore, user.GetLevelScore(false, user.GetLevelsStage(), 14));
+        Assert.True(user.GetLevelStars(14) > 0);
+        Assert.Equal(16, user.lastLevelUnlocked);
+    }
+
+    [Fact]
     public void OutOfMovesOffersAContinueThatAddsMovesAndGivingUpCostsALife()
     {
         ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);

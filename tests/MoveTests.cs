@@ -65,6 +65,29 @@ public class MoveTests
     }
 
     [Fact]
+    public void AColourBombInAChainBreaksEveryTileOfTheChainsColour()
+    {
+        // Level 12 lays its colour bomb at 4,3; the chain is laid in the board's least common colour.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 12);
+        Assert.IsType<ColorBombTile>(game.board.TileAt(4, 3));
+        List<BaseTile> tiles = new List<BaseTile>();
+        game.board.RunOnAllTiles(t => tiles.Add(t), true);
+        TileColors colour = new[] { TileColors.Orange, TileColors.Red, TileColors.Purple, TileColors.Green, TileColors.Blue }
+            .OrderBy(c => tiles.Count(t => t.TileColor == c)).First();
+        foreach (int col in new[] { 1, 2 })
+        {
+            Object.Destroy(game.board.TileAt(3, col).gameObject);
+            game.SpawnTile<NormalTile>(3, col, colour, true);
+        }
+        List<BaseTile> targets = new List<BaseTile>();
+        game.board.RunOnAllTiles(t => { if (t.TileColor == colour && t.canBeDestroyed) targets.Add(t); }, true);
+
+        Drag("3,1", "3,2", "4,3");
+
+        Assert.All(targets, t => Assert.True(t == null));
+    }
+
+    [Fact]
     public void BreakingATileOnSootCountsTheSlotForItsGoal()
     {
         ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 4);
