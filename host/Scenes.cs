@@ -147,9 +147,9 @@ public static class Scenes
     /// <summary>
     /// The main map (SagaScreen), normal and ball: the screen object "SagaScreenLogic" with its map
     /// (SagaMap: background halves, the wipe's copies of them, tutorial mask, FGM arrow) holding
-    /// Levels, which instantiates the chapter shown; the anniversary screen; the chapters Levels
-    /// instantiates, kept under an inactive root as the scene's prefab references. SagaScreen shows
-    /// the menu bar (SagaMenu) itself.
+    /// Levels, which instantiates the chapter shown; the anniversary screen, with its event running;
+    /// the chapters Levels instantiates, kept under an inactive root as the scene's prefab
+    /// references. SagaScreen shows the menu bar (SagaMenu) itself.
     /// </summary>
     public static void Saga()
     {
@@ -164,7 +164,7 @@ public static class Scenes
         screen.levels.ChapterList = Chapters();
         // A top and a bottom background for each chapter.
         screen.levels.ChapterBackground = Enumerable.Range(0, 2 * screen.levels.ChapterList.Length).Select(i => Sprite.Blank("chapter" + i)).ToArray();
-        screen.anniversarySagaScreen = Anniversary();
+        screen.anniversarySagaScreen = Anniversary(true);
         // The map's critters, which play an animation when tapped, at its left edge.
         Critter<Deer>(screen.sagaMap.gameObject, new Vector3(-8f, -3f, 0f));
         Critter<Stag>(screen.sagaMap.gameObject, new Vector3(-8f, 3f, 0f));
@@ -200,7 +200,7 @@ public static class Scenes
         LevelListParts(list.AddComponent<LevelList>());
         SetField(screen, "_levelsRoot", list.transform);
         SetField(screen, "_backgroundRoot", Part(map, "Background").transform);
-        screen.anniversarySagaScreen = Anniversary();
+        screen.anniversarySagaScreen = Anniversary(false);
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UIPrefabs/Dialogs/SagaMenu"), new Vector3(0f, 0f, -20f), Quaternion.identity);
         Placeholder.LeaveNull("sagaMap", "endlessSagaMap", "progressAvatar", "unlockParticle", "courage_container");
     }
@@ -238,22 +238,28 @@ public static class Scenes
 
     /// <summary>
     /// The anniversary event's screen "AnniversarySagaScreenLogic", which the level prompt and the
-    /// map switch look up; with no event it stays off, and so does its map.
+    /// map switch look up. While the event runs (the main map's scene), it has its own map with one
+    /// chapter of the event's levels (the level files 1-20, with the event's own progress) and its
+    /// background; otherwise it stays off, and so does its map.
     /// </summary>
-    private static AnniversarySagaScreen Anniversary()
+    private static AnniversarySagaScreen Anniversary(bool eventActive)
     {
         GameObject root = new GameObject("AnniversarySagaScreenLogic");
         AnniversarySagaScreen screen = root.AddComponent<AnniversarySagaScreen>();
-        screen.sagaMap = Part(root, "SagaMap").AddComponent<SagaMap>();
+        screen.eventActive = eventActive;
+        screen.sagaMap = eventActive ? Map(root) : Part(root, "SagaMap").AddComponent<SagaMap>();
         screen.levels = Part(screen.sagaMap.gameObject, "Levels").AddComponent<Levels>();
+        if (!eventActive) return screen;
+        GameObject prefabs = new GameObject("AnniversaryChapters");
+        prefabs.SetActive(false);
+        screen.levels.ChapterList = new[] { Chapter(prefabs, "AnniversaryChapter", 1, 20) };
+        screen.levels.ChapterBackground = new[] { Sprite.Blank("anniversaryTop"), Sprite.Blank("anniversaryBottom") };
         return screen;
     }
 
     /// <summary>
     /// The main map's chapters: the normal map's 11 (levels 1-10, then 30 a chapter up to 310) and
-    /// the ball map's from index 11 on (40 a chapter, 311-710). In each, ChapterLevels holds the
-    /// level icons, which ItemsOnSpline lays one unit apart up the chapter's CameraPath (the path
-    /// the chapter intro pans), in a column right of the menu bar's buttons.
+    /// the ball map's from index 11 on (40 a chapter, 311-710).
     /// </summary>
     private static GameObject[] Chapters()
     {
@@ -263,19 +269,29 @@ public static class Scenes
         for (int first = 1; first <= UserData.MAX_LEVELS; )
         {
             int count = chapters.Count == 0 ? 10 : first < 311 ? 30 : 40;
-            GameObject chapter = Part(prefabs, "Chapter" + (chapters.Count + 1));
-            GameObject list = Part(chapter, "ChapterLevels");
-            LevelListParts(list.AddComponent<LevelList>());
-            GameObject path = Part(chapter, "CameraPath");
-            Transform start = Part(path, "0").transform, end = Part(path, "1").transform;
-            start.localPosition = new Vector3(8.5f, -(count - 1) / 2f, 0f);
-            end.localPosition = new Vector3(8.5f, (count - 1) / 2f, 0f);
-            list.AddComponent<ItemsOnSpline>().path = new[] { start, end };
-            for (int level = first; level < first + count; level++) Icon(list, level);
-            chapters.Add(chapter);
+            chapters.Add(Chapter(prefabs, "Chapter" + (chapters.Count + 1), first, count));
             first += count;
         }
         return chapters.ToArray();
+    }
+
+    /// <summary>
+    /// A chapter: ChapterLevels holds the level icons, which ItemsOnSpline lays one unit apart up
+    /// the chapter's CameraPath (the path the chapter intro pans), in a column right of the menu
+    /// bar's buttons.
+    /// </summary>
+    private static GameObject Chapter(GameObject prefabs, string name, int first, int count)
+    {
+        GameObject chapter = Part(prefabs, name);
+        GameObject list = Part(chapter, "ChapterLevels");
+        LevelListParts(list.AddComponent<LevelList>());
+        GameObject path = Part(chapter, "CameraPath");
+        Transform start = Part(path, "0").transform, end = Part(path, "1").transform;
+        start.localPosition = new Vector3(8.5f, -(count - 1) / 2f, 0f);
+        end.localPosition = new Vector3(8.5f, (count - 1) / 2f, 0f);
+        list.AddComponent<ItemsOnSpline>().path = new[] { start, end };
+        for (int level = first; level < first + count; level++) Icon(list, level);
+        return chapter;
     }
 
     /// <summary>A chapter's level list: the avatars and unlock particle it places, and a star sprite for each count 1-3.</summary>

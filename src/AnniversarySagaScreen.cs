@@ -3,36 +3,38 @@ using UnityEngine;
 /// <summary>
 /// Map controller of the anniversary event, on the object "AnniversarySagaScreenLogic" beside the
 /// normal or endless saga screen. The other screen hands the map over to it (SagaTransition) when
-/// the player presses the menu's anniversary button, and takes it back through SwitchSaga. The
-/// event's map has a single chapter. The event runs only when eventActive is set in the scene;
-/// this project has no event levels, so by default the button stays hidden, the screen stays
-/// switched off and leaves the input to the other screen.
+/// the player presses the menu's anniversary button, and takes it back through the same button or
+/// SwitchSaga. The event's map has a single chapter, and its levels keep their own progress (the
+/// Anniversary level stage). The event runs only when eventActive is set in the scene; otherwise
+/// the button stays hidden, the screen stays switched off and leaves the input to the other screen.
 /// </summary>
 public class AnniversarySagaScreen : SagaScreenBase
 {
 	/// <summary>
-	/// Set in the scene while the event runs and its levels are present.
+	/// Set in the scene while the event runs and its chapter is present.
 	/// </summary>
 	public bool eventActive = false;
 
 	/// <summary>
-	/// Starts switched off: LateUpdate then leaves UIInputManager to the screen in charge, and
-	/// LevelPlay reads IsSagaEnabled() as false. Without the event nothing is loaded; Update stays
-	/// idle because isLoading, set in Awake, is never cleared.
+	/// Starts switched on only when an event level was the last one played (the other screen has
+	/// handed the map over in its Start); otherwise off: LateUpdate then leaves UIInputManager to
+	/// the screen in charge, and LevelPlay reads IsSagaEnabled() as false. Without the event
+	/// nothing is loaded; Update stays idle because isLoading, set in Awake, is never cleared.
 	/// </summary>
 	protected override void Start()
 	{
-		sagaEnabled = false;
+		sagaEnabled = eventActive && PlayerPrefs.GetString(LAST_SAGA_TYPE) == GetType().ToString();
 		if (sagaMap)
-			sagaMap.gameObject.SetActive(false);
+			sagaMap.gameObject.SetActive(sagaEnabled);
 
 		if (eventActive)
 			base.Start();
 	}
 
 	/// <summary>
-	/// Called by the other screen when it shows its menu. The anniversary button is shown only
-	/// while the event runs.
+	/// Called by the other screen when it shows its menu, which this screen then shares. The
+	/// anniversary button is shown only while the event runs; a press switches this screen first
+	/// (it takes the event's level stage), then the other screen hands the map over.
 	/// </summary>
 	public void SetupAnniversaryButton(SagaMenu menu)
 	{
@@ -40,6 +42,11 @@ public class AnniversarySagaScreen : SagaScreenBase
 			return;
 
 		menu.anniversaryButton.gameObject.SetActive(eventActive);
+		if (eventActive)
+		{
+			this.menu = menu;
+			menu.anniversaryButton.OnPress += SwitchAnniversarySaga;
+		}
 	}
 
 	/// <summary>
@@ -69,6 +76,9 @@ public class AnniversarySagaScreen : SagaScreenBase
 			if (!eventActive)
 				return;
 			UserData.Instance.SetLevelsStage(UserData.LevelStage.Anniversary);
+			// The event's first visit starts its progress: its first level unlocked.
+			if (UserData.Instance.lastLevelUnlocked == 0)
+				UserData.Instance.ResetAnniversaryProgress();
 		}
 		else
 		{

@@ -193,13 +193,15 @@ public class SagaMenu : UIInteractiveWindow
 
 	/// <summary>
 	/// The ball map's button shows when asked and the ball levels were bought; the endless map's
-	/// once it was unlocked. The anniversary button is the anniversary screen's to show.
+	/// once it was unlocked; the anniversary button while the anniversary event runs.
 	/// </summary>
 	public void UpdateBallEndLessAnniversaryButtons(bool showBall)
 	{
 		this.showBallButton = showBall;
 		this.theBallButton.gameObject.SetActive(showBall && UserData.Instance.BallWasUnlocked());
 		this.endlessSagaButton.gameObject.SetActive(UserData.Instance.EndlessSagaMapWasUnlocked());
+		AnniversarySagaScreen anniversary = (AnniversarySagaScreen)FindObjectOfType(typeof(AnniversarySagaScreen));
+		this.anniversaryButton.gameObject.SetActive(anniversary != null && anniversary.eventActive);
 	}
 
 	/// <summary>
