@@ -7,10 +7,16 @@ using Xunit;
 /// <summary>The maps: the chapter shown, level taps and the prompt, the ball levels' sale, a won level back on the map, the endless map's data.</summary>
 public class MapTests
 {
+    /// <summary>The screen in charge of the map shown.</summary>
+    private static SagaScreenBase Shown()
+    {
+        return UnityEngine.Object.FindObjectsOfType<SagaScreenBase>().First(m => m.IsSagaEnabled());
+    }
+
     /// <summary>The map shown, its chapter's level list.</summary>
     private static LevelList ChapterLevels()
     {
-        return UnityEngine.Object.FindObjectsOfType<SagaScreenBase>().First(m => m.IsSagaEnabled()).levels.GetLevelList();
+        return Shown().levels.GetLevelList();
     }
 
     private static LevelIcon Icon(int level)
@@ -157,6 +163,102 @@ public class MapTests
         HeadlessPlayer.Seconds(1f);
         Assert.Equal("EndlessSagaSale", Play.Windows()[0]);
         Assert.False(UserData.Instance.EndlessSagaMapWasUnlocked());
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    /// <summary>
+    /// A player with level 1 won with two stars on the normal map and, when eventLevelsUnlocked is
+    /// set, that much of the anniversary event's map unlocked, switches to the event's map.
+    /// </summary>
+    private static void OpenTheEventMap(int eventLevelsUnlocked)
+    {
+        Play.Start(Play.NewSaveFolder());
+        Play.PassFirstRun();
+        UserData.Instance.SetLevelStars(0, 2);
+        if (eventLevelsUnlocked > 0)
+        {
+            UserData.Instance.SetLevelsStage(UserData.LevelStage.Anniversary);
+            UserData.Instance.lastLevelUnlocked = eventLevelsUnlocked;
+            UserData.Instance.SetLevelsStage(UserData.LevelStage.Normal);
+        }
+        OpenTheMap(2);
+        Play.Tap("anniversaryButton");
+        HeadlessPlayer.Seconds(3f);
+        Assert.IsType<AnniversarySagaScreen>(Shown());
+    }
+
+    private static ConnectGame PlayLevel(int level)
+    {
+        Play.Tap("Level" + level);
+        HeadlessPlayer.Seconds(1f);
+        Play.Tap("defaultButton");
+        HeadlessPlayer.Seconds(4f);
+        return Commands.Game();
+    }
+
+    [Fact]
+    public void TheAnniversaryButtonSwitchesToTheEventMapAndBackKeepingEachMapsProgressApart()
+    {
+        OpenTheEventMap(0);
+        Assert.Equal(UserData.LevelStage.Anniversary, UserData.Instance.GetLevelsStage());
+        Assert.Equal(Enumerable.Range(1, 20), ChapterLevels().icons.Select(i => i.levelNum));
+        Assert.Equal(0, Icon(1).numStars);
+        Assert.False(Icon(1).isLocked);
+        Assert.True(Icon(2).isLocked);
+
+        Play.Tap("anniversaryButton");
+        HeadlessPlayer.Seconds(3f);
+        Assert.IsType<SagaScreen>(Shown());
+        Assert.Equal(UserData.LevelStage.Normal, UserData.Instance.GetLevelsStage());
+        Assert.Equal(2, Icon(1).numStars);
+        Assert.False(Icon(2).isLocked);
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    [Fact]
+    public void AWonEventLevelUnlocksTheNextEventLevelAndNotANormalOne()
+    {
+        OpenTheEventMap(2);
+        ConnectGame game = PlayLevel(2);
+        // Level 2's three reds in row 3 meet a goal of three.
+        game.levelData.winConditionsTiles[0].amountRequired = 3;
+        new Commands(TextWriter.Null).Run("drag 3,2 3,3 3,4");
+        HeadlessPlayer.Seconds(30f);
+        Play.Tap("continueButton");
+        HeadlessPlayer.Seconds(8f);
+
+        Assert.IsType<AnniversarySagaScreen>(Shown());
+        Assert.True(Icon(2).numStars > 0);
+        Assert.False(Icon(3).isLocked);
+        Assert.Equal(3, UserData.Instance.lastLevelUnlocked);
+        Assert.Equal(2, UserData.Instance.getMaxLastLevelUnlocked());
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
+
+    [Fact]
+    public void ALostEventLevelGivenUpResetsTheEventsProgress()
+    {
+        OpenTheEventMap(3);
+        ConnectGame game = PlayLevel(2);
+        Play.Escape();
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal("InGameMenu", Play.Windows()[0]);
+        Assert.Null(Commands.Find("buttonRetryLevel"));
+        Play.Tap("buttonContinue");
+        HeadlessPlayer.Seconds(1f);
+
+        game.levelData.loseConditionMoves.Init(0);
+        HeadlessPlayer.Seconds(2f);
+        Play.Tap("noButton");
+        HeadlessPlayer.Seconds(3f);
+        Assert.Equal("LevelFailedAnniversary", Play.Windows()[0]);
+        Play.Tap("xButton");
+        HeadlessPlayer.Seconds(8f);
+
+        Assert.IsType<AnniversarySagaScreen>(Shown());
+        Assert.Equal(1, UserData.Instance.lastLevelUnlocked);
+        Assert.True(Icon(2).isLocked);
+        Assert.Equal(2, UserData.Instance.getMaxLastLevelUnlocked());
         Assert.Equal(0, HeadlessPlayer.ExceptionCount);
     }
 }
