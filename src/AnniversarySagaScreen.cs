@@ -32,21 +32,17 @@ public class AnniversarySagaScreen : SagaScreenBase
 	}
 
 	/// <summary>
-	/// Called by the other screen when it shows its menu, which this screen then shares. The
-	/// anniversary button is shown only while the event runs; a press switches this screen first
-	/// (it takes the event's level stage), then the other screen hands the map over.
+	/// Called by the other screen when it shows its menu, which this screen then shares while the
+	/// event runs (the menu shows the anniversary button only then). A press switches this screen
+	/// first (it takes the event's level stage), then the other screen hands the map over.
 	/// </summary>
 	public void SetupAnniversaryButton(SagaMenu menu)
 	{
-		if (menu == null || menu.anniversaryButton == null)
+		if (menu == null || menu.anniversaryButton == null || !eventActive)
 			return;
 
-		menu.anniversaryButton.gameObject.SetActive(eventActive);
-		if (eventActive)
-		{
-			this.menu = menu;
-			menu.anniversaryButton.OnPress += SwitchAnniversarySaga;
-		}
+		this.menu = menu;
+		menu.anniversaryButton.OnPress += SwitchAnniversarySaga;
 	}
 
 	/// <summary>

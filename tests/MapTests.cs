@@ -113,17 +113,7 @@ public class MapTests
     public void AWonLevelComesBackToTheMapWithItsStarsAndTheNextLevelUnlocked()
     {
         OpenTheMap(Play.NewSaveFolder(), 2);
-        Play.Tap("Level2");
-        HeadlessPlayer.Seconds(1f);
-        Play.Tap("defaultButton");
-        HeadlessPlayer.Seconds(4f);
-        ConnectGame game = Commands.Game();
-        // Level 2's three reds in row 3 meet a goal of three.
-        game.levelData.winConditionsTiles[0].amountRequired = 3;
-        new Commands(TextWriter.Null).Run("drag 3,2 3,3 3,4");
-        HeadlessPlayer.Seconds(30f);
-        Play.Tap("continueButton");
-        HeadlessPlayer.Seconds(8f);
+        WinLevelTwo();
 
         Assert.Equal("saga", HeadlessPlayer.ActiveScene);
         int stars = UserData.Instance.GetLevelStars(1);
@@ -196,6 +186,18 @@ public class MapTests
         return Commands.Game();
     }
 
+    /// <summary>Level 2 played from its icon and won, back on the map.</summary>
+    private static void WinLevelTwo()
+    {
+        ConnectGame game = PlayLevel(2);
+        // Level 2's three reds in row 3 meet a goal of three.
+        game.levelData.winConditionsTiles[0].amountRequired = 3;
+        new Commands(TextWriter.Null).Run("drag 3,2 3,3 3,4");
+        HeadlessPlayer.Seconds(30f);
+        Play.Tap("continueButton");
+        HeadlessPlayer.Seconds(8f);
+    }
+
     [Fact]
     public void TheAnniversaryButtonSwitchesToTheEventMapAndBackKeepingEachMapsProgressApart()
     {
@@ -219,13 +221,7 @@ public class MapTests
     public void AWonEventLevelUnlocksTheNextEventLevelAndNotANormalOne()
     {
         OpenTheEventMap(2);
-        ConnectGame game = PlayLevel(2);
-        // Level 2's three reds in row 3 meet a goal of three.
-        game.levelData.winConditionsTiles[0].amountRequired = 3;
-        new Commands(TextWriter.Null).Run("drag 3,2 3,3 3,4");
-        HeadlessPlayer.Seconds(30f);
-        Play.Tap("continueButton");
-        HeadlessPlayer.Seconds(8f);
+        WinLevelTwo();
 
         Assert.IsType<AnniversarySagaScreen>(Shown());
         Assert.True(Icon(2).numStars > 0);
