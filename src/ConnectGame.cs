@@ -835,7 +835,8 @@ public class ConnectGame : BaseBoard
 	/// <summary>
 	/// One physics tick: every tile, from the bottom row up, falls, slides or moves on; then the
 	/// empty top cells are refilled. When nothing moves and cells stay empty, the next passes are
-	/// heavy ones, which let each tile take one free diagonal slide.
+	/// heavy ones, which let each tile take one free diagonal slide. Nothing moves while the prince
+	/// walks his path.
 	/// </summary>
 	protected virtual void FixedUpdate()
 	{
@@ -852,6 +853,10 @@ public class ConnectGame : BaseBoard
 				if (t != null && !tiles.Contains(t))
 				{
 					tiles.Add(t);
+				}
+				if (t is PrinceTile && (t as PrinceTile).walking)
+				{
+					return;
 				}
 			}
 		}

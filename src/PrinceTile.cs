@@ -26,6 +26,11 @@ public class PrinceTile : NormalTile
 
     bool pulsing =false;
     bool finished =false;
+    /// <summary>
+    /// Set while Move walks the path; the board holds its tiles still meanwhile.
+    /// </summary>
+    [System.NonSerialized]
+    public bool walking;
 
     public bool vertival_line_destroyer;
     public bool horizontal_line_destroyer;
@@ -87,6 +92,7 @@ public class PrinceTile : NormalTile
             start_row = board.StartActiveRows + 1;
         }
 
+        walking = true;
         StartCoroutine(Move());
     }
 
@@ -171,8 +177,8 @@ public class PrinceTile : NormalTile
             if(nextTile != null && nextTile is CindyTile)
             {
                 Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.prince_combine_sfx, true);
-                // The Prince is taken off the board's list of objects (counted once for the goal,
-                // never broken again) but stays in the grid on Cindy's cell for the win animation.
+                // The Prince is taken off the board's list of objects but stays in the grid on
+                // Cindy's cell for the win animation.
                 baseBoard.OnBoardObjectDestroyed(this);
                 backColor.gameObject.SetActive(false);
                 
@@ -185,7 +191,6 @@ public class PrinceTile : NormalTile
                 this.canBeFirstSelection = false;
                 this.canBeMatched = false;
                 this.canBeMoved = false;
-                this.canBeDestroyed = false;
 
                 cindy = nextTile as CindyTile; // save the cindy tile to destroy later after animation of winning
                 nextTile = null; // so that the code will not try to re-handle the next tile
@@ -227,6 +232,7 @@ public class PrinceTile : NormalTile
             }            
         }
 
+        walking = false;
         ((ConnectGame)baseBoard).UpdateSelectionHighlight();
         end_row = GridPos.row;
         // The distance is measured from the clamped start row, so it can be negative.

@@ -35,17 +35,28 @@ public class LevelEndTests
         Assert.Equal(GlobalVars.maxLives, user.GetLives());
     }
 
-    [Fact]
-    public void ThePrincesChainEndingOnCindyWinsTheLevel()
+    /// <summary>Level 15 with the prince at 11,3 and Cindy at 4,3; the cells given are laid red.</summary>
+    private static ConnectGame LevelFifteenWithRedsAt(params (int row, int col)[] cells)
     {
-        // Level 15 lays the prince at 11,3; Cindy is brought to 8,3 and the two cells between laid red.
         ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 15);
         UserData.Instance.lastLevelUnlocked = 15;
         Assert.IsType<PrinceTile>(game.board.TileAt(11, 3));
-        for (int row = 8; row <= 10; row++) Object.Destroy(game.board.TileAt(row, 3).gameObject);
+        Assert.IsType<CindyTile>(game.board.TileAt(4, 3));
+        foreach ((int row, int col) in cells)
+        {
+            Object.Destroy(game.board.TileAt(row, col).gameObject);
+            game.SpawnTile<NormalTile>(row, col, TileColors.Red, true);
+        }
+        return game;
+    }
+
+    [Fact]
+    public void ThePrincesChainEndingOnCindyWinsTheLevel()
+    {
+        // Cindy is brought to 8,3, the two cells between laid red.
+        ConnectGame game = LevelFifteenWithRedsAt((9, 3), (10, 3));
+        Object.Destroy(game.board.TileAt(8, 3).gameObject);
         game.SpawnTile<CindyTile>(8, 3, TileColors.None, true);
-        game.SpawnTile<NormalTile>(9, 3, TileColors.Red, true);
-        game.SpawnTile<NormalTile>(10, 3, TileColors.Red, true);
 
         Run("drag 11,3 10,3 9,3 8,3", 30f);
 
@@ -55,6 +66,38 @@ public class LevelEndTests
         Assert.Equal(game.levelData.totalScore, user.GetLevelScore(false, user.GetLevelsStage(), 14));
         Assert.True(user.GetLevelStars(14) > 0);
         Assert.Equal(16, user.lastLevelUnlocked);
+    }
+
+    [Fact]
+    public void NoTileOffThePrincesPathMovesUntilHeHasWalkedIt()
+    {
+        (int, int)[] path = { (10, 4), (9, 5), (8, 6), (7, 6) };
+        ConnectGame game = LevelFifteenWithRedsAt(path);
+        var others = new System.Collections.Generic.Dictionary<BaseTile, (int, int)>();
+        game.board.RunOnAllTiles(t => { if (!System.Array.Exists(path, c => c == (t.GridPos.row, t.GridPos.col)) && !(t is PrinceTile)) others[t] = (t.GridPos.row, t.GridPos.col); }, true);
+
+        // Four steps of 0.2 s: the cells he has left are empty while he walks.
+        Run("drag 11,3 10,4 9,5 8,6 7,6", 0.6f);
+        Assert.Null(game.board.TileAt(11, 3));
+        Assert.All(others, o => Assert.Same(o.Key, game.board.TileAt(o.Value.Item1, o.Value.Item2)));
+
+        HeadlessPlayer.Seconds(3f);
+        Assert.NotNull(game.board.TileAt(11, 3));
+    }
+
+    [Fact]
+    public void ThePrincesLineSweepAwayFromCindyBreaksNeitherOfThem()
+    {
+        // Six in column 3 earn him a vertical sweep, fired from 6,3 along his and Cindy's column.
+        ConnectGame game = LevelFifteenWithRedsAt((10, 3), (9, 3), (8, 3), (7, 3), (6, 3));
+
+        Run("drag 11,3 10,3 9,3 8,3 7,3 6,3", 6f);
+
+        Assert.Equal(0, game.levelData.winConditionsTiles[0].AmountCompleted());
+        Assert.Empty(Play.Windows());
+        int prince = 0, cindy = 0;
+        game.board.RunOnAllTiles(t => { prince += t is PrinceTile ? 1 : 0; cindy += t is CindyTile ? 1 : 0; }, true);
+        Assert.Equal((1, 1), (prince, cindy));
     }
 
     [Fact]
