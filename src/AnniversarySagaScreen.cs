@@ -17,8 +17,9 @@ public class AnniversarySagaScreen : SagaScreenBase
 
 	/// <summary>
 	/// Starts switched on only when an event level was the last one played (the other screen has
-	/// handed the map over in its Start); otherwise off: LateUpdate then leaves UIInputManager to
-	/// the screen in charge, and LevelPlay reads IsSagaEnabled() as false. Without the event
+	/// handed the map over in its Start), and then takes the event's level stage as the button's
+	/// switch does; otherwise off: LateUpdate then leaves UIInputManager to the screen in charge,
+	/// and LevelPlay reads IsSagaEnabled() as false. Without the event
 	/// nothing is loaded; Update stays idle because isLoading, set in Awake, is never cleared.
 	/// </summary>
 	protected override void Start()
@@ -26,6 +27,8 @@ public class AnniversarySagaScreen : SagaScreenBase
 		sagaEnabled = eventActive && PlayerPrefs.GetString(LAST_SAGA_TYPE) == GetType().ToString();
 		if (sagaMap)
 			sagaMap.gameObject.SetActive(sagaEnabled);
+		if (sagaEnabled)
+			SetEnableSaga();
 
 		if (eventActive)
 			base.Start();

@@ -257,4 +257,36 @@ public class MapTests
         Assert.Equal(2, UserData.Instance.getMaxLastLevelUnlocked());
         Assert.Equal(0, HeadlessPlayer.ExceptionCount);
     }
+
+    [Fact]
+    public void AStartAfterAnEventLevelWasPlayedOpensTheEventMapWithTheEventsProgress()
+    {
+        string save = Play.NewSaveFolder();
+        Play.Start(save);
+        Play.PassFirstRun();
+        UserData.Instance.SetLevelsStage(UserData.LevelStage.Anniversary);
+        UserData.Instance.lastLevelUnlocked = 3;
+        UserData.Instance.SetLevelStars(0, 3);
+        UserData.Instance.SetLevelsStage(UserData.LevelStage.Normal);
+        PlayerPrefs.SetString(SagaScreenBase.LAST_SAGA_TYPE, "AnniversarySagaScreen");
+        PlayerPrefs.Save();
+
+        Play.Start(save);
+        HeadlessPlayer.Seconds(8f);
+        OpenTheMap(2);
+
+        Assert.IsType<AnniversarySagaScreen>(Shown());
+        Assert.Equal(UserData.LevelStage.Anniversary, UserData.Instance.GetLevelsStage());
+        Assert.Equal(3, Icon(1).numStars);
+        Assert.False(Icon(3).isLocked);
+        Assert.True(Icon(4).isLocked);
+
+        Play.Tap("anniversaryButton");
+        HeadlessPlayer.Seconds(3f);
+        Assert.IsType<SagaScreen>(Shown());
+        Assert.Equal(0, Icon(1).numStars);
+        Assert.False(Icon(2).isLocked);
+        Assert.True(Icon(3).isLocked);
+        Assert.Equal(0, HeadlessPlayer.ExceptionCount);
+    }
 }
