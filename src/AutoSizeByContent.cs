@@ -24,6 +24,7 @@ public class AutoSizeByContent : MonoBehaviour
 		// right and top sides.
 		float maxX = 0,  maxY = 0;
 		float minX = 10000, minY = 10000;
+		bool found = false;
 		
 		for(var i = 0; i < childCount; ++i)
 		{
@@ -32,6 +33,7 @@ public class AutoSizeByContent : MonoBehaviour
 			if(!child.gameObject.activeSelf) continue;
 			var rt = child.GetComponent<RectTransform>();
 			if(rt == null) continue;
+			found = true;
 			
 			maxX = Mathf.Max(rt.rect.xMax + rt.localPosition.x, maxX);
 			maxY = Mathf.Max(rt.rect.yMax + rt.localPosition.y, maxY);
@@ -39,6 +41,9 @@ public class AutoSizeByContent : MonoBehaviour
 			minX = Mathf.Min(minX, rt.rect.xMin + rt.localPosition.x);
 			minY = Mathf.Min(minY, rt.rect.yMin + rt.localPosition.y);
 		}
+
+		if(!found)
+			return;
 
 		float rowHeight = (maxY - minY);
 		// Example: children spanning x -50..50 and y -20..20 give rowHeight 40, sizeX 100+18=118
