@@ -178,6 +178,8 @@ public class BoardVisuals : MonoBehaviour
 		Locale.SetFonts(gameObject);
 		textScorePortrait.text = Locale.GetString("GAME_SCORE");
 		textScoreLandscape.text = Locale.GetString("GAME_SCORE");
+		textLoseConditionPortrait.transform.parent.gameObject.SetActive(true);
+		textLoseConditionLandscape.transform.parent.gameObject.SetActive(true);
 		if(levelData.loseConditionMoves.Active)
 		{
 			textLoseConditionPortrait.text = Locale.GetString("GAME_MOVES");
@@ -1059,7 +1061,7 @@ public class BoardVisuals : MonoBehaviour
 				goal_slots++;
 			}
 			
-			if(levelData.winConditionWishMagic != null && !levelData.winConditionWishMagic.IsComplete())
+			if(goal_slots < 3 && levelData.winConditionWishMagic != null && !levelData.winConditionWishMagic.IsComplete())
 			{	
 				goalDisplay[goal_slots].text = "" + (levelData.winConditionWishMagic.AmountRequired() - levelData.winConditionWishMagic.AmountCompleted());
 				goalDisplay[goal_slots].alignment = TextAlignment.Right;
@@ -1071,7 +1073,7 @@ public class BoardVisuals : MonoBehaviour
 				goal_slots++;
 			}
 			
-			if(levelData.winConditionWishMagic != null && levelData.winConditionWishMagic.IsComplete() && levelData.winConditionWishMagic.AmountRequired() > 0)
+			if(goal_slots < 3 && levelData.winConditionWishMagic != null && levelData.winConditionWishMagic.IsComplete() && levelData.winConditionWishMagic.AmountRequired() > 0)
 			{
 				goalDisplay[goal_slots].text = "";
 				
@@ -1102,7 +1104,7 @@ public class BoardVisuals : MonoBehaviour
 				goal_slots++;
 			}
 			
-			if(levelData.winConditionSpreadableSlot != null && !levelData.winConditionSpreadableSlot.IsComplete())
+			if(goal_slots < 3 && levelData.winConditionSpreadableSlot != null && !levelData.winConditionSpreadableSlot.IsComplete())
 			{	
 				goalDisplay[goal_slots].text = "" + (levelData.winConditionSpreadableSlot.AmountRequired() - levelData.winConditionSpreadableSlot.AmountCompleted());
 				goalDisplay[goal_slots].alignment = TextAlignment.Right;
@@ -1114,7 +1116,7 @@ public class BoardVisuals : MonoBehaviour
 				goal_slots++;
 			}
 			
-			if(levelData.winConditionSpreadableSlot != null && levelData.winConditionSpreadableSlot.IsComplete() && levelData.winConditionSpreadableSlot.AmountRequired() > 0)
+			if(goal_slots < 3 && levelData.winConditionSpreadableSlot != null && levelData.winConditionSpreadableSlot.IsComplete() && levelData.winConditionSpreadableSlot.AmountRequired() > 0)
 			{
 				goalDisplay[goal_slots].text = "";
 				
@@ -1187,8 +1189,11 @@ public class BoardVisuals : MonoBehaviour
 
 			if(tile.tileType == typeof(DressFragment))
 			{
-				return goalIcon[goal_slots].gameObject.transform;
+				return goalIcon[Mathf.Min(goal_slots, goalIcon.Length - 1)].gameObject.transform;
 			}
+
+			if(!tile.IsComplete() || tile.amountRequired > 0)
+				goal_slots++;
 		}
 
 		return null;
