@@ -448,10 +448,10 @@ public class CloudSpawn : MonoBehaviour
             }
             num5 = num4 / bounds.size.x;
             num6 = num3 / bounds.size.y;
-            if (background.GetComponentInChildren<Light>() != null)
+            if (componentInChildren != null && background.GetComponentInChildren<Light>() != null)
             {
                 // With a Light under the background the sprite renderer is turned off. If no
-                // sprite was found at all this call dereferences null.
+                // sprite was found at all this step is skipped.
                 componentInChildren.enabled = false;
             }
             // Fill rather than fit: the larger ratio makes the background cover the whole screen,
