@@ -14,6 +14,8 @@ public class DeerTile : NormalTile
 	public Transform stag;
 	[System.NonSerialized] public int currentTarget = 0;
 	protected Animator animator;
+	// A blocker the stag stands on, put back on the board when it walks on.
+	private BaseTile underTile;
 
 	protected override void Awake()
 	{
@@ -74,7 +76,7 @@ public class DeerTile : NormalTile
 			
 			// Grid ownership changes only after the tween finishes, so the board never sees the
 			// stag in two cells at once.
-			board[GridPos] = null;
+			board[GridPos] = underTile;
 			GridPos.row = nextSlot.row;
 			GridPos.col = nextSlot.col;
 			board[GridPos] = this;
@@ -87,6 +89,7 @@ public class DeerTile : NormalTile
 				baseBoard.SpawnTileScoreText(nextTile.transform.position, nextTile.tileScore, nextTile.tileScoreColor);
 				nextTile = null;
 			}
+			underTile = nextTile;
 			
 			dr = System.Math.Sign(targetPos.row - GridPos.row);
 			dc = System.Math.Sign(targetPos.col - GridPos.col);
@@ -98,9 +101,9 @@ public class DeerTile : NormalTile
 				{
 					baseBoard.Unlock();
 					FinalDestruction();
-					// Puts back whatever occupied the last cell when the step started, after
+					// Puts back any tile still lying under the stag in the last cell, after
 					// FinalDestruction.
-					board[GridPos] = nextSlotTile;
+					board[GridPos] = underTile;
 					yield break;
 				}
 				currentTarget++;

@@ -120,6 +120,34 @@ public class MoveTests
         Assert.Equal(levels.Select(l => System.Math.Max(l - 1, 1)), pumpkins.Select(p => p.level));
     }
 
+    [Fact]
+    public void TheStagWalksOverBlockersOnItsPathAndLeavesThemInPlace()
+    {
+        // Level 14: the first two cells of the stag's path are laid with blockers, after a turn the third,
+        // which the stag walks on to.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 14);
+        DeerTile deer = Kind<DeerTile>(game)[0];
+        List<BaseTile> blockers = new List<BaseTile>();
+        void Lay(int i)
+        {
+            GridCoord cell = deer.pathSlots[i].GridPos;
+            Object.Destroy(game.board.TileAt(cell).gameObject);
+            blockers.Add(game.SpawnTile<BlockerTile>(cell.row, cell.col, TileColors.None, true));
+        }
+        Lay(0);
+        Lay(1);
+
+        PlayAnyChainAwayFrom(game, blockers.Append(deer).ToList());
+        HeadlessPlayer.Seconds(2f);
+        Assert.Same(deer, game.board.TileAt(deer.pathSlots[1].GridPos));
+        Assert.Same(blockers[0], game.board.TileAt(deer.pathSlots[0].GridPos));
+
+        Lay(2);
+        PlayAnyChainAwayFrom(game, blockers.Append(deer).ToList());
+        HeadlessPlayer.Seconds(2f);
+        Assert.Same(blockers[1], game.board.TileAt(deer.pathSlots[1].GridPos));
+    }
+
     private static List<T> Kind<T>(ConnectGame game) where T : BaseTile
     {
         List<T> found = new List<T>();
