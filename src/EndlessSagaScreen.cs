@@ -53,13 +53,12 @@ public class EndlessSagaScreen : SagaScreenBase {
 		
 		if (sagaEnabled) {
 			// Unlocked beyond the last level on the map: the player is told the map has ended and
-			// the count is clamped to the map's size. The return leaves the loading overlay up and
-			// the server time unrequested.
+			// the count is clamped to the map's size. The loading overlay is then removed and the
+			// server time requested, as below.
 			if (UserData.Instance.lastLevelUnlocked > lastLevelNum) {
 				Singleton<UIManager>.Instance.ShowTimedMessage(Locale.GetWrappedString ("ENDING_MESSAGE", 32), 4f, null);
 				UserData.Instance.lastLevelUnlocked = lastLevelNum;
 				GlobalVars.unlockNextLevelAnim = false;
-				return;
 			}
 			else {
 				levels.GetLevelList().UnlockLevel();
