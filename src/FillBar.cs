@@ -16,6 +16,7 @@ public class FillBar : MonoBehaviour {
 	public float showDelay = 0.5f;
 
 	void Start () {
+		Initialize();
 		
 		// Every child starts fully transparent with emission off, so items only appear through
 		// ShowItems.
@@ -53,8 +54,8 @@ public class FillBar : MonoBehaviour {
 	}
 	
 	private void Initialize() {
-		// Colours are captured on first use, after Start has zeroed alpha, so restored items use
-		// the colour with alpha 0 unless ShowItems ran earlier.
+		// Colours are captured on first use, which Start triggers before it zeroes alpha, so
+		// restored items use their authored colour.
 		if(originalColors==null) {
 			originalColors = new Color[ GetItemsCount() ];
 			for(int i=0; i<GetItemsCount(); i++) {
