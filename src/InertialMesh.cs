@@ -161,11 +161,16 @@ public class InertialMesh : MonoBehaviour
 	private void Start()
 	{
 		this.oldSoftness = this.softness;
-		this.myMesh = base.GetComponent<MeshFilter>().mesh;
+		MeshFilter meshFilter = base.GetComponent<MeshFilter>();
+		if (meshFilter != null)
+		{
+			this.myMesh = meshFilter.mesh;
+		}
 		if (this.myMesh == null)
 		{
 			SkinnedMeshRenderer skinnedRenderer = base.GetComponent<SkinnedMeshRenderer>();
-			this.myMesh = skinnedRenderer.sharedMesh;
+			this.myMesh = Object.Instantiate<Mesh>(skinnedRenderer.sharedMesh);
+			skinnedRenderer.sharedMesh = this.myMesh;
 			this.meshIsSkinned = true;
 		}
 		// Start must run before FixedUpdate, since every array is sized from this vertex count.
