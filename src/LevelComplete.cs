@@ -112,7 +112,7 @@ public class LevelComplete : UIInteractiveWindow
         // The store tutorial hides the share and continue buttons right away; DisplayStars opens
         // the tutorial after the star animation, and HideyFairyDustTutorial shows the buttons
         // again.
-        if (LevelManager.CurrentLevelIndex() >= 8 && !UserData.Instance.GetStoreTutorial2() && UserData.Instance.GetStoreTutorial1())
+        if (!LevelManager.CurrentLevelIsFGM() && LevelManager.CurrentLevelIndex() >= 8 && !UserData.Instance.GetStoreTutorial2() && UserData.Instance.GetStoreTutorial1())
         {
             facebookButton.gameObject.SetActive(false);
             continueButton.gameObject.SetActive(false);

@@ -35,6 +35,27 @@ public class LevelEndTests
         Assert.Equal(GlobalVars.maxLives, user.GetLives());
     }
 
+    [Fact]
+    public void AFairyGodmotherWinDuringTheStoreTutorialStillOffersContinue()
+    {
+        // Level 17 is played by the fairy godmother; the store tutorial's first part is done.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 17);
+        UserData.Instance.lastLevelUnlocked = 17;
+        UserData.Instance.SetStoreTutorial1(true);
+        game.levelData.winConditionsTiles[0].amountRequired = 0;
+        game.levelData.winConditionWishMagic.targetScore = 0;
+        for (int col = 3; col <= 5; col++)
+        {
+            Object.Destroy(game.board.TileAt(7, col).gameObject);
+            game.SpawnTile<NormalTile>(7, col, TileColors.Red, true);
+        }
+
+        Run("drag 7,3 7,4 7,5", 30f);
+
+        Assert.Equal(new[] { "LevelComplete" }, Play.Windows());
+        Assert.True(Play.Top<LevelComplete>().continueButton.gameObject.activeSelf);
+    }
+
     /// <summary>Level 15 with the prince at 11,3 and Cindy at 4,3; the cells given are laid red.</summary>
     private static ConnectGame LevelFifteenWithRedsAt(params (int row, int col)[] cells)
     {
