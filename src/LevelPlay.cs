@@ -586,7 +586,7 @@ public class LevelPlay : UIInteractiveWindow {
             // Deeds claim all three slots, even if fewer incomplete deeds were shown.
             goalsDisplaying = 3;
         }
-        for (int i = 0; i < level.winConditionsTiles.Count; i++) {
+        for (int i = 0; i < level.winConditionsTiles.Count && goalsDisplaying < 3; i++) {
             WinConditionTiles tile = level.winConditionsTiles[i];
             if (!tile.IsComplete()) {
                 goalDisplay[goalsDisplaying].text = string.Empty;
@@ -639,14 +639,14 @@ public class LevelPlay : UIInteractiveWindow {
                 goalIcon[goalsDisplaying].sprite = goalIconSpider;
                 goalsDisplaying++;
             }
-            if (level.winConditionWishMagic != null && !level.winConditionWishMagic.IsComplete()) {
+            if (goalsDisplaying < 3 && level.winConditionWishMagic != null && !level.winConditionWishMagic.IsComplete()) {
                 goalDisplay[goalsDisplaying].text = string.Empty;
                 goalDisplay[goalsDisplaying].alignment = TextAlignment.Right;
                 goalDisplay[goalsDisplaying].anchor = TextAnchor.MiddleRight;
                 goalIcon[goalsDisplaying].sprite = goalIconWishMagic;
                 goalsDisplaying++;
             }
-            if (level.winConditionSpreadableSlot != null && !level.winConditionSpreadableSlot.IsComplete()) {
+            if (goalsDisplaying < 3 && level.winConditionSpreadableSlot != null && !level.winConditionSpreadableSlot.IsComplete()) {
                 goalDisplay[goalsDisplaying].text = string.Empty;
                 goalDisplay[goalsDisplaying].alignment = TextAlignment.Right;
                 goalDisplay[goalsDisplaying].anchor = TextAnchor.MiddleRight;
