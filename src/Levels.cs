@@ -61,9 +61,8 @@ public class Levels : MonoBehaviour {
 			return 10;
 		} else{
 			int range = GetLastUnlockedChapter ();
-			// This mirrors SelectActiveChapter but does not check newUnlockedLevel and never
-			// writes PlayerPrefs.
-			if (GlobalVars.unlockNextLevelAnim) {
+			// This mirrors SelectActiveChapter but never writes PlayerPrefs.
+			if (GlobalVars.unlockNextLevelAnim || GlobalVars.newUnlockedLevel) {
 				return range; 
 			} else if (PlayerPrefs.GetInt ("LastChapterUnlocked") < range) {
 				return range;
@@ -76,7 +75,7 @@ public class Levels : MonoBehaviour {
 	public int GetLastUnlockedChapter() { // Chapter of the last unlocked level
 		int levelMax = UserData.Instance.lastLevelUnlocked;
 		int cont = 0;
-		int chapterMax = 0;
+		int chapterMax = Mathf.Max(0, ChapterList.Length - 1);
 		for (int i = 0; i < ChapterList.Length; i++) {
 			// Counts inactive icons too, so a chapter's level count does not depend on which icons
 			// are shown.
@@ -84,8 +83,7 @@ public class Levels : MonoBehaviour {
 			LevelIcon[] ls = list.GetComponentsInChildren<LevelIcon>(true);
 			cont += ls.Length;
 			// A chapter is chosen once the running total of level icons reaches the last unlocked
-			// level. If that level is beyond every chapter, chapterMax stays 0 and the first
-			// chapter is returned.
+			// level. If that level is beyond every chapter, the last chapter is returned.
 			if (cont >= levelMax) {
 				chapterMax = i ;
 				break;
