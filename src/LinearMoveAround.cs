@@ -71,15 +71,21 @@ public class LinearMoveAround : MonoBehaviour {
 			return;
 		Vector3 dir = getNextPoint() - getCurrentPoint();
 		float distance = dir.magnitude;
-		dir /= distance;
+		if (distance > 0.0f)
+			dir /= distance;
 		this.transform.position = getCurrentPoint() + dir*distanceFromCurrentPoint;
 		distanceFromCurrentPoint += Mathf.Abs(speed) * Time.deltaTime;
 		// Leftover distance carries over, so one frame can pass several points.
+		int zeroSteps = 0;
 		while (distanceFromCurrentPoint >= distance)
 		{
 			moveToNextPoint();
 			distanceFromCurrentPoint -= distance;
 			distance = getDistanceToNextPoint();
+			if (distance > 0.0f)
+				zeroSteps = 0;
+			else if (++zeroSteps >= path.childCount)
+				break;
 		}
 	}
 
