@@ -15,6 +15,7 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 	private GameObject gray_icon = null; 
 	public GameObject background = null;
 	private SpriteRenderer fond = null;
+	private bool icons_resolved = false;
 
 	public bool locked = true; 
 	
@@ -47,8 +48,7 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 			return;
 		}
 		
-		// Icon references are looked up again before every use because the active icon child can
-		// change once availability is set.
+		// Icon references are resolved before every use; references already found are kept.
 		this.SetObjects();
 		// In the Up state a press undoes the enlarge and glow from OnDown; in the Down state it
 		// only shows the description for three seconds.
@@ -303,6 +303,12 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 			fond = transform.Find("MouseIcon/PowerFond").GetComponent<SpriteRenderer>();
 		}
 		
+		if (icons_resolved)
+		{
+			return;
+		}
+		icons_resolved = true;
+
 		// With no active MouseIcon or no animator, PowerupIcon becomes the icon and GrayIcon, or
 		// the icon itself when missing, the gray one.
 		if (icon == null || !icon.active || animator == null)
