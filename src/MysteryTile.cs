@@ -3,6 +3,7 @@ using System.Collections;
 
 public class MysteryTile : NormalTile
 {
+    private bool spawnPending;
     public enum SpawnList {
         Vertical,
         Horizontal,
@@ -29,7 +30,7 @@ public class MysteryTile : NormalTile
     {
 
         // Returns early so that a second trigger during the delay does not start the spawn again.
-        if (!canBeDestroyed || isBeingDestroyed) return;
+        if (!canBeDestroyed || isBeingDestroyed || spawnPending) return;
 
         Animator[] animators = GetComponentsInChildren<Animator>();
         for (int i = 0; i < animators.Length; i++)
@@ -38,6 +39,7 @@ public class MysteryTile : NormalTile
             animators[i].SetBool("Start", true);
         }
 
+        spawnPending = true;
         StartCoroutine(SpawnStuff());
     }
 
@@ -49,6 +51,7 @@ public class MysteryTile : NormalTile
         baseBoard.scrolling = true;
         teleportingTile = true;
         yield return new WaitForSeconds(0.8f);
+        spawnPending = false;
 
         // Destroys this tile before the new piece is placed in its cell.
         base.TriggerDestroy();

@@ -148,6 +148,21 @@ public class MoveTests
         Assert.Same(blockers[1], game.board.TileAt(deer.pathSlots[1].GridPos));
     }
 
+    [Fact]
+    public void AMysteryTileHitTwiceDuringItsRevealLeavesOnePieceInItsCell()
+    {
+        // Level 16 lays mystery tiles; a second hit within the reveal's delay starts no second spawn.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 16);
+        MysteryTile mystery = Kind<MysteryTile>(game)[0];
+        mystery.TriggerDestroy();
+        mystery.TriggerDestroy();
+        HeadlessPlayer.Seconds(2f);
+
+        List<BaseTile> onBoard = new List<BaseTile>();
+        game.board.RunOnAllTiles(onBoard.Add, false);
+        Assert.Equal(onBoard.Count, Object.FindObjectsOfType<BaseTile>().Length);
+    }
+
     private static List<T> Kind<T>(ConnectGame game) where T : BaseTile
     {
         List<T> found = new List<T>();
