@@ -383,15 +383,15 @@ internal class NCSpline
         {
             mArcLength = 0.0f;
 
-            // The first sample is the curve start; each inner step below adds the sample at u = j
-            // / granularity and the chord to the previous one.
+            // The first sample is the curve start; each inner step below adds the sample at u = (j
+            // + 1) / granularity and the chord to the previous one.
             mSpline.Add(new Vector3(mXCubics[0].eval(0), mYCubics[0].eval(0), mZCubics[0].eval(0)));
             for (int i = 0; i < mXCubics.Count; i++)
             {
                 mSplineSegmentLengths.Add(0.0f);
                 for (int j = 0; j < granularity; j++)
                 {
-                    float u = (float)(j) / (float)granularity;
+                    float u = (float)(j + 1) / (float)granularity;
                     mSpline.Add(new Vector3(mXCubics[i].eval(u), mYCubics[i].eval(u), mZCubics[i].eval(u)));
 
                     int index = i * granularity + j;
