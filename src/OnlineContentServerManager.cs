@@ -94,7 +94,7 @@ public class OnlineContentServerManager
                         Debug.Log("deleting previous asset bundle as it is incompatible");
                         // The file could not be opened as an asset bundle, so it is removed from
                         // disk and this bundle stays out of assetDictionary.
-                        File.Delete("/private" + file_name);
+                        File.Delete(file_name);
                     }
                     else
                     {
