@@ -73,8 +73,7 @@ public class PowerupContextMenu : MonoBehaviour
 			children_transforms.Add(pUp.transform);
 		}
 
-		// Only 1, 2 or 3 items are laid out; any other count leaves items at the centre and
-		// disableInput stays set.
+		// Only 1, 2 or 3 items are laid out; any other count leaves items at the centre.
 		if (active == 1)
 		{
 			Vector3 p = Vector3.down * 2.8f;
@@ -140,6 +139,9 @@ public class PowerupContextMenu : MonoBehaviour
 																	.GetComponent<UIPowerup>()
 																	, false); };
 		}
+
+		if (active < 1 || active > 3)
+			disableInput = false;
 
 		transform.localScale = Vector3.one * scaling;
 	}
