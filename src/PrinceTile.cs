@@ -46,6 +46,7 @@ public class PrinceTile : NormalTile
 
         if (pathCoords.Count <= 0)
         {
+            TileColors princeColor = TileColor;
             OnSelection(TileColors.None);
 
             if (butterfly)
@@ -54,7 +55,7 @@ public class PrinceTile : NormalTile
                 cbt.board = board;
                 cbt.GridPos = this.GridPos;
                 cbt.baseBoard = baseBoard;
-                cbt.targetColor = TileColor;
+                cbt.targetColor = princeColor;
                 // To disable the color overlay during the butterfly explosion
                 cbt.GetComponent<SpriteRenderer>().sprite = null;
                 cbt.TriggerDestroy(false);
@@ -264,6 +265,7 @@ public class PrinceTile : NormalTile
         }
 
         // The power-ups are resolved after the unlock, on the final cell.
+        TileColors princeColor = TileColor;
         OnSelection(TileColors.None);
         baseBoard.Unlock();
 
@@ -273,7 +275,7 @@ public class PrinceTile : NormalTile
             cbt.board = board;
             cbt.GridPos = this.GridPos;
             cbt.baseBoard = baseBoard;
-            cbt.targetColor = TileColor;
+            cbt.targetColor = princeColor;
             // To disable the color overlay during the butterfly explosion
             cbt.GetComponent<SpriteRenderer>().sprite = null;
             cbt.TriggerDestroy(false);
