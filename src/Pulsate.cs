@@ -45,9 +45,10 @@ public class Pulsate : MonoBehaviour
 
     IEnumerator _DoPulsate()
     {
-        LeanTween.scale(gameObject, initialScale * scaling, duration);
+        Vector3 baseScale = initialScale;
+        LeanTween.scale(gameObject, baseScale * scaling, duration);
         yield return new WaitForSeconds(duration);
-        LeanTween.scale(gameObject, initialScale, duration);
+        LeanTween.scale(gameObject, baseScale, duration);
 
     }
 
