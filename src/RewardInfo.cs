@@ -13,9 +13,9 @@ public class RewardInfo : UIInteractiveWindow
 		this.continueButton.SetText(Locale.GetString("CONTINUE", false));
 		int chapterStars = RewardManager.Instance.GetChapterStars(this.chapter, UserData.Instance.GetLevelsStage() == UserData.LevelStage.Ball);
 		RewardManager.Reward nextChapterReward = RewardManager.Instance.getNextChapterReward(this.chapter, UserData.Instance.GetLevelsStage() == UserData.LevelStage.Ball);
-		int threshold = nextChapterReward.Threshold;
+		int threshold = (nextChapterReward != null) ? nextChapterReward.Threshold : int.MaxValue;
 		// Mode 1 means the goal is met: stars equal to the threshold already count as reached.
-		// This dereferences the reward without the null check DisplayText makes.
+		// A missing reward keeps mode 0.
 		int mode = (chapterStars < threshold) ? 0 : 1;
 		this.DisplayText(mode);
 	}
@@ -43,7 +43,7 @@ public class RewardInfo : UIInteractiveWindow
 		this.textRewardTitle.text = Locale.GetWrappedString("STARS_REWARD_TITLE", 28, false);
 		int chapterStars = RewardManager.Instance.GetChapterStars(this.chapter, UserData.Instance.GetLevelsStage() == UserData.LevelStage.Ball);
 		this.textRewardProgress.text = chapterStars.ToString();
-		this.count.text = RewardManager.Instance.GetRewardCount(nextChapterReward).ToString();
+		this.count.text = (nextChapterReward != null) ? RewardManager.Instance.GetRewardCount(nextChapterReward).ToString() : string.Empty;
 		// Mode 1 overwrites the objective text set above and hides the icon and count that were
 		// shown at the start of this method.
 		if (mode == 1)
