@@ -53,7 +53,7 @@ public class SplitTriangles : MonoBehaviour
                 newVerts[tri * 3 + i] = vertices[idx];
 
                 // Meshes without UVs keep none rather than receiving zeroed coordinates.
-                if (uvs != null)
+                if (uvs != null && uvs.Length > 0)
                 {
                     newUVs[tri * 3 + i] = uvs[idx];
                 }
