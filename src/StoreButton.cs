@@ -49,22 +49,12 @@ public class StoreButton : UITextButton
 			
 			Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.button_sfx, false, 1f); 
 			
-			if (animator != null)
-			{
-				// With an animator, actions wait UIButton.pressDelay so the release animation can
-				// play first.
-				StartCoroutine(CallActionDelayed(OnPress, UIButton.pressDelay));
-			}
-			else
-			{
-				StartCoroutine(CallActionDelayed(OnPress, 0.0f));
-			}
-		
-			// OnPress is queued again here, so it can run twice per press.
 			if (OnPress != null)
 			{
 				if (animator != null)
 				{
+					// With an animator, actions wait UIButton.pressDelay so the release animation can
+					// play first.
 					StartCoroutine(CallActionDelayed(OnPress, UIButton.pressDelay));
 				}
 				else
