@@ -113,6 +113,11 @@ public class Sword : UIPowerup
                 BaseTile t = tilesToBreak[i];
                 yield return new WaitForSeconds(moveDelay);
 
+                if (t == null)
+                {
+                    continue;
+                }
+
                 if (t is PumpkinTile)
                 {
                     (t as PumpkinTile).Puff();
