@@ -153,7 +153,7 @@ public class TutorialMask : MonoBehaviour {
 
 					// The dim mask is switched off only from this branch, so with no active hole
 					// mask it stays enabled but fully transparent.
-					StartCoroutine(CallActionDelayed(() => dimMask.SetActive(false),
+					StartCoroutine(CallActionDelayed(() => { if (!isActive) dimMask.SetActive(false); },
 					                  0));
 				}
 
@@ -183,7 +183,13 @@ public class TutorialMask : MonoBehaviour {
 	{
 		FadeOut(alpha);
 		// Holes are destroyed 0.2 s after the fade-out starts.
-		StartCoroutine(CallActionDelayed(RemoveAllHoles, 0.2f));
+		List<TutorialMaskHole> oldHoles = new List<TutorialMaskHole>(holes);
+		holes.Clear();
+		StartCoroutine(CallActionDelayed(() => {
+			foreach (TutorialMaskHole h in oldHoles)
+				if (h != null)
+					Destroy(h.gameObject);
+		}, 0.2f));
 	}
 
 	private IEnumerator CallActionDelayed( System.Action action, float time ) {
