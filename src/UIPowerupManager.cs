@@ -13,9 +13,11 @@ public class UIPowerupManager : MonoBehaviour
     void SetVisiblePowerups(List<Powerup> powerupList)
     {
         Transform powerupParent = transform.FindChild("PowerupMenuContainer");
-        // The array was sized in Awake from the default of 3 before this count is known, so a list
-        // longer than 3 overflows the array on the fourth item.
+        // The array was sized in Awake from the default of 3 before this count is known, so it is
+        // grown here when the list is longer.
         powerupsNo = powerupList.Count;
+        if (uiPowerups.Length < powerupsNo)
+            System.Array.Resize(ref uiPowerups, powerupsNo);
         for (int i = 0; i < powerupList.Count; i++)
         {
             if (powerupList[i] == null)
@@ -47,7 +49,7 @@ public class UIPowerupManager : MonoBehaviour
 
     public void UpdatePowerupCount()
     {
-        // powerupsNo can exceed the array length, hence the bounds check.
+        // The bounds check guards against powerupsNo exceeding the array length.
         for (int i = 0; i < powerupsNo; ++i)
         {
             if (i < uiPowerups.Length && uiPowerups[i] != null)
