@@ -35,12 +35,12 @@ public class UnlockLevel : UIInteractiveWindow
 		// Levels outside 1 to MAX_LEVELS are ignored, but the window still closes.
 		if(level > 0 && level <= UserData.MAX_LEVELS)
 		{
-			// The hidden-level limit is raised to the entered level, but only when such a limit is
+			// The hidden-level limit is raised past the entered level, but only when such a limit is
 			// set.
 			if(level >= UserData.Instance.GetFirstHiddenLevel()
 			   && UserData.Instance.GetFirstHiddenLevel() > 0)
 			{
-				int new_value = level;
+				int new_value = level + 1;
 				UserData.Instance.SetFirstHiddenLevel(new_value);
 				MainController.Instance.SetConfigValue("FirstHiddenLevel", "" + new_value);
 			}
