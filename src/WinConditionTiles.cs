@@ -47,9 +47,9 @@ public class WinConditionTiles : WinCondition
 
     public void OnTileSpawned(BoardObject t)
     {
-        // A NormalTile goal grows for any spawned type, not just normal, blinking or mystery
+        // A NormalTile goal grows for spawned normal, blinking or mystery
         // tiles.
-        if (tileType == typeof(NormalTile) || t.GetType() == tileType)
+        if ((tileType == typeof(NormalTile) && (t.GetType() == typeof(BlinkingTile) || t.GetType() == typeof(MysteryTile))) || t.GetType() == tileType)
         {
             if (tileColor == TileColors.None || (t is BaseTile && tileColor == (t as BaseTile).TileColor))
             {
