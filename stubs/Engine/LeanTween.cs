@@ -1,6 +1,6 @@
 // Plain stand-in for the LeanTween tweening plug-in, written for headless runs of the game's
 // scripts. It is not the plug-in's code: it was written from the names and call shapes the
-// scripts use (see shared/analysis/unity-api.md section 2.1).
+// scripts use.
 //
 // Tweens are advanced once per frame by Time.deltaTime from the Update of a hidden
 // "~LeanTween" GameObject (created on first use, kept with DontDestroyOnLoad). Delay, "from"

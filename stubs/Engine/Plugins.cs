@@ -1,10 +1,9 @@
 // Plain stand-ins for the social SDK (Facebook.Unity), the marketing SDK (Swrve,
 // Swrve.Messaging, SwrveComponent), the attribution SDK (Kochava) and a few namespaces the
 // scripts import, written for headless runs of the game's scripts. None of this is the
-// plug-ins' code: it was written from the names and call shapes the scripts use (see
-// shared/analysis/unity-api.md sections 2.3-2.7). Nothing here touches the network or returns
-// canned data: the social SDK is never logged in and every request it gets fails with
-// Error == "not available", one log line each.
+// plug-ins' code: it was written from the names and call shapes the scripts use. Nothing here
+// touches the network or returns canned data: the social SDK is never logged in and every
+// request it gets fails with Error == "not available", one log line each.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

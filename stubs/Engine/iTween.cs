@@ -1,6 +1,6 @@
 // Plain stand-in for the iTween tweening plug-in, written for headless runs of the game's
 // scripts. It is not the plug-in's code: it was written from the names and call shapes the
-// scripts use (see shared/analysis/unity-api.md section 2.2).
+// scripts use.
 //
 // Every call adds an iTween component to the target GameObject. Its Update advances the tween
 // by Time.deltaTime with easing (default easeOutExpo, default time 1 s); at the end it sets the
