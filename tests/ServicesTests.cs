@@ -39,19 +39,19 @@ public class ServicesTests
         GlobalVars.liveReplenishTimeSeconds = 1;
         try
         {
-            UserData lives = UserData.Instance;
-            lives.AddLives(GlobalVars.maxLives, false, false);
-            Assert.Equal(GlobalVars.maxLives, lives.GetLives());
-            lives.AddLives(-2, false, false);
+            UserData user = UserData.Instance;
+            user.AddLives(GlobalVars.maxLives, false, false);
+            Assert.Equal(GlobalVars.maxLives, user.GetLives());
+            user.AddLives(-2, false, false);
             Thread.Sleep(1100);
-            lives.UpdateLives();
-            Assert.Equal(GlobalVars.maxLives - 1, lives.GetLives());
+            user.UpdateLives();
+            Assert.Equal(GlobalVars.maxLives - 1, user.GetLives());
 
-            lives.AddLives(3, false, false);
-            Assert.Equal(GlobalVars.maxLives, lives.GetLives());
-            lives.AddLives(3, true, false);
-            Assert.Equal(GlobalVars.maxLives + 3, lives.GetLives());
-            lives.AddLives(-GlobalVars.maxLives - 3, false, false);
+            user.AddLives(3, false, false);
+            Assert.Equal(GlobalVars.maxLives, user.GetLives());
+            user.AddLives(3, true, false);
+            Assert.Equal(GlobalVars.maxLives + 3, user.GetLives());
+            user.AddLives(-GlobalVars.maxLives - 3, false, false);
         }
         finally
         {

@@ -656,8 +656,7 @@ namespace UnityEngine
 
         public static Collider2D OverlapPoint(Vector2 point)
         {
-            RaycastHit2D hit = Raycast(point, Vector2.zero, 0f);
-            return hit.collider;
+            return Raycast(point, Vector2.zero, 0f).collider;
         }
     }
 }

@@ -387,29 +387,25 @@ public class LeanTween : MonoBehaviour
     /// <summary>Fades the object's colour alpha to <paramref name="to"/>.</summary>
     public static LTDescr alpha(GameObject gameObject, float to, float time)
     {
-        var d = new LTDescr(gameObject, LTDescr.Kind.Alpha, time) { toF = to };
-        return Add(d);
+        return Add(new LTDescr(gameObject, LTDescr.Kind.Alpha, time) { toF = to });
     }
 
     /// <summary>Tweens the object's colour (sprite colour, else material colour) to <paramref name="to"/>.</summary>
     public static LTDescr color(GameObject gameObject, Color to, float time)
     {
-        var d = new LTDescr(gameObject, LTDescr.Kind.Color, time) { toC = to };
-        return Add(d);
+        return Add(new LTDescr(gameObject, LTDescr.Kind.Color, time) { toC = to });
     }
 
     /// <summary>Tweens localScale.</summary>
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
-        var d = new LTDescr(gameObject, LTDescr.Kind.Scale, time) { toV = to };
-        return Add(d);
+        return Add(new LTDescr(gameObject, LTDescr.Kind.Scale, time) { toV = to });
     }
 
     /// <summary>Tweens the world position.</summary>
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
-        var d = new LTDescr(gameObject, LTDescr.Kind.Move, time) { toV = to };
-        return Add(d);
+        return Add(new LTDescr(gameObject, LTDescr.Kind.Move, time) { toV = to });
     }
 
     /// <summary>
@@ -428,8 +424,7 @@ public class LeanTween : MonoBehaviour
     /// <summary>Tweens the local position.</summary>
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
-        var d = new LTDescr(gameObject, LTDescr.Kind.MoveLocal, time) { toV = to };
-        return Add(d);
+        return Add(new LTDescr(gameObject, LTDescr.Kind.MoveLocal, time) { toV = to });
     }
 
     /// <summary>
@@ -577,8 +572,7 @@ public class LeanTween : MonoBehaviour
                 if (!d.Tick(dt))
                     continue;
                 d.removed = true;
-                Action done = d.onComplete;
-                done?.Invoke();
+                d.onComplete?.Invoke();
             }
         }
         finally
@@ -601,7 +595,7 @@ public class LeanTween : MonoBehaviour
         TextMesh tm = go.GetComponent<TextMesh>();
         if (tm != null)
             return tm.color;
-        return new Color(1f, 1f, 1f, 1f);
+        return Color.white;
     }
 
     internal static void WriteAlpha(GameObject go, float a)
@@ -871,7 +865,7 @@ internal static class PluginTweenMath
         {
             var list = new List<Vector3>(points ?? new Vector3[0]);
             if (list.Count == 0)
-                list.Add(new Vector3(0f, 0f, 0f));
+                list.Add(Vector3.zero);
             while (list.Count < 4 || list.Count % 4 != 0)
                 list.Add(list[list.Count - 1]);
             return new Path(list.ToArray(), true, list.Count / 4, false);
@@ -882,7 +876,7 @@ internal static class PluginTweenMath
         {
             var list = new List<Vector3>(points ?? new Vector3[0]);
             if (list.Count == 0)
-                list.Add(new Vector3(0f, 0f, 0f));
+                list.Add(Vector3.zero);
             if (list.Count < 4)
             {
                 // Too short to hold control points: repeat the ends so the curve runs through all.
@@ -899,7 +893,7 @@ internal static class PluginTweenMath
         {
             var list = new List<Vector3>(points);
             if (list.Count == 0)
-                list.Add(new Vector3(0f, 0f, 0f));
+                list.Add(Vector3.zero);
             if (list.Count == 1)
                 list.Add(list[0]);
             Vector3 first = Sub(Mul(list[0], 2f), list[1]);

@@ -2684,8 +2684,7 @@ namespace UnityEngine
             if (index < 0 || index >= m_Keys.Count)
                 throw new ArgumentException("Index out of bounds.");
             m_Keys.RemoveAt(index);
-            int result = AddKey(key);
-            return result;
+            return AddKey(key);
         }
 
         public void RemoveKey(int index)

@@ -263,8 +263,7 @@ public class SwrveComponent : MonoBehaviour
             {
                 var host = new GameObject("SwrveComponent");
                 DontDestroyOnLoad(host);
-                SwrveComponent created = host.AddComponent<SwrveComponent>();
-                s_instance = created;
+                s_instance = host.AddComponent<SwrveComponent>();
             }
             return s_instance;
         }
