@@ -108,7 +108,7 @@ public class ButterflyTrail : MonoBehaviour
 
         dropEmitter.enableEmission = true;
         dropEmitter.startLifetime = travelTime;
-        var tween = LeanTween.move(gameObject, target, travelTime).
+        LeanTween.move(gameObject, target, travelTime).
             setOnUpdate((t) => { OnTweenUpdate(t); }).
             setOnComplete(() => { OnTweenFinished(); }
                           );

@@ -61,8 +61,6 @@ public class DeerTile : NormalTile
 		animator.SetTrigger("run");
 		while ((nextTile == null || nextTile is BlockerTile || nextTile.attachedEffect != null) && !(nextTile is TrappedTile))
 		{
-			BaseTile nextSlotTile = board.TileAt(nextSlot);
-			
 			Vector3 newPos = ScreenPosition(nextSlot.row, nextSlot.col);
 			// Faces the stag along a move only when it stays on the same row.
 			if (newPos.y == transform.localPosition.y)

@@ -130,7 +130,7 @@ public class DynamicSale : UIInteractiveWindow
             // The displayed old price is a multiple of the real one that drops 14 points per
             // stage: stage 1 gives 1.60, stage 2 gives 1.46, stage 4 gives 1.18. For example 4.99
             // at stage 1 gives 7.984, floored to 7.00.
-            float salePriceValue = (float)(160.0f - (saleStage - 1) * 14.0f) / 100.0f; // 1.6 -> 1.18
+            float salePriceValue = (160.0f - (saleStage - 1) * 14.0f) / 100.0f; // 1.6 -> 1.18
             salePriceValue *= priceValueFloat;
             // Floor removes the cents, so the old price always ends in ".00".
             salePriceValue = Mathf.Floor(salePriceValue);
@@ -214,12 +214,6 @@ protected override void Update()
             var currentTime = DateTime.Now.Ticks;
             var diffTicks = flash.end_time - currentTime;
             TimeSpan diff = new TimeSpan(diffTicks);
-
-            int hour = diff.Hours;
-            if (diff.Days > 0)
-            {
-                hour += diff.Days * 24;
-            }
 
             // Once the sale has expired, the buy button is faded out a single time and the timer
             // stays at zero.

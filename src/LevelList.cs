@@ -18,9 +18,9 @@ public class LevelList : MonoBehaviour
     public LevelIcon iconToUnlock;
 
     private Vector3 lineCurPos;
-    public List<LevelIcon> icons = new List<LevelIcon>(710);
+    public List<LevelIcon> icons = new List<LevelIcon>(UserData.MAX_LEVELS);
     public GameObject unlockParticlePrefab;
-    private List<GameObject> playerAvatars = new List<GameObject>(710);
+    private List<GameObject> playerAvatars = new List<GameObject>(UserData.MAX_LEVELS);
     public int numStars;
     public GameObject progressAvatar;
     public GameObject unlockParticle;
@@ -90,7 +90,7 @@ public class LevelList : MonoBehaviour
         });   
 
 		for (int i = 0; i < levelCount; i++) {
-			LevelIcon icon = icons[i] as LevelIcon;
+			LevelIcon icon = icons[i];
             GameObject avatar = Instantiate(playerAvatarPrefab, icon.transform.position, Quaternion.identity) as GameObject;
             avatar.transform.parent = gameObject.transform;
             avatar.transform.localPosition = new Vector3(icon.transform.localPosition.x, icon.transform.localPosition.y + PROGRESS_AVATAR_Y_OFFSET, icon.transform.localPosition.z - 5.11f);
@@ -253,7 +253,7 @@ public class LevelList : MonoBehaviour
                         return;
                     }
 
-                    iconToUnlock = icons[icon_index] as LevelIcon;
+                    iconToUnlock = icons[icon_index];
                     if (icon_index > 0)
                     {
                         // The avatar starts on the previous icon so that UnlockLevelAnim can walk
@@ -382,7 +382,7 @@ public class LevelList : MonoBehaviour
     {
         for (int i = 0; i < icons.Count; i++)
         {
-            LevelIcon icon = icons[i] as LevelIcon;
+            LevelIcon icon = icons[i];
             if (icon.numStars == 0)
             {
                 icon.SetStarSprite(null);
@@ -430,7 +430,7 @@ public class LevelList : MonoBehaviour
 
         if (iconToUnlock == null)
         {
-		    iconToUnlock = icons[icon_index] as LevelIcon;
+		    iconToUnlock = icons[icon_index];
         }
 
 		do

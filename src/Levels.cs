@@ -99,7 +99,7 @@ public class Levels : MonoBehaviour {
             // prefab.
             if (UserData.Instance.GetLevelsStage() == UserData.LevelStage.EndlessSaga && transform.root.name == "EndlessSagaScreenLogic")
             {
-                ActiveChapter = gameObject as GameObject;
+                ActiveChapter = gameObject;
             }
             else
                 ActiveChapter = Instantiate(ChapterList[chapter], transform.position, Quaternion.identity) as GameObject;
@@ -195,7 +195,7 @@ public class Levels : MonoBehaviour {
 	}
 
 	public LevelList GetLevelList(){
-		return (LevelList) ActiveChapter.transform.FindChild("ChapterLevels").GetComponent<LevelList>();
+		return ActiveChapter.transform.FindChild("ChapterLevels").GetComponent<LevelList>();
 	}
 
 	void OnDestroy()

@@ -75,7 +75,7 @@ public class LineDestroyEffect : TileEffect
 	{
 		// The integer Random.Range excludes its upper bound, so the result is 0 or 1 and each
 		// direction gets a 50% chance.
-		if (UnityEngine.Random.Range((int)0, (int)2) == 0) {
+		if (UnityEngine.Random.Range(0, 2) == 0) {
 			SetDirections (false, true);
 				} else {
 					SetDirections (true, false);
@@ -311,7 +311,7 @@ public class LineDestroyEffect : TileEffect
 		for(int i = 0; i < max; i++)
 		{
 			
-			Vector3 newTrailPos = (Vector3)(Vector2)ScreenPosition(r, c) + Vector3.back;
+			Vector3 newTrailPos = (Vector3)ScreenPosition(r, c) + Vector3.back;
 			// The trail only moves once the previous cell was valid, so the first step leaves it
 			// at the spawn point.
 			if (board.ValidTilePos(r-dr, c-dc))

@@ -220,19 +220,19 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 
 			// Tints every sprite, skinned and plain mesh under the icon: white when available,
 			// dark gray (0.25) when not.
-			SpriteRenderer[] sprites = icon.GetComponentsInChildren<SpriteRenderer>() as SpriteRenderer[];
+			SpriteRenderer[] sprites = icon.GetComponentsInChildren<SpriteRenderer>();
 			for (int i = 0; i < sprites.Length; ++i)
 			{
 				sprites[i].color = Color.white;
 			}
 
-			SkinnedMeshRenderer[] skinneds = icon.GetComponentsInChildren<SkinnedMeshRenderer>() as SkinnedMeshRenderer[];
+			SkinnedMeshRenderer[] skinneds = icon.GetComponentsInChildren<SkinnedMeshRenderer>();
 			for (int i = 0; i < skinneds.Length; ++i)
 			{
 				skinneds[i].GetComponent<Renderer>().material.color = Color.white;
 			}
 
-			MeshRenderer[] meshes = icon.GetComponentsInChildren<MeshRenderer>() as MeshRenderer[];
+			MeshRenderer[] meshes = icon.GetComponentsInChildren<MeshRenderer>();
 			for (int i = 0; i < meshes.Length; ++i)
 			{
 				meshes[i].GetComponent<Renderer>().material.color = Color.white;
@@ -256,19 +256,19 @@ public class MousePowerUpDualStateButton : UIDualStateButton
 			
 			icon.SetActive(false);
 
-			SpriteRenderer[] sprites = icon.GetComponentsInChildren<SpriteRenderer>() as SpriteRenderer[];
+			SpriteRenderer[] sprites = icon.GetComponentsInChildren<SpriteRenderer>();
 			for (int i = 0; i < sprites.Length; ++i)
 			{
 				sprites[i].color = new Color(0.25f, 0.25f, 0.25f, 1.0f);
 			}
 			
-			SkinnedMeshRenderer[] skinneds = icon.GetComponentsInChildren<SkinnedMeshRenderer>() as SkinnedMeshRenderer[];
+			SkinnedMeshRenderer[] skinneds = icon.GetComponentsInChildren<SkinnedMeshRenderer>();
 			for (int i = 0; i < skinneds.Length; ++i)
 			{
 				skinneds[i].GetComponent<Renderer>().material.color =  new Color(0.25f, 0.25f, 0.25f, 1.0f); 
 			}
 			
-			MeshRenderer[] meshes = icon.GetComponentsInChildren<MeshRenderer>() as MeshRenderer[];
+			MeshRenderer[] meshes = icon.GetComponentsInChildren<MeshRenderer>();
 			for (int i = 0; i < meshes.Length; ++i)
 			{
 				meshes[i].GetComponent<Renderer>().material.color = new Color(0.25f, 0.25f, 0.25f, 1.0f); 

@@ -380,7 +380,7 @@ public class SpinWheelStage2 : UIInteractiveWindow
 		defaultButton.gameObject.SetActive( true );
 		TextMesh t = defaultButton.GetComponentInChildren<TextMesh>();
 		if (t != null)
-			t.text = (string)s;
+			t.text = s;
 	}
 
 	int _fairyDustWon = 0;
@@ -1645,7 +1645,7 @@ public class SpinWheelStage2 : UIInteractiveWindow
 					dustButton.GetComponent<Anchor>().offset.y = -3f;
 				}
 				return;
-			}, 0, false, dustNeeded, true, true);
+			}, StoreMenu.TAB_DUST, false, dustNeeded, true, true);
 			
 			storeOriginalPos = store.transform.position;
 			// The store is pushed 70 units toward the camera to sit above this window. Its

@@ -30,7 +30,7 @@ public class TemporarySubstitutionEffect : TileEffect
 	public void SetRandomDir()
 	{
 		
-		if (UnityEngine.Random.Range((int)0, (int)2) == 0) {
+		if (UnityEngine.Random.Range(0, 2) == 0) {
 			SetDirections (false, true);
 				} else {
 					SetDirections (true, false);

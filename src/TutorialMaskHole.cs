@@ -48,7 +48,7 @@ public class TutorialMaskHole : MonoBehaviour
 		{
 			// Empty text meshes are skipped so they do not stretch the box.
 			if(text_meshes[i].text == string.Empty) continue;
-			var bounds = ((Component)text_meshes[i]).GetComponent<Renderer>().bounds;
+			var bounds = text_meshes[i].GetComponent<Renderer>().bounds;
 			
 			if(bounds.min.y < minPoint.y)
 			{
@@ -75,13 +75,13 @@ public class TutorialMaskHole : MonoBehaviour
 			if(sprites[i].sprite == null) continue; //a key of our check, shadow doesn't have a sprite stored in a map
 			// Pointer decorations are excluded so the glow, arrow and hand do not enlarge the
 			// hole.
-			if(((Component)sprites[i]).gameObject.name == "Glow1") continue;
-			if(((Component)sprites[i]).gameObject.name == "Glow2") continue;
-			if(((Component)sprites[i]).gameObject.name == "Arrow") continue;
-			if(((Component)sprites[i]).gameObject.name.StartsWith("TutorialHand")) continue;
+			if(sprites[i].gameObject.name == "Glow1") continue;
+			if(sprites[i].gameObject.name == "Glow2") continue;
+			if(sprites[i].gameObject.name == "Arrow") continue;
+			if(sprites[i].gameObject.name.StartsWith("TutorialHand")) continue;
 			
 			//检测遮罩大小
-			var bounds = ((Component)sprites[i]).GetComponent<Renderer>().bounds;
+			var bounds = sprites[i].GetComponent<Renderer>().bounds;
 			
 			if(bounds.min.y < minPoint.y)
 			{
