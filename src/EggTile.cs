@@ -32,7 +32,7 @@ public class EggTile : NormalTile
 		{
 			t = baseBoard.SpawnTile<ColorBombTile>(GridPos.row, GridPos.col, TileColors.None, true);
 			++currentLevel.generatedColorBombPowerup;
-			GPGManager.Instance.UpdateLocalAchievement(5, 1);
+			GPGManager.Instance.UpdateLocalAchievement((int)UIAchievementPopup.Achievement.COLOR_BOMB_MAKER, 1);
 		}
 		else
 		{

@@ -150,7 +150,7 @@ public class EndlessSagaSale : UIInteractiveWindow
                             return;
                         }
 
-                        var storeMenu = Singleton<UIManager>.Instance.ShowStoreMenu(null, 0, false, price, true, true);
+                        var storeMenu = Singleton<UIManager>.Instance.ShowStoreMenu(null, StoreMenu.TAB_DUST, false, price, true, true);
                         if (storeMenu != null)
                             storeMenu.must_have_product = p.product;
                     }));

@@ -154,7 +154,7 @@ public class LevelFailedAnniversary : UIInteractiveWindow
                     Analytics.LogGameActionStoreLaunch("postgame");
                     // Passing dust_needed lets the store open for the amount this continue costs;
                     // store_opened makes UpdateBuy finish the purchase once the balance is enough.
-                    StoreMenu store = UIManager.Instance.ShowStoreMenu(null, 0, false, dust_needed, true, true);
+                    StoreMenu store = UIManager.Instance.ShowStoreMenu(null, StoreMenu.TAB_DUST, false, dust_needed, true, true);
                     if (store != null)
                     {
                         store.dustCounter = dustCounter;

@@ -1285,7 +1285,7 @@ public class SagaScreen : SagaScreenBase
         // Only a player whose highest unlocked level across maps is above 710 gets the endless map
         // flagged as unlocked here; the check runs before the throttle, so it applies even on
         // dropped presses.
-        if (UserData.Instance.getMaxLastLevelUnlocked() > 710)
+        if (UserData.Instance.getMaxLastLevelUnlocked() > UserData.MAX_LEVELS)
         {
             UserData.Instance.SetEndlessSagaMapUnlocked(true);
         }

@@ -963,7 +963,7 @@ public abstract class SagaScreenBase : MonoBehaviour
             StoreMenu storeMenu = Singleton<UIManager>.Instance.ShowStoreMenu(delegate () {
                 isLoading = false;
                 menu.SendToBackStoreButton();
-            }, 0);
+            }, StoreMenu.TAB_DUST);
             // If the store cannot open, the loading state and button order are undone here,
             // because the close callback will never run.
             if (storeMenu != null)

@@ -293,7 +293,7 @@ public class StoreButton : UITextButton
 							store.must_have_dust = price;
 							store.must_have_product = product;
 						}
-					}, 0, false, price);
+					}, StoreMenu.TAB_DUST, false, price);
 					
 					if (newUI != null)
 					{

@@ -471,32 +471,32 @@ public class StorePowerUpMenu : UIInteractiveWindow
 		switch(powerupId)
 		{
 		case Powerup.Types.AddMoves:
-			return 6;
+			return StoreMenu.TAB_MOVES;
 		case Powerup.Types.AddTime:
-			return 1;
+			return StoreMenu.TAB_BUNDLES;
 		case Powerup.Types.Gus:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.Jacqueline:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.Matilda:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.Teddy:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.WishMagicTile:
-			return 4;
+			return StoreMenu.TAB_WISH_MAGIC;
 		case Powerup.Types.ButterflyTile:
-			return 5;
+			return StoreMenu.TAB_BUTTERLY;
 			
 		case Powerup.Types.Sword:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.CoatOfArms:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.Arrows:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case Powerup.Types.Pumpkin:
-			return 3;
+			return StoreMenu.TAB_MICE;
 		default:
-			return 1;
+			return StoreMenu.TAB_BUNDLES;
 		}
 	}
 
@@ -566,24 +566,24 @@ public class StorePowerUpMenu : UIInteractiveWindow
 		switch(tab_name)
 		{
 		case "lives":
-			return 2;
+			return StoreMenu.TAB_LIVES;
 		case "mice":
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case "wands":
-			return 4;
+			return StoreMenu.TAB_WISH_MAGIC;
 		case "butterflies":
-			return 5;
+			return StoreMenu.TAB_BUTTERLY;
 		case "moves":
-			return 6;
+			return StoreMenu.TAB_MOVES;
 		case "submenu":
-			return 7;
+			return StoreMenu.TAB_SUBMENU;
 		case "bundles":
-			return 1;
+			return StoreMenu.TAB_BUNDLES;
 		case "dust":
-			return 0;
+			return StoreMenu.TAB_DUST;
 		default:
 				//return the lives tab, so if it goes wrong we scoll over lives
-			return 2;
+			return StoreMenu.TAB_LIVES;
 		}
 	}
 

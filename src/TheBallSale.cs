@@ -163,7 +163,7 @@ public class TheBallSale : UIInteractiveWindow
 						return;
 					}
 
-					StoreMenu store_menu = Singleton<UIManager>.Instance.ShowStoreMenu(null, 0, false, dustPrice);
+					StoreMenu store_menu = Singleton<UIManager>.Instance.ShowStoreMenu(null, StoreMenu.TAB_DUST, false, dustPrice);
 					if(store_menu != null)
 					{
 						// The store menu grants this product after the player has bought enough

@@ -19,8 +19,7 @@ public class UIAchievementPopup : MonoBehaviour
 		STAR_COLLECTOR = 1,
 
 		/// <summary>
-		/// Advanced when an egg hatches into a colour bomb; EggTile passes its value, 5, as a plain
-		/// int.
+		/// Advanced when an egg hatches into a colour bomb.
 		/// </summary>
 		COLOR_BOMB_MAKER = 5,
 	}

@@ -311,10 +311,10 @@ public class UIManager : Singleton<UIManager>
         window.gameObject.layer = LayerMask.NameToLayer(layer);
         // The layer is applied to every descendant, inactive ones included, so the whole message
         // renders on the camera for that layer.
-        foreach (Transform variable in window.GetComponentsInChildren<Transform>(true))
+        foreach (Transform child in window.GetComponentsInChildren<Transform>(true))
         {
-            if (variable == null) continue;
-            variable.gameObject.layer = LayerMask.NameToLayer(layer);
+            if (child == null) continue;
+            child.gameObject.layer = LayerMask.NameToLayer(layer);
         }
         // A force_z of 0 means keep the spawn z; any other value overrides it.
         if (force_z != 0) window.gameObject.transform.position = new Vector3(window.gameObject.transform.position.x, window.gameObject.transform.position.y, force_z);
@@ -326,10 +326,10 @@ public class UIManager : Singleton<UIManager>
         window.SetText(text);
         if (null != action) window.OnWindowClosed += action;
         window.gameObject.layer = LayerMask.NameToLayer(layer);
-        foreach (Transform variable in window.GetComponentsInChildren<Transform>(true))
+        foreach (Transform child in window.GetComponentsInChildren<Transform>(true))
         {
-            if (variable == null) continue;
-            variable.gameObject.layer = LayerMask.NameToLayer(layer);
+            if (child == null) continue;
+            child.gameObject.layer = LayerMask.NameToLayer(layer);
         }
         if (force_z != 0) window.gameObject.transform.position = new Vector3(window.gameObject.transform.position.x, window.gameObject.transform.position.y, force_z);
     }
@@ -340,10 +340,10 @@ public class UIManager : Singleton<UIManager>
         window.SetText(text);
         if (null != action) window.OnWindowClosed += action;
         window.gameObject.layer = LayerMask.NameToLayer(layer);
-        foreach (Transform variable in window.GetComponentsInChildren<Transform>(true))
+        foreach (Transform child in window.GetComponentsInChildren<Transform>(true))
         {
-            if(variable==null) continue;
-            variable.gameObject.layer = LayerMask.NameToLayer(layer);
+            if(child==null) continue;
+            child.gameObject.layer = LayerMask.NameToLayer(layer);
         }
         if (force_z!=0) window.gameObject.transform.position = new Vector3(window.gameObject.transform.position.x, window.gameObject.transform.position.y, force_z);
     }
@@ -357,10 +357,10 @@ public class UIManager : Singleton<UIManager>
         window.SetText(text);
         if (null != action) window.OnWindowClosed += action;
         window.gameObject.layer = LayerMask.NameToLayer(layer);
-        foreach (Transform variable in window.GetComponentsInChildren<Transform>(true))
+        foreach (Transform child in window.GetComponentsInChildren<Transform>(true))
         {
-            if (variable == null) continue;
-            variable.gameObject.layer = LayerMask.NameToLayer(layer);
+            if (child == null) continue;
+            child.gameObject.layer = LayerMask.NameToLayer(layer);
         }
     }
 
@@ -605,7 +605,7 @@ public class UIManager : Singleton<UIManager>
 
 
         // The endless sale is skipped once the highest unlocked level is above 710.
-        if (promo.product == InAppPurchase.Product.endlessPackage && UserData.Instance.getMaxLastLevelUnlocked() <= 710)
+        if (promo.product == InAppPurchase.Product.endlessPackage && UserData.Instance.getMaxLastLevelUnlocked() <= UserData.MAX_LEVELS)
         {
             EndlessSagaSale window = CreateWindow<EndlessSagaSale>();
 

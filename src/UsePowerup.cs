@@ -336,7 +336,7 @@ public class UsePowerup : UIInteractiveWindow {
 					{
 						Analytics.LogGameActionStoreLaunch("postgame");
 						// The price is passed along so the store can show how much dust is needed.
-						StoreMenu store_menu = Singleton<UIManager>.Instance.ShowStoreMenu(null, 0, false, dust_needed);
+						StoreMenu store_menu = Singleton<UIManager>.Instance.ShowStoreMenu(null, StoreMenu.TAB_DUST, false, dust_needed);
 						if(store_menu != null)
 						{
 							store_menu.must_have_product = InAppPurchase.Product.invalid;
