@@ -44,29 +44,27 @@ public class About : UIScrollableText
         links[1].OnPress += OpenTerms;
         links[2].OnPress += OpenPrivacy;
         links[3].OnPress += OpenCytera;
-        // num is the vertical gap between stacked elements; num2 shifts the first element down
+        // gap is the vertical gap between stacked elements; firstOffset shifts the first element down
         // from its placed local position.
-        float num = 1f;
-        float num2 = -3.5f;
-        float x = elements[0].transform.localPosition.x;
-        Vector3 localPosition2 = elements[0].transform.localPosition;
-        elements[0].transform.localPosition = new Vector3(x, localPosition2.y + num2, elements[0].transform.localPosition.z);
-        // num3 is the cursor: the bottom edge of the previous element in world space, then moved
-        // down by the gap.
-        float num3 = elements[0].transform.position.y - elements[0].GetComponent<Renderer>().bounds.extents.y;
-        num3 -= num;
+        float gap = 1f;
+        float firstOffset = -3.5f;
+        Vector3 firstPos = elements[0].transform.localPosition;
+        elements[0].transform.localPosition = new Vector3(firstPos.x, firstPos.y + firstOffset, firstPos.z);
+        // cursor is the bottom edge of the previous element in world space, then moved down by the
+        // gap.
+        float cursor = elements[0].transform.position.y - elements[0].GetComponent<Renderer>().bounds.extents.y;
+        cursor -= gap;
         // Each element is centered half its height below the cursor, then the cursor drops by its
         // full height plus the gap. Example: cursor 0, height 2, gap 1 puts the center at -1 and
         // the next cursor at -3. Every element needs a Renderer or GetComponent returns null and
         // this throws.
         for (int i = 1; i < elements.Length; i++)
         {
-            float num4 = num3 - elements[i].GetComponent<Renderer>().bounds.extents.y;
-            float x2 = elements[i].transform.position.x;
-            Vector3 position2 = elements[i].transform.position;
-            elements[i].transform.position = new Vector3(x2, num4, position2.z);
-            num3 -= elements[i].GetComponent<Renderer>().bounds.size.y;
-            num3 -= num;
+            float centerY = cursor - elements[i].GetComponent<Renderer>().bounds.extents.y;
+            Vector3 position = elements[i].transform.position;
+            elements[i].transform.position = new Vector3(position.x, centerY, position.z);
+            cursor -= elements[i].GetComponent<Renderer>().bounds.size.y;
+            cursor -= gap;
         }
     }
 
@@ -78,39 +76,39 @@ public class About : UIScrollableText
     {
         // Both extremes start at the container's own y, so the result is never negative and an
         // empty container gives 0.
-        float num = textContainer.transform.position.y;
-        float num2 = textContainer.transform.position.y;
-        TextMesh[] componentsInChildren = textContainer.GetComponentsInChildren<TextMesh>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        float top = textContainer.transform.position.y;
+        float bottom = textContainer.transform.position.y;
+        TextMesh[] textMeshes = textContainer.GetComponentsInChildren<TextMesh>();
+        for (int i = 0; i < textMeshes.Length; i++)
         {
-            Bounds bounds = componentsInChildren[i].GetComponent<Renderer>().bounds;
-            if (componentsInChildren[i].gameObject.transform.position.y + bounds.size.y / 2f > num)
+            Bounds bounds = textMeshes[i].GetComponent<Renderer>().bounds;
+            if (textMeshes[i].gameObject.transform.position.y + bounds.size.y / 2f > top)
             {
-                num = componentsInChildren[i].gameObject.transform.position.y + bounds.size.y / 2f;
+                top = textMeshes[i].gameObject.transform.position.y + bounds.size.y / 2f;
             }
 
-            if (componentsInChildren[i].gameObject.transform.position.y - bounds.size.y / 2f < num2)
+            if (textMeshes[i].gameObject.transform.position.y - bounds.size.y / 2f < bottom)
             {
-                num2 = componentsInChildren[i].gameObject.transform.position.y - bounds.size.y / 2f;
+                bottom = textMeshes[i].gameObject.transform.position.y - bounds.size.y / 2f;
             }
         }
 
-        SpriteRenderer[] componentsInChildren2 = textContainer.GetComponentsInChildren<SpriteRenderer>();
-        for (int j = 0; j < componentsInChildren2.Length; j++)
+        SpriteRenderer[] sprites = textContainer.GetComponentsInChildren<SpriteRenderer>();
+        for (int j = 0; j < sprites.Length; j++)
         {
-            Bounds bounds2 = componentsInChildren2[j].GetComponent<Renderer>().bounds;
-            if (componentsInChildren2[j].gameObject.transform.position.y + bounds2.size.y / 2f > num)
+            Bounds bounds2 = sprites[j].GetComponent<Renderer>().bounds;
+            if (sprites[j].gameObject.transform.position.y + bounds2.size.y / 2f > top)
             {
-                num = componentsInChildren2[j].gameObject.transform.position.y + bounds2.size.y / 2f;
+                top = sprites[j].gameObject.transform.position.y + bounds2.size.y / 2f;
             }
 
-            if (componentsInChildren2[j].gameObject.transform.position.y - bounds2.size.y / 2f < num2)
+            if (sprites[j].gameObject.transform.position.y - bounds2.size.y / 2f < bottom)
             {
-                num2 = componentsInChildren2[j].gameObject.transform.position.y - bounds2.size.y / 2f;
+                bottom = sprites[j].gameObject.transform.position.y - bounds2.size.y / 2f;
             }
         }
 
-        return num - num2;
+        return top - bottom;
     }
 
 
@@ -120,53 +118,53 @@ public class About : UIScrollableText
     /// </summary>
     private string GetSupportURL()
     {
-        string text = Locale.DetectLocale();
-        if (text.StartsWith("ru"))
+        string locale = Locale.DetectLocale();
+        if (locale.StartsWith("ru"))
         {
             return "https://help.publisher.example/ru/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("fr"))
+        if (locale.StartsWith("fr"))
         {
             return "https://help.publisher.example/fr/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("it"))
+        if (locale.StartsWith("it"))
         {
             return "https://help.publisher.example/it/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("de"))
+        if (locale.StartsWith("de"))
         {
             return "https://help.publisher.example/de/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("es"))
+        if (locale.StartsWith("es"))
         {
             return "https://help.publisher.example/es/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("ja"))
+        if (locale.StartsWith("ja"))
         {
             return "https://help.publisher.example/ja/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("ko"))
+        if (locale.StartsWith("ko"))
         {
             return "https://help.publisher.example/ko/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("zh_TW"))
+        if (locale.StartsWith("zh_TW"))
         {
             return "https://help.publisher.example/zh_TW/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("zh_CN"))
+        if (locale.StartsWith("zh_CN"))
         {
             return "https://help.publisher.example/zh_CN/Games/Cinderella-Free-Fall";
         }
 
-        if (text.StartsWith("pt"))
+        if (locale.StartsWith("pt"))
         {
             return "https://help.publisher.example/pt_BR/Games/Cinderella-Free-Fall";
         }
@@ -180,53 +178,53 @@ public class About : UIScrollableText
     /// </summary>
     private string GetTermsURL()
     {
-        string text = Locale.DetectLocale();
-        if (text.StartsWith("ru"))
+        string locale = Locale.DetectLocale();
+        if (locale.StartsWith("ru"))
         {
             return "https://terms.publisher.example/russian";
         }
 
-        if (text.StartsWith("it"))
+        if (locale.StartsWith("it"))
         {
             return "https://terms.publisher.example/italian";
         }
 
-        if (text.StartsWith("es"))
+        if (locale.StartsWith("es"))
         {
             return "https://terms.publisher.example/spanish-latin-american";
         }
 
-        if (text.StartsWith("fr"))
+        if (locale.StartsWith("fr"))
         {
             return "https://terms.publisher.example/french";
         }
 
-        if (text.StartsWith("pt"))
+        if (locale.StartsWith("pt"))
         {
             return "https://terms.publisher.example/brazilian-portuguese/";
         }
 
-        if (text.StartsWith("de"))
+        if (locale.StartsWith("de"))
         {
             return "https://terms.publisher.example/german";
         }
 
-        if (text.StartsWith("ja"))
+        if (locale.StartsWith("ja"))
         {
             return "https://terms.publisher.example/japanese";
         }
 
-        if (text.StartsWith("zh_TW"))
+        if (locale.StartsWith("zh_TW"))
         {
             return "https://terms.publisher.example/chinese-traditional-taiwan";
         }
 
-        if (text.StartsWith("zh_CN"))
+        if (locale.StartsWith("zh_CN"))
         {
             return "https://terms.publisher.example/chinese-simplified";
         }
 
-        if (text.StartsWith("ko"))
+        if (locale.StartsWith("ko"))
         {
             return "https://terms.publisher.example/korean";
         }
@@ -236,53 +234,53 @@ public class About : UIScrollableText
 
     private string GetPrivacyURL()
     {
-        string text = Locale.DetectLocale();
-        if (text.StartsWith("ru"))
+        string locale = Locale.DetectLocale();
+        if (locale.StartsWith("ru"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/russian";
         }
 
-        if (text.StartsWith("it"))
+        if (locale.StartsWith("it"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/italian";
         }
 
-        if (text.StartsWith("es"))
+        if (locale.StartsWith("es"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/spanish-latin-american";
         }
 
-        if (text.StartsWith("fr"))
+        if (locale.StartsWith("fr"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/french";
         }
 
-        if (text.StartsWith("pt"))
+        if (locale.StartsWith("pt"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/brazilian-portuguese/";
         }
 
-        if (text.StartsWith("de"))
+        if (locale.StartsWith("de"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/german";
         }
 
-        if (text.StartsWith("ja"))
+        if (locale.StartsWith("ja"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/japanese";
         }
 
-        if (text.StartsWith("zh_TW"))
+        if (locale.StartsWith("zh_TW"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/chinese-traditional-taiwan";
         }
 
-        if (text.StartsWith("zh_CN"))
+        if (locale.StartsWith("zh_CN"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/chinese-simplified";
         }
 
-        if (text.StartsWith("ko"))
+        if (locale.StartsWith("ko"))
         {
             return "https://privacy.publisher.example/privacy-policy-translations/korean";
         }

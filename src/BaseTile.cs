@@ -201,8 +201,8 @@ public abstract class BaseTile : BoardObject {
 
 		bool teleport = targetPos is GridCoord && board.TileAt(targetPos) is PortalTileOut;
 		GridCoord belowPos = targetPos is GridCoord ? new GridCoord(targetPos.row + 1, targetPos.col) : new GridCoord(GridPos.row + 1, GridPos.col);
-		GridCoord nextPos = teleport ? (board.TileAt(targetPos) as PortalTileOut).GetPortalTileInLink().GridPos : null;
-		GridCoord nextPos2 = teleport ? targetPos : belowPos;
+		GridCoord portalInPos = teleport ? (board.TileAt(targetPos) as PortalTileOut).GetPortalTileInLink().GridPos : null;
+		GridCoord portalOutPos = teleport ? targetPos : belowPos;
 
 		if (((targetPos is GridCoord && targetPos.col > 0) || GridPos.col > 0) && CanSlideOnNearColumn(-1, heavy, targetPos)) {
 			belowPos.col = targetPos is GridCoord ? targetPos.col - 1 : GridPos.col - 1;
@@ -212,17 +212,17 @@ public abstract class BaseTile : BoardObject {
 			// linked exit. If that cell is off the board or occupied, the slide is retried from
 			// the exit position.
 			if (tileUnderSlide is PortalTileIn) {
-				nextPos2 = (tileUnderSlide as PortalTileIn).GetPortalTileOutLink().GridPos;
-				nextPos = tileUnderSlide.GridPos;
-				belowPos = new GridCoord(nextPos2.row + 1, nextPos2.col);
+				portalOutPos = (tileUnderSlide as PortalTileIn).GetPortalTileOutLink().GridPos;
+				portalInPos = tileUnderSlide.GridPos;
+				belowPos = new GridCoord(portalOutPos.row + 1, portalOutPos.col);
 				if (!board.ValidTilePos(belowPos)) {
-					if (CheckForSlide(heavy, nextPos2)) {
+					if (CheckForSlide(heavy, portalOutPos)) {
 						return true;
 					}
 					return false;
 				}
 				else if (board.TileAt(belowPos) != null) {
-					if (CheckForSlide(heavy, nextPos2)) {
+					if (CheckForSlide(heavy, portalOutPos)) {
 						return true;
 					}
 					return false;
@@ -231,7 +231,7 @@ public abstract class BaseTile : BoardObject {
 			}
 
 			if (teleport) {
-				TeleportTo(nextPos, nextPos2, belowPos);
+				TeleportTo(portalInPos, portalOutPos, belowPos);
 				return true;
 			}
 			StartFallingToPos(belowPos, true, true);
@@ -243,17 +243,17 @@ public abstract class BaseTile : BoardObject {
 			belowPos.col = targetPos is GridCoord ? targetPos.col + 1 : GridPos.col + 1;
 			BaseTile tileUnderSlide = board.TileAt(belowPos);
 			if (tileUnderSlide is PortalTileIn) {
-				nextPos2 = (tileUnderSlide as PortalTileIn).GetPortalTileOutLink().GridPos;
-				nextPos = tileUnderSlide.GridPos;
-				belowPos = new GridCoord(nextPos2.row + 1, nextPos2.col);
+				portalOutPos = (tileUnderSlide as PortalTileIn).GetPortalTileOutLink().GridPos;
+				portalInPos = tileUnderSlide.GridPos;
+				belowPos = new GridCoord(portalOutPos.row + 1, portalOutPos.col);
 				if (!board.ValidTilePos(belowPos)) {
-					if (CheckForSlide(heavy, nextPos2)) {
+					if (CheckForSlide(heavy, portalOutPos)) {
 						return true;
 					}
 					return false;
 				}
 				else if (board.TileAt(belowPos) != null) {
-					if (CheckForSlide(heavy, nextPos2)) {
+					if (CheckForSlide(heavy, portalOutPos)) {
 						return true;
 					}
 					return false;
@@ -264,7 +264,7 @@ public abstract class BaseTile : BoardObject {
 			// Unlike the left branch, a tile that is already mid-teleport also goes through
 			// TeleportTo here.
 			if (teleport || teleportingTile) {
-				TeleportTo(nextPos, nextPos2, belowPos);
+				TeleportTo(portalInPos, portalOutPos, belowPos);
 				return true;
 			}
 			StartFallingToPos(belowPos, true, true);
@@ -286,23 +286,23 @@ public abstract class BaseTile : BoardObject {
 
 		int lastActiveBoardRow = board.StartActiveRows + board.ActiveRows - 1;
 		if (GridPos.row < lastActiveBoardRow) {
-			GridCoord nextPos = new GridCoord(GridPos.row + 1, GridPos.col);
-			GridCoord nextPos2 = nextPos;
-			GridCoord nextPos3 = nextPos;
-			BaseTile tileUnderMe = board.TileAt(nextPos);
+			GridCoord landingPos = new GridCoord(GridPos.row + 1, GridPos.col);
+			GridCoord portalInPos = landingPos;
+			GridCoord portalOutPos = landingPos;
+			BaseTile tileUnderMe = board.TileAt(landingPos);
 			bool teleport = false;
 			if (tileUnderMe != null && tileUnderMe is PortalTileIn) {
-				nextPos3 = (tileUnderMe as PortalTileIn).GetPortalTileOutLink().GridPos;
-				nextPos = new GridCoord(nextPos3.row + 1, nextPos3.col);
-				if (!board.ValidTilePos(nextPos)) {
+				portalOutPos = (tileUnderMe as PortalTileIn).GetPortalTileOutLink().GridPos;
+				landingPos = new GridCoord(portalOutPos.row + 1, portalOutPos.col);
+				if (!board.ValidTilePos(landingPos)) {
 					return false;
 				}
-				tileUnderMe = board.TileAt(nextPos);
+				tileUnderMe = board.TileAt(landingPos);
 				if (tileUnderMe == null) {
 					teleport = true;
 				}
 				else {
-					if (CheckForSlide(heavy, nextPos3)) {
+					if (CheckForSlide(heavy, portalOutPos)) {
 						return true;
 					}
 				}
@@ -310,10 +310,10 @@ public abstract class BaseTile : BoardObject {
 
 			if (tileUnderMe == null) {
 				if (teleport || teleportingTile) {
-					TeleportTo(nextPos2, nextPos3, nextPos);
+					TeleportTo(portalInPos, portalOutPos, landingPos);
 					return true;
 				}
-				StartFallingToPos(nextPos, true, true);
+				StartFallingToPos(landingPos, true, true);
 				return true;
 			}
 		}
@@ -399,11 +399,11 @@ public abstract class BaseTile : BoardObject {
 
 		// Acceleration uses the smoothed delta to avoid speed spikes, while displacement uses the
 		// real delta.
-		float curTime = Time.smoothDeltaTime;
+		float smoothDelta = Time.smoothDeltaTime;
 		float dTime = Time.deltaTime;
 
 		//Apply acceleration
-		Speed += Acceleration * curTime;
+		Speed += Acceleration * smoothDelta;
 		if (Speed > MaxSpeed) {
 			Speed = MaxSpeed;
 		}

@@ -293,13 +293,13 @@ public class BoardVisuals : MonoBehaviour
 					mastMaskCamera.orthographicSize = Camera.main.orthographicSize;
 				}
 				
-				Transform buttonTopLeft = transform.Find("rama/Landscape/BoardTopLeft");
-				Transform buttonBottomRight = transform.Find("rama/Landscape/BoardBottomRight");
+				Transform boardTopLeft = transform.Find("rama/Landscape/BoardTopLeft");
+				Transform boardBottomRight = transform.Find("rama/Landscape/BoardBottomRight");
 				
 				// Board size in unscaled units, taken from the two corner markers and divided by
 				// the current scale. For example, corners 20 apart at scale 2 give nX = 10.
-				float nX = (buttonBottomRight.position.x - buttonTopLeft.position.x) / transform.localScale.x;
-				float nY = (buttonTopLeft.position.y - buttonBottomRight.position.y) / transform.localScale.y;
+				float nX = (boardBottomRight.position.x - boardTopLeft.position.x) / transform.localScale.x;
+				float nY = (boardTopLeft.position.y - boardBottomRight.position.y) / transform.localScale.y;
 				
 				float max_Orto = Camera.main.orthographicSize * 2f;
 								
@@ -345,7 +345,7 @@ public class BoardVisuals : MonoBehaviour
 								
 				// Midpoint of the board corners after scaling. Subtracting it moves the board's
 				// center to the world origin before the offset is added.
-				Vector3 b = (buttonTopLeft.position + buttonBottomRight.position) / 2;		//Predict the board's new position
+				Vector3 b = (boardTopLeft.position + boardBottomRight.position) / 2;		//Predict the board's new position
 				
 				// Shift the board right by a sixth of the visible height, leaving the left side
 				// free for the character. For max_Orto = 10 this is about 1.67 units.
@@ -362,21 +362,21 @@ public class BoardVisuals : MonoBehaviour
 				characterRoot.transform.localPosition = Vector3.zero;
 				cinderellaCharacter.transform.localPosition = Vector3.zero;
 
-				float maxAspect = 1.3f;
-				float minAspect = 1.7f;
+				float minAspect = 1.3f;
+				float maxAspect = 1.7f;
 
 				// Screen width over height, clamped to the 1.3..1.7 band and mapped to t in 0..1.
 				// For example, 1.5 gives t = (1.5 - 1.3) / 0.4 = 0.5, which moves the character 15
 				// units right with the default factor of 30.
 				float aspect = maxXOrto / max_Orto;
 
-				if(aspect < maxAspect)
-					aspect = maxAspect;
-
-				if(aspect > minAspect)
+				if(aspect < minAspect)
 					aspect = minAspect;
 
-				float t = (aspect - maxAspect) / (minAspect - maxAspect);
+				if(aspect > maxAspect)
+					aspect = maxAspect;
+
+				float t = (aspect - minAspect) / (maxAspect - minAspect);
 
 				cinderellaCharacter.transform.localPosition += Vector3.right * t * x_character_factor_portrait;
 
@@ -407,11 +407,11 @@ public class BoardVisuals : MonoBehaviour
 					mastMaskCamera.orthographicSize = Camera.main.orthographicSize;
 				}
 				
-				Transform buttonTopLeft = transform.Find("rama/Portrait/BoardTopLeft");
-				Transform buttonBottomRight = transform.Find("rama/Portrait/BoardBottomRight");
+				Transform boardTopLeft = transform.Find("rama/Portrait/BoardTopLeft");
+				Transform boardBottomRight = transform.Find("rama/Portrait/BoardBottomRight");
 				
-				float nX = (buttonBottomRight.position.x - buttonTopLeft.position.x) / transform.localScale.x;
-				float nY = (buttonTopLeft.position.y - buttonBottomRight.position.y) / transform.localScale.y;
+				float nX = (boardBottomRight.position.x - boardTopLeft.position.x) / transform.localScale.x;
+				float nY = (boardTopLeft.position.y - boardBottomRight.position.y) / transform.localScale.y;
 				
 				float max_Orto = Camera.main.orthographicSize * 2f;
 								
@@ -456,7 +456,7 @@ public class BoardVisuals : MonoBehaviour
 
 				SnapElementToScreenPos(uPausePortrait, 0f, Screen.height);
 
-				Vector3 b = (buttonTopLeft.position + buttonBottomRight.position) / 2;		//Predict the board's new position
+				Vector3 b = (boardTopLeft.position + boardBottomRight.position) / 2;		//Predict the board's new position
 				
 				// Shift the board down by maxXOrto × aspect / 5. Because maxXOrto is itself height
 				// × aspect, the offset grows with the square of the aspect ratio.
@@ -1270,9 +1270,7 @@ public class BoardVisuals : MonoBehaviour
 		
 		int stars = 0;
 		
-		float s = getStars();
-		
-		levelData.numStars = (int)s;
+		levelData.numStars = (int)getStars();
 		
 		for(int i = 0; i < 3; i++)
 		{

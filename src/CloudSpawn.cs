@@ -101,26 +101,26 @@ public class CloudSpawn : MonoBehaviour
         HollidaysManager.Holliday firstActiveHollyday = HollidaysManager.Instance.GetFirstActiveHollyday();
         if (firstActiveHollyday != null)
         {
-            Transform[] componentsInChildren = loadingText.transform.GetComponentsInChildren<Transform>(includeInactive: true);
+            Transform[] loadingTextParts = loadingText.transform.GetComponentsInChildren<Transform>(includeInactive: true);
             if (firstActiveHollyday.window_decorator_name != null)
             {
-                for (int i = 0; i < componentsInChildren.Length; i++)
+                for (int i = 0; i < loadingTextParts.Length; i++)
                 {
-                    Transform transform = componentsInChildren[i];
-                    if (transform.gameObject.name == firstActiveHollyday.window_decorator_name)
+                    Transform child = loadingTextParts[i];
+                    if (child.gameObject.name == firstActiveHollyday.window_decorator_name)
                     {
-                        transform.gameObject.SetActive(value: true);
+                        child.gameObject.SetActive(value: true);
                     }
                 }
             }
             if (firstActiveHollyday.disable_window_evolution)
             {
-                for (int j = 0; j < componentsInChildren.Length; j++)
+                for (int j = 0; j < loadingTextParts.Length; j++)
                 {
-                    Transform transform2 = componentsInChildren[j];
-                    if (transform2.gameObject.name == "Evolution")
+                    Transform child = loadingTextParts[j];
+                    if (child.gameObject.name == "Evolution")
                     {
-                        transform2.gameObject.SetActive(value: false);
+                        child.gameObject.SetActive(value: false);
                     }
                 }
             }
@@ -140,14 +140,14 @@ public class CloudSpawn : MonoBehaviour
         Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.loading_panel_sfx);
         loadingText.SetActive(true);
         downloading = false;
-        TextMesh componentInChildren = loadingText.gameObject.GetComponentInChildren<TextMesh>();
+        TextMesh loadingTextMesh = loadingText.gameObject.GetComponentInChildren<TextMesh>();
         branch1.StartAnim();
         branch2.StartAnim();
-        if (componentInChildren != null)
+        if (loadingTextMesh != null)
         {
             string text = Locale.GetString("LOADING");
             text = text.Replace("...", string.Empty);
-            componentInChildren.text = text + ".";
+            loadingTextMesh.text = text + ".";
             anim_stage = 0;
             anim_time = 0f;
         }
@@ -161,40 +161,38 @@ public class CloudSpawn : MonoBehaviour
             particles.enableEmission = true;
             particles.Play();
         }
-        Camera camera = null;
-        GameObject gameObject = GameObject.Find("PowersCamera");
-        if (gameObject != null)
+        Camera powersCamera = null;
+        GameObject powersCameraObject = GameObject.Find("PowersCamera");
+        if (powersCameraObject != null)
         {
-            camera = gameObject.GetComponent<Camera>();
+            powersCamera = powersCameraObject.GetComponent<Camera>();
         }
-        if (camera != null)
+        if (powersCamera != null)
         {
-            camera.depth = -1f;
+            powersCamera.depth = -1f;
         }
         ConnectGame connectGame = null;
-        GameObject gameObject2 = GameObject.Find("Board");
-        if (gameObject2 != null)
+        GameObject boardObject = GameObject.Find("Board");
+        if (boardObject != null)
         {
-            connectGame = gameObject2.GetComponent<ConnectGame>();
+            connectGame = boardObject.GetComponent<ConnectGame>();
         }
         if (connectGame != null)
         {
             if (connectGame.tutorialPointer != null)
             {
-                Transform[] componentsInChildren = connectGame.tutorialPointer.GetComponentsInChildren<Transform>(includeInactive: true);
-                Transform[] array = componentsInChildren;
-                foreach (Transform transform in array)
+                Transform[] pointerParts = connectGame.tutorialPointer.GetComponentsInChildren<Transform>(includeInactive: true);
+                foreach (Transform child in pointerParts)
                 {
-                    transform.gameObject.layer = LayerMask.NameToLayer("Powers");
+                    child.gameObject.layer = LayerMask.NameToLayer("Powers");
                 }
             }
             if (connectGame.tutorialText != null)
             {
-                Transform[] componentsInChildren2 = connectGame.tutorialText.GetComponentsInChildren<Transform>(includeInactive: true);
-                Transform[] array2 = componentsInChildren2;
-                foreach (Transform transform2 in array2)
+                Transform[] tutorialTextParts = connectGame.tutorialText.GetComponentsInChildren<Transform>(includeInactive: true);
+                foreach (Transform child in tutorialTextParts)
                 {
-                    transform2.gameObject.layer = LayerMask.NameToLayer("Powers");
+                    child.gameObject.layer = LayerMask.NameToLayer("Powers");
                 }
             }
         }
@@ -229,13 +227,13 @@ public class CloudSpawn : MonoBehaviour
             particles.Stop();
             // Shortens the lifetime of live particles to the fade-out duration so they vanish
             // along with the clouds.
-            ParticleSystem.Particle[] array = new ParticleSystem.Particle[particles.particleCount];
-            int count = this.particles.GetParticles(array);
+            ParticleSystem.Particle[] liveParticles = new ParticleSystem.Particle[particles.particleCount];
+            int count = this.particles.GetParticles(liveParticles);
             for (int i = 0; i < count; i++)
             {
-                array[i].lifetime = transitionOutTime;
+                liveParticles[i].lifetime = transitionOutTime;
             }
-            this.particles.SetParticles(array, count);
+            this.particles.SetParticles(liveParticles, count);
         }
         StartCoroutine(CallActionDelayed(action, TransitionType.Out, transitionOutTime));
         // isOverlayVisible is cleared right away, not when the fade ends. transitionOutStarted is
@@ -292,40 +290,38 @@ public class CloudSpawn : MonoBehaviour
         if (!visible)
         {
             LeanTween.alpha(base.gameObject, 1f, transitionInTime).setFrom(0f);
-            Camera camera = null;
-            GameObject gameObject = GameObject.Find("PowersCamera");
-            if (gameObject != null)
+            Camera powersCamera = null;
+            GameObject powersCameraObject = GameObject.Find("PowersCamera");
+            if (powersCameraObject != null)
             {
-                camera = gameObject.GetComponent<Camera>();
+                powersCamera = powersCameraObject.GetComponent<Camera>();
             }
-            if (camera != null)
+            if (powersCamera != null)
             {
-                camera.depth = -1f;
+                powersCamera.depth = -1f;
             }
             ConnectGame connectGame = null;
-            GameObject gameObject2 = GameObject.Find("Board");
-            if (gameObject2 != null)
+            GameObject boardObject = GameObject.Find("Board");
+            if (boardObject != null)
             {
-                connectGame = gameObject2.GetComponent<ConnectGame>();
+                connectGame = boardObject.GetComponent<ConnectGame>();
             }
             if (connectGame != null)
             {
                 if (connectGame.tutorialPointer != null)
                 {
-                    Transform[] componentsInChildren = connectGame.tutorialPointer.GetComponentsInChildren<Transform>(includeInactive: true);
-                    Transform[] array = componentsInChildren;
-                    foreach (Transform transform in array)
+                    Transform[] pointerParts = connectGame.tutorialPointer.GetComponentsInChildren<Transform>(includeInactive: true);
+                    foreach (Transform child in pointerParts)
                     {
-                        transform.gameObject.layer = LayerMask.NameToLayer("Powers");
+                        child.gameObject.layer = LayerMask.NameToLayer("Powers");
                     }
                 }
                 if (connectGame.tutorialText != null)
                 {
-                    Transform[] componentsInChildren2 = connectGame.tutorialText.GetComponentsInChildren<Transform>(includeInactive: true);
-                    Transform[] array2 = componentsInChildren2;
-                    foreach (Transform transform2 in array2)
+                    Transform[] tutorialTextParts = connectGame.tutorialText.GetComponentsInChildren<Transform>(includeInactive: true);
+                    foreach (Transform child in tutorialTextParts)
                     {
-                        transform2.gameObject.layer = LayerMask.NameToLayer("Powers");
+                        child.gameObject.layer = LayerMask.NameToLayer("Powers");
                     }
                 }
             }
@@ -376,20 +372,18 @@ public class CloudSpawn : MonoBehaviour
         {
             if (game.tutorialPointer != null)
             {
-                Transform[] componentsInChildren = game.tutorialPointer.GetComponentsInChildren<Transform>(includeInactive: true);
-                Transform[] array = componentsInChildren;
-                foreach (Transform transform in array)
+                Transform[] pointerParts = game.tutorialPointer.GetComponentsInChildren<Transform>(includeInactive: true);
+                foreach (Transform child in pointerParts)
                 {
-                    transform.gameObject.layer = LayerMask.NameToLayer("DimingMask");
+                    child.gameObject.layer = LayerMask.NameToLayer("DimingMask");
                 }
             }
             if (game.tutorialText != null)
             {
-                Transform[] componentsInChildren2 = game.tutorialText.GetComponentsInChildren<Transform>(includeInactive: true);
-                Transform[] array2 = componentsInChildren2;
-                foreach (Transform transform2 in array2)
+                Transform[] tutorialTextParts = game.tutorialText.GetComponentsInChildren<Transform>(includeInactive: true);
+                foreach (Transform child in tutorialTextParts)
                 {
-                    transform2.gameObject.layer = LayerMask.NameToLayer("DimingMask");
+                    child.gameObject.layer = LayerMask.NameToLayer("DimingMask");
                 }
             }
         }
@@ -401,66 +395,66 @@ public class CloudSpawn : MonoBehaviour
         // last pass; OnScreenSizeChanged resets the cached size to force a pass.
         if (oldScreenWidth != Screen.width || oldScreenHeight != Screen.height || camera_size != Camera.main.orthographicSize)
         {
-            float num;
-            float num2;
+            float refWidth;
+            float refHeight;
             if (Screen.width > Screen.height)
             {
-                num = 18.432f;
-                num2 = 13.823999f;
+                refWidth = referenceWidth;
+                refHeight = referenceHeight;
             }
             else
             {
-                num = 13.823999f;
-                num2 = 18.432f;
+                refWidth = referenceHeight;
+                refHeight = referenceWidth;
             }
             // Visible world height of the orthographic main camera, in world units; the next line
             // derives the width from the screen aspect ratio.
-            float num3 = Camera.main.orthographicSize * 2f;
-            float num4 = num3 / (float)Screen.height * (float)Screen.width;
-            float num5 = num4 / num;
-            float num6 = num3 / num2;
+            float viewHeight = Camera.main.orthographicSize * 2f;
+            float viewWidth = viewHeight / (float)Screen.height * (float)Screen.width;
+            float widthRatio = viewWidth / refWidth;
+            float heightRatio = viewHeight / refHeight;
             // Uniform fit: the smaller of the width and height ratios keeps the whole reference
             // area on screen. Example: 1920x1080 with orthographic size 5 gives height 10, width
             // about 17.78, ratios 17.78/18.432 ≈ 0.965 and 10/13.824 ≈ 0.723, so the scale is
             // 0.723.
-            float num7 = ((num5 < num6) ? num5 : num6);
-            base.transform.localScale = new Vector3(num7, num7, 1f);
-            bool activeSelf = false;
-            SpriteRenderer componentInChildren = background.GetComponentInChildren<SpriteRenderer>();
+            float fitScale = ((widthRatio < heightRatio) ? widthRatio : heightRatio);
+            base.transform.localScale = new Vector3(fitScale, fitScale, 1f);
+            bool activatedToMeasure = false;
+            SpriteRenderer backgroundSprite = background.GetComponentInChildren<SpriteRenderer>();
             // A sprite under an inactive background is not found, so the background is activated
             // briefly to measure it and deactivated again at the end.
-            if (componentInChildren == null)
+            if (backgroundSprite == null)
             {
                 background.gameObject.SetActive(value: true);
-                activeSelf = true;
-                componentInChildren = background.GetComponentInChildren<SpriteRenderer>();
+                activatedToMeasure = true;
+                backgroundSprite = background.GetComponentInChildren<SpriteRenderer>();
             }
-            MeshFilter componentInChildren2 = background.GetComponentInChildren<MeshFilter>();
+            MeshFilter backgroundMesh = background.GetComponentInChildren<MeshFilter>();
             Bounds bounds;
             // A mesh background, or no usable sprite, falls back to a fixed 11x11 box for sizing.
-            if (componentInChildren2 != null || componentInChildren == null || componentInChildren.sprite == null)
+            if (backgroundMesh != null || backgroundSprite == null || backgroundSprite.sprite == null)
             {
                 bounds = new Bounds(Vector3.zero, Vector3.one * 11f);
             }
             else
             {
-                bounds = componentInChildren.sprite.bounds;
+                bounds = backgroundSprite.sprite.bounds;
             }
-            num5 = num4 / bounds.size.x;
-            num6 = num3 / bounds.size.y;
-            if (componentInChildren != null && background.GetComponentInChildren<Light>() != null)
+            widthRatio = viewWidth / bounds.size.x;
+            heightRatio = viewHeight / bounds.size.y;
+            if (backgroundSprite != null && background.GetComponentInChildren<Light>() != null)
             {
                 // With a Light under the background the sprite renderer is turned off. If no
                 // sprite was found at all this step is skipped.
-                componentInChildren.enabled = false;
+                backgroundSprite.enabled = false;
             }
             // Fill rather than fit: the larger ratio makes the background cover the whole screen,
             // cropping one axis.
-            float num8 = ((num5 < num6) ? num6 : num5);
+            float fillScale = ((widthRatio < heightRatio) ? heightRatio : widthRatio);
             // Divided by the root scale because the background is a child of this transform, so
             // its final world scale equals the fill ratio.
-            background.transform.localScale = new Vector3(num8 / num7, num8 / num7, num8 / num7);
-            if (activeSelf)
+            background.transform.localScale = new Vector3(fillScale / fitScale, fillScale / fitScale, fillScale / fitScale);
+            if (activatedToMeasure)
             {
                 background.gameObject.SetActive(value: false);
             }
@@ -503,8 +497,8 @@ public class CloudSpawn : MonoBehaviour
             {
                 anim_stage = 0;
             }
-            TextMesh componentInChildren = loadingText.gameObject.GetComponentInChildren<TextMesh>();
-            if (componentInChildren != null)
+            TextMesh loadingTextMesh = loadingText.gameObject.GetComponentInChildren<TextMesh>();
+            if (loadingTextMesh != null)
             {
                 string text = Locale.GetString("LOADING");
                 if (downloading)
@@ -514,34 +508,34 @@ public class CloudSpawn : MonoBehaviour
                 // Strips any ellipsis already in the localized string so only the animated dots
                 // show.
                 text = text.Replace("...", string.Empty);
-                componentInChildren.text = text + "...";
-                componentInChildren.anchor = TextAnchor.UpperLeft;
+                loadingTextMesh.text = text + "...";
+                loadingTextMesh.anchor = TextAnchor.UpperLeft;
                 // Centers the text horizontally at world x = 0, using the width of the full
                 // three-dot string measured before the dot pattern is applied.
-                componentInChildren.transform.position = new Vector3(0f - componentInChildren.GetComponent<Renderer>().bounds.size.x / 2f, componentInChildren.transform.position.y, componentInChildren.transform.position.z);
+                loadingTextMesh.transform.position = new Vector3(0f - loadingTextMesh.GetComponent<Renderer>().bounds.size.x / 2f, loadingTextMesh.transform.position.y, loadingTextMesh.transform.position.z);
                 switch (anim_stage)
                 {
                     case 0:
-                        componentInChildren.text = text + ".  ";
+                        loadingTextMesh.text = text + ".  ";
                         break;
                     case 1:
-                        componentInChildren.text = text + ".. ";
+                        loadingTextMesh.text = text + ".. ";
                         break;
                     case 2:
-                        componentInChildren.text = text + "...";
+                        loadingTextMesh.text = text + "...";
                         break;
                     case 3:
-                        componentInChildren.text = text + " ..";
+                        loadingTextMesh.text = text + " ..";
                         break;
                     case 4:
-                        componentInChildren.text = text + "  .";
+                        loadingTextMesh.text = text + "  .";
                         break;
                 }
                 if (downloading)
                 {
-                    text = componentInChildren.text;
+                    text = loadingTextMesh.text;
                     // In download mode the percentage goes on a second line below the dots.
-                    componentInChildren.text = text + "\n\r" + percentage + "%";
+                    loadingTextMesh.text = text + "\n\r" + percentage + "%";
                 }
             }
         }
@@ -549,10 +543,10 @@ public class CloudSpawn : MonoBehaviour
 
     private void SetHintText()
     {
-        int num = 5;
+        int hintEnd = 5;
         // Random.Range on ints excludes the upper bound, so this picks hints 1 to 4.
-        int num2 = Random.Range(1, num);
-        string key = "LOAD_HINT_" + num2;
+        int hintNumber = Random.Range(1, hintEnd);
+        string key = "LOAD_HINT_" + hintNumber;
         hintText.text = Locale.GetString(key);
     }
 

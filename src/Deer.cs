@@ -42,22 +42,22 @@ public class Deer : Pokeable
             // The roll is 0 to 99, compared against cumulative percentages; whatever remains after
             // eat, idle_head and look_left goes to look_right. With the defaults each animation
             // gets 25%.
-            int num = Random.Range(0, 100);
-            if (num < eat_percent)
+            int roll = Random.Range(0, 100);
+            if (roll < eat_percent)
             {
                 if (animator != null)
                 {
                     animator.SetBool("eat", value: true);
                 }
             }
-            else if (num < eat_percent + idle_head_percent)
+            else if (roll < eat_percent + idle_head_percent)
             {
                 if (animator != null)
                 {
                     animator.SetBool("idle_head", value: true);
                 }
             }
-            else if (num < eat_percent + idle_head_percent + look_left_percent)
+            else if (roll < eat_percent + idle_head_percent + look_left_percent)
             {
                 if (animator != null)
                 {

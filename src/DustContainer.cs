@@ -83,19 +83,19 @@ public class DustContainer : MonoBehaviour
                 {
                     dust += dustPerStep;
 
-                    int percentage = (int)dust;
+                    int shownDust = (int)dust;
 
                     // Make sure we don't exceed the target
                     if ((dustPerStep > 0 && dust > dust_total) || (dustPerStep < 0 && dust < dust_total))
                     {
                         dust = dust_total;
-                        percentage = (int)dust;
-                        text.text = percentage.ToString();
+                        shownDust = (int)dust;
+                        text.text = shownDust.ToString();
 
                         return;
                     }
 
-                    text.text = percentage.ToString();
+                    text.text = shownDust.ToString();
                     timer = 0f;
 
                     // When we add dust, scale bag up

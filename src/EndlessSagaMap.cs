@@ -85,14 +85,14 @@ public class EndlessSagaMap : MonoBehaviour
 			// Extents are in world coordinates, so take current screen size into account
 			Vector2 mapHalfs = Vector2.Scale(new Vector2(mapWidth, mapHeight), transform.lossyScale) / 2.0f;
 
-			Vector2 screenSizeWorld = new Vector2(Screen.width, Screen.height);
+			Vector2 screenSizePixels = new Vector2(Screen.width, Screen.height);
 
 			// These bounds are positions, not corners. Reposition clamps the map centre between
 			// them so the map edges stay beyond the screen edges. They must be computed after the
 			// new scale is applied.
 			camTopLeft = (Vector2)Camera.main.ScreenToWorldPoint(Vector3.zero) + mapHalfs;
-			camBottomRight = (Vector2)Camera.main.ScreenToWorldPoint(screenSizeWorld) - mapHalfs;
-			screenCenter = (Vector2)Camera.main.ScreenToWorldPoint(screenSizeWorld / 2);
+			camBottomRight = (Vector2)Camera.main.ScreenToWorldPoint(screenSizePixels) - mapHalfs;
+			screenCenter = (Vector2)Camera.main.ScreenToWorldPoint(screenSizePixels / 2);
 
 			oldScreenWidth = Screen.width;
 			oldScreenHeight = Screen.height;

@@ -824,7 +824,7 @@ public class EndlessSagaScreen : SagaScreenBase {
 			return;
 		}
 		
-		SpriteObject[] levelObjects = JsonHelper.FromJson<SpriteObject>(JSONString);
+		SpriteObject[] spriteObjects = JsonHelper.FromJson<SpriteObject>(JSONString);
 		Sprite[] sprites = Resources.LoadAll<Sprite>("EndlessSaga");
 		// Sprite names must be unique, as Add throws on a duplicate key.
 		IDictionary<string,Sprite> dictionary = new Dictionary<string,Sprite>();
@@ -832,7 +832,7 @@ public class EndlessSagaScreen : SagaScreenBase {
 			dictionary.Add(s.name, s);
 		}
 		
-		foreach (SpriteObject o in levelObjects) {
+		foreach (SpriteObject o in spriteObjects) {
 			GameObject instance = new GameObject();
 			instance.name = o.spriteName;
 			instance.AddComponent<SpriteRenderer>();
@@ -866,19 +866,19 @@ public class EndlessSagaScreen : SagaScreenBase {
 			return;
 		}
 		
-		LevelObject[] levelObjects2 = JsonHelper.FromJson<LevelObject>(JSONString);
+		LevelObject[] levelObjects = JsonHelper.FromJson<LevelObject>(JSONString);
 		// The offsets are added to the roots' current positions, so they apply once per Start.
 		Vector3 offset = new Vector3(0, endlessSagaMap.ChapterLevelsOffset, 0);
 		Vector3 offsetBackGround = new Vector3(0, endlessSagaMap.BackGroundOffset, 0);
 		_levelsRoot.transform.localPosition += offset;
 		_backgroundRoot.transform.localPosition += offsetBackGround;
-		foreach (LevelObject o in levelObjects2) {
-			GameObject instance2 = Instantiate(Resources.Load("EndlessLevel") as GameObject);
-			instance2.transform.parent = _levelsRoot;
-			instance2.transform.localPosition = o.position;
-			instance2.transform.eulerAngles = o.rotation;
-			instance2.transform.localScale = o.scale;
-			EndlessLevel endlessLevel = instance2.GetComponent<EndlessLevel>();
+		foreach (LevelObject o in levelObjects) {
+			GameObject levelInstance = Instantiate(Resources.Load("EndlessLevel") as GameObject);
+			levelInstance.transform.parent = _levelsRoot;
+			levelInstance.transform.localPosition = o.position;
+			levelInstance.transform.eulerAngles = o.rotation;
+			levelInstance.transform.localScale = o.scale;
+			EndlessLevel endlessLevel = levelInstance.GetComponent<EndlessLevel>();
 			// Markers get their number and text from the data; they are not tied to the level
 			// list's icons here.
 			endlessLevel.SetLevelIconText(o.levelNum);

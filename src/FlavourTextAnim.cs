@@ -34,11 +34,11 @@ public class FlavourTextAnim : MonoBehaviour {
 		if (!started) {
 			started = true;
 			RectTransform rt = GetComponent<RectTransform>();
-			RectTransform rt2 = text.GetComponent<RectTransform>();
-			Vector2 sd2 = rt2.sizeDelta;
+			RectTransform textRect = text.GetComponent<RectTransform>();
+			Vector2 textSize = textRect.sizeDelta;
 			// Target width is 20% wider than the text, so text 200 wide opens to 240.
-			originalW = sd2.x * 1.2f;
-			rt.sizeDelta = new Vector2(0,sd2.y);
+			originalW = textSize.x * 1.2f;
+			rt.sizeDelta = new Vector2(0,textSize.y);
 			leftFx.gameObject.SetActive(false);
 			rightFx.gameObject.SetActive(false);
 			smokeFx.gameObject.SetActive(false);

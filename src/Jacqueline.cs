@@ -150,8 +150,7 @@ public class Jacqueline : UIPowerup
 		// Both positions index tilesToBreak, so at least one tile must have been found; an empty
 		// line would throw here.
 		Vector3 finalPos = tilesToBreak[0].transform.position + Vector3.back * -3f + Vector3.down * 1f;
-		// The prefab spawns at finalPos; initialPos is passed to the coroutine, whose parameter
-		// name is swapped.
+		// The prefab spawns at finalPos; initialPos is passed to the coroutine.
 		Vector3 initialPos = tilesToBreak[tilesToBreak.Count-1].transform.position + Vector3.back * 7f + Vector3.up * 3f;
 		GameObject jacqueline = Instantiate(jacquelinePrefab, finalPos, Quaternion.identity) as GameObject;
 
@@ -164,7 +163,7 @@ public class Jacqueline : UIPowerup
 		StartCoroutine(UpdateJacquelineWave(jacqueline));
 	}
 	
-	protected IEnumerator UpdateJacqueline(GameObject jacqueline, Vector3 finalPos)
+	protected IEnumerator UpdateJacqueline(GameObject jacqueline, Vector3 initialPos)
 	{
 		GameObject icon = transform.Find("MouseIconJaclyn/jacqueline").gameObject;
 		LeanTween.scale(icon, Vector3.one * 0.6f, 0.3f);		

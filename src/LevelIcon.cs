@@ -233,11 +233,11 @@ public class LevelIcon : MonoBehaviour {
 	}
 
 	public void SetLevelText(string text) {
-		int num;
+		int levelNumber;
 
 		// Numeric text is passed through NormalizeLevelNumber; other text is shown unchanged.
-		if (int.TryParse(text, out num))
-			text = UserData.NormalizeLevelNumber(num).ToString();
+		if (int.TryParse(text, out levelNumber))
+			text = UserData.NormalizeLevelNumber(levelNumber).ToString();
 
 		levelText.text = text;
 		levelText.color = new Color(0f, 0f, 0f, 0.85f);

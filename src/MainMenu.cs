@@ -39,45 +39,45 @@ public class MainMenu : UIInteractiveWindow
 	private void RepositionPlayFacebookButtons()
 	{
 		// For example, 720x1280 gives 0.5625, which takes the tall branch.
-		float num = (float)Screen.width / (float)Screen.height;
-		Vector3 vector = this.initalButtonPlayPositioning;
+		float aspect = (float)Screen.width / (float)Screen.height;
+		Vector3 playPosition = this.initalButtonPlayPositioning;
 		// This copy is the Facebook button's target. Both targets start from Play's original
 		// position, so calling this again never compounds the scaling.
-		Vector3 initalButtonPlayPositioning = this.initalButtonPlayPositioning;
-		Anchor component = this.buttonGoogleLogin.GetComponent<Anchor>();
-		Anchor component2 = this.buttonGoogleAchievements.GetComponent<Anchor>();
-		if (num < 0.8f)
+		Vector3 facebookPosition = this.initalButtonPlayPositioning;
+		Anchor loginAnchor = this.buttonGoogleLogin.GetComponent<Anchor>();
+		Anchor achievementsAnchor = this.buttonGoogleAchievements.GetComponent<Anchor>();
+		if (aspect < 0.8f)
 		{
-			initalButtonPlayPositioning.y *= 1.2f;
+			facebookPosition.y *= 1.2f;
 			// This keeps Facebook at its original vertical distance from Play after Play's height
 			// is scaled by 1.2.
-			initalButtonPlayPositioning.y += this.facebookButtonOffsetY;
-			vector.y *= 1.2f;
-			component.verticalAlign = Anchor.VAlign.Top;
-			component.horizontalAlign = Anchor.HAlign.Center;
-			component.offset = new Vector3(0f, -1f, 0f);
-			component2.verticalAlign = Anchor.VAlign.Top;
-			component2.horizontalAlign = Anchor.HAlign.Center;
-			component2.offset = new Vector3(0f, -1f, 0f);
+			facebookPosition.y += this.facebookButtonOffsetY;
+			playPosition.y *= 1.2f;
+			loginAnchor.verticalAlign = Anchor.VAlign.Top;
+			loginAnchor.horizontalAlign = Anchor.HAlign.Center;
+			loginAnchor.offset = new Vector3(0f, -1f, 0f);
+			achievementsAnchor.verticalAlign = Anchor.VAlign.Top;
+			achievementsAnchor.horizontalAlign = Anchor.HAlign.Center;
+			achievementsAnchor.offset = new Vector3(0f, -1f, 0f);
 		}
 		else
 		{
 			if (this.buttonFacebook.isActiveAndEnabled)
 			{
-				initalButtonPlayPositioning.x = 3f;
-				vector.x = -3f;
-				initalButtonPlayPositioning.y *= 0.94f;
-				vector.y *= 0.94f;
+				facebookPosition.x = 3f;
+				playPosition.x = -3f;
+				facebookPosition.y *= 0.94f;
+				playPosition.y *= 0.94f;
 			}
-			component.verticalAlign = Anchor.VAlign.Bottom;
-			component.horizontalAlign = Anchor.HAlign.Left;
-			component.offset = new Vector3(1f, 0.75f, 0f);
-			component2.verticalAlign = Anchor.VAlign.Bottom;
-			component2.horizontalAlign = Anchor.HAlign.Left;
-			component2.offset = new Vector3(1f, 0.75f, 0f);
+			loginAnchor.verticalAlign = Anchor.VAlign.Bottom;
+			loginAnchor.horizontalAlign = Anchor.HAlign.Left;
+			loginAnchor.offset = new Vector3(1f, 0.75f, 0f);
+			achievementsAnchor.verticalAlign = Anchor.VAlign.Bottom;
+			achievementsAnchor.horizontalAlign = Anchor.HAlign.Left;
+			achievementsAnchor.offset = new Vector3(1f, 0.75f, 0f);
 		}
-		this.buttonPlay.transform.localPosition = vector;
-		this.buttonFacebook.transform.localPosition = initalButtonPlayPositioning;
+		this.buttonPlay.transform.localPosition = playPosition;
+		this.buttonFacebook.transform.localPosition = facebookPosition;
 	}
 
 	protected override void Start()
@@ -138,8 +138,7 @@ public class MainMenu : UIInteractiveWindow
 	{
 		if (Singleton<ScreenSizeListener>.HasInstance())
 		{
-			ScreenSizeListener instance = Singleton<ScreenSizeListener>.Instance;
-			instance.OnScreenSizeChanged -= new ScreenSizeListener.OnScreenSizeChangedDelegate(this.OnScreenSizeChanged);
+			Singleton<ScreenSizeListener>.Instance.OnScreenSizeChanged -= new ScreenSizeListener.OnScreenSizeChangedDelegate(this.OnScreenSizeChanged);
 		}
 	}
 
@@ -196,8 +195,7 @@ public class MainMenu : UIInteractiveWindow
 		});
 		// This asks the Android plugin for its channel id. The returned value is discarded, and
 		// the call only works on Android builds.
-		AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.norneria.Cinderella.plugins.CinderellaController");
-		androidJavaClass.CallStatic("getChannelId", new object[0]);
+		new AndroidJavaClass("com.norneria.Cinderella.plugins.CinderellaController").CallStatic("getChannelId", new object[0]);
 	}
 
 	private void onButtonGoogleLogin()

@@ -95,9 +95,9 @@ public class Mathilda : UIPowerup
 					}
 					inputDone = true;
 					Singleton<AudioManager>.Instance.PlaySfx(AudioManager.SoundList.power_up_matilda_sfx);
-					GameObject gus = Instantiate(mathildaPrefab, tile.transform.position + Vector3.back * 5f, Quaternion.identity) as GameObject;
+					GameObject mathilda = Instantiate(mathildaPrefab, tile.transform.position + Vector3.back * 5f, Quaternion.identity) as GameObject;
 					ActionStarted();
-					StartCoroutine(UpdateMathilda(gus, tile));
+					StartCoroutine(UpdateMathilda(mathilda, tile));
 				}
 			}
 		}

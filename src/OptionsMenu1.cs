@@ -48,8 +48,7 @@ public class OptionsMenu1 : OptionsMenu
 		InAppPurchase.Instance.CancelNoRestoreCoroutine();
 		if (Singleton<ScreenSizeListener>.HasInstance())
 		{
-			ScreenSizeListener instance = Singleton<ScreenSizeListener>.Instance;
-			instance.OnScreenSizeChanged -= new ScreenSizeListener.OnScreenSizeChangedDelegate(this.OnScreenSizeChanged);
+			Singleton<ScreenSizeListener>.Instance.OnScreenSizeChanged -= new ScreenSizeListener.OnScreenSizeChangedDelegate(this.OnScreenSizeChanged);
 		}
 	}
 
@@ -60,25 +59,25 @@ public class OptionsMenu1 : OptionsMenu
 	private void RemoveGooglePlayButton()
 	{
 		this.buttonGooglePlay.gameObject.SetActive(false);
-		float num = 0.75f;
+		float shift = 0.75f;
 		Vector3 localPosition;
 		localPosition = this.buttonSFX.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonSFX.transform.localPosition = localPosition;
 		localPosition = this.buttonMusic.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonMusic.transform.localPosition = localPosition;
 		localPosition = this.buttonHowToPlay.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonHowToPlay.transform.localPosition = localPosition;
 		localPosition = this.buttonAbout.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonAbout.transform.localPosition = localPosition;
 		// Restore copies Google Play's position first, then takes the same 0.75 shift as the
 		// others.
 		this.buttonRestorePurchases.transform.localPosition = this.buttonGooglePlay.transform.localPosition;
 		localPosition = this.buttonRestorePurchases.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonRestorePurchases.transform.localPosition = localPosition;
 	}
 
@@ -89,22 +88,22 @@ public class OptionsMenu1 : OptionsMenu
 	private void RemoveRestoreButton()
 	{
 		this.buttonRestorePurchases.gameObject.SetActive(false);
-		float num = 0.5f;
+		float shift = 0.5f;
 		Vector3 localPosition;
 		localPosition = this.buttonSFX.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonSFX.transform.localPosition = localPosition;
 		localPosition = this.buttonMusic.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonMusic.transform.localPosition = localPosition;
 		localPosition = this.buttonHowToPlay.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonHowToPlay.transform.localPosition = localPosition;
 		localPosition = this.buttonAbout.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonAbout.transform.localPosition = localPosition;
 		localPosition = this.buttonGooglePlay.transform.localPosition;
-		localPosition.y -= num;
+		localPosition.y -= shift;
 		this.buttonGooglePlay.transform.localPosition = localPosition;
 	}
 

@@ -40,12 +40,11 @@ public class ProgressRestoreGiftPopUp : UIInteractiveWindow
 		// The size change is measured before base.ScaleToScreen, which presumably updates the
 		// stored size. The extra 0.85 shrink then applies once per change in landscape, not on
 		// every call.
-		bool flag = this.oldScreenWidth != Screen.width || this.oldScreenHeight != Screen.height;
+		bool sizeChanged = this.oldScreenWidth != Screen.width || this.oldScreenHeight != Screen.height;
 		base.ScaleToScreen();
-		if (flag && Screen.width > Screen.height)
+		if (sizeChanged && Screen.width > Screen.height)
 		{
-			Transform transform = base.transform;
-			transform.localScale *= 0.85f;
+			base.transform.localScale *= 0.85f;
 		}
 	}
 }

@@ -41,10 +41,10 @@ public class Promo : UIInteractiveWindow
 		this.free_plus.text = Locale.GetString("FREE_TITLE");
 		// A dollar-priced promo shows the store's price. Other promos show a price in the in-game
 		// currency.
-		bool flag = p.IsDolarsPriced();
+		bool dollarPriced = p.IsDolarsPriced();
 		if (InAppPurchase.Instance.IsProductListReceived())
 		{
-			if (flag)
+			if (dollarPriced)
 			{
 				this.buyButton.SetText(InAppPurchase.Instance.storeInformation.getProductFormattedPrice(this.promo.product));
 			}
@@ -53,7 +53,7 @@ public class Promo : UIInteractiveWindow
 				this.buyButton.SetText(PurchaseConsumer.Instance.GetDustPrice(this.promo.product).ToString());
 			}
 		}
-		else if (flag)
+		else if (dollarPriced)
 		{
 			// Until the store list arrives, the promo's own button text stands in for the price.
 			this.buyButton.SetText(this.promo.sale_button);
@@ -65,7 +65,7 @@ public class Promo : UIInteractiveWindow
 		// The view is recorded when the promo is initialised, not when it is bought.
 		this.promo.SetLastView();
 		this.buyButton.OnPress += new Action(this.BuyProduct);
-		if (flag)
+		if (dollarPriced)
 		{
 			this.bag.SetActive(false);
 			this.sale1.SetActive(true);
@@ -137,7 +137,7 @@ public class Promo : UIInteractiveWindow
 					}
 					else
 					{
-						StoreMenu storeMenu = Singleton<UIManager>.Instance.ShowStoreMenu(null, 0, false, price, true, true);
+						StoreMenu storeMenu = Singleton<UIManager>.Instance.ShowStoreMenu(null, StoreMenu.TAB_DUST, false, price, true, true);
 						if (storeMenu != null)
 						{
 							// The store is told which product the player wanted.
@@ -162,12 +162,11 @@ public class Promo : UIInteractiveWindow
 	{
 		// This is the same landscape shrink as the gift popup, applied once per screen size
 		// change.
-		bool flag = this.oldScreenWidth != Screen.width || this.oldScreenHeight != Screen.height;
+		bool sizeChanged = this.oldScreenWidth != Screen.width || this.oldScreenHeight != Screen.height;
 		base.ScaleToScreen();
-		if (flag && Screen.width > Screen.height)
+		if (sizeChanged && Screen.width > Screen.height)
 		{
-			Transform transform = base.transform;
-			transform.localScale *= 0.85f;
+			base.transform.localScale *= 0.85f;
 		}
 	}
 }

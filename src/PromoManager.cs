@@ -40,16 +40,14 @@ public class PromoManager : Singleton<PromoManager>
 					{
 						// The key holds DateTime ticks. An empty value counts as 0, so the elapsed
 						// time is huge and the offer qualifies.
-						string @string = PlayerPrefs.GetString(this.promos[i].sale_title);
-						long num = 0L;
-						if (@string != string.Empty)
+						string lastView = PlayerPrefs.GetString(this.promos[i].sale_title);
+						long lastViewTicks = 0L;
+						if (lastView != string.Empty)
 						{
-							num = long.Parse(@string);
+							lastViewTicks = long.Parse(lastView);
 						}
-						long ticks = DateTime.Now.Ticks;
-						long ticks2 = ticks - num;
-						TimeSpan timeSpan = new TimeSpan(ticks2);
-						if (timeSpan.TotalHours > 24.0)
+						TimeSpan sinceLastView = new TimeSpan(DateTime.Now.Ticks - lastViewTicks);
+						if (sinceLastView.TotalHours > 24.0)
 						{
 							return true;
 						}
@@ -91,16 +89,14 @@ public class PromoManager : Singleton<PromoManager>
 				{
 					if (PlayerPrefs.HasKey(this.promos[i].sale_title))
 					{
-						string @string = PlayerPrefs.GetString(this.promos[i].sale_title);
-						long num = 0L;
-						if (@string != string.Empty)
+						string lastView = PlayerPrefs.GetString(this.promos[i].sale_title);
+						long lastViewTicks = 0L;
+						if (lastView != string.Empty)
 						{
-							num = long.Parse(@string);
+							lastViewTicks = long.Parse(lastView);
 						}
-						long ticks = DateTime.Now.Ticks;
-						long ticks2 = ticks - num;
-						TimeSpan timeSpan = new TimeSpan(ticks2);
-						if (timeSpan.TotalHours > 24.0 || !once_a_day)
+						TimeSpan sinceLastView = new TimeSpan(DateTime.Now.Ticks - lastViewTicks);
+						if (sinceLastView.TotalHours > 24.0 || !once_a_day)
 						{
 							return this.promos[i];
 						}
@@ -258,59 +254,59 @@ public class PromoManager : Singleton<PromoManager>
 		XmlDocument xmlDocument = new XmlDocument();
 		// Stops the parser from resolving external references in the file.
 		xmlDocument.XmlResolver = null;
-		string text = OnlineContentServerManager.Instance.storeServerManager.GetFilePath(PromoConfig.FileName);
-		if (text == string.Empty)
+		string path = OnlineContentServerManager.Instance.storeServerManager.GetFilePath(PromoConfig.FileName);
+		if (path == string.Empty)
 		{
-			text = PromoConfig.FileLocation;
-			TextAsset textAsset = Resources.Load(text) as TextAsset;
+			path = PromoConfig.FileLocation;
+			TextAsset textAsset = Resources.Load(path) as TextAsset;
 			if (textAsset == null)
 			{
-				Debug.Log("Cannot load texts for store from file " + text);
+				Debug.Log("Cannot load texts for store from file " + path);
 				return;
 			}
 			xmlDocument.LoadXml(textAsset.text);
 		}
 		else
 		{
-			xmlDocument.Load(text);
+			xmlDocument.Load(path);
 		}
-		foreach (XmlNode xmlNode in xmlDocument)
+		foreach (XmlNode storeNode in xmlDocument)
 		{
-			if (xmlNode.Name == "store")
+			if (storeNode.Name == "store")
 			{
-				foreach (XmlNode xmlNode2 in xmlNode.ChildNodes)
+				foreach (XmlNode sectionNode in storeNode.ChildNodes)
 				{
-					if (xmlNode2.Name == "promos")
+					if (sectionNode.Name == "promos")
 					{
-						foreach (XmlNode xmlNode3 in xmlNode2.ChildNodes)
+						foreach (XmlNode promoNode in sectionNode.ChildNodes)
 						{
-							if (xmlNode3.Name == "promo")
+							if (promoNode.Name == "promo")
 							{
 								PromoEntry promoEntry = new PromoEntry();
 								// sale_title, percentage, level, tab and active are required. If
 								// any is missing, GetNamedItem returns null and .Value throws. The
 								// title is stored localized, so the PlayerPrefs keys are localized
 								// text.
-								promoEntry.sale_title = Locale.GetString(xmlNode3.Attributes.GetNamedItem("sale_title").Value);
+								promoEntry.sale_title = Locale.GetString(promoNode.Attributes.GetNamedItem("sale_title").Value);
 								promoEntry.sale = Locale.GetWrappedString("SALE", 12);
-								if (xmlNode3.Attributes.GetNamedItem("limited") != null)
+								if (promoNode.Attributes.GetNamedItem("limited") != null)
 								{
-									promoEntry.sale_limited = Locale.GetWrappedString(xmlNode3.Attributes.GetNamedItem("limited").Value, 24);
+									promoEntry.sale_limited = Locale.GetWrappedString(promoNode.Attributes.GetNamedItem("limited").Value, 24);
 								}
 								else
 								{
 									promoEntry.sale_limited = Locale.GetWrappedString("LIMITED_TIME", 24);
 								}
 								promoEntry.sale_up_to = Locale.GetWrappedString("UP_TO", 12);
-								promoEntry.percentage = int.Parse(xmlNode3.Attributes.GetNamedItem("percentage").Value);
+								promoEntry.percentage = int.Parse(promoNode.Attributes.GetNamedItem("percentage").Value);
 								string wrappedString = Locale.GetWrappedString("SALE_PERCENTAGE", 24);
 								// %1 becomes the percentage with a sign, e.g. 30 gives "30%".
 								wrappedString = wrappedString.Replace("%1", promoEntry.percentage + "%");
 								promoEntry.sale_percentage = wrappedString;
-								promoEntry.level = int.Parse(xmlNode3.Attributes.GetNamedItem("level").Value);
+								promoEntry.level = int.Parse(promoNode.Attributes.GetNamedItem("level").Value);
 								promoEntry.sale_button = Locale.GetString("SALE_GOTO");
-								promoEntry.tab = this.GetTab(xmlNode3.Attributes.GetNamedItem("tab").Value);
-								if (xmlNode3.Attributes.GetNamedItem("active").Value == "true")
+								promoEntry.tab = this.GetTab(promoNode.Attributes.GetNamedItem("tab").Value);
+								if (promoNode.Attributes.GetNamedItem("active").Value == "true")
 								{
 									promoEntry.active = true;
 								}
@@ -318,9 +314,9 @@ public class PromoManager : Singleton<PromoManager>
 								{
 									promoEntry.active = false;
 								}
-								if (xmlNode3.Attributes.GetNamedItem("not_dust") != null)
+								if (promoNode.Attributes.GetNamedItem("not_dust") != null)
 								{
-									if (xmlNode3.Attributes.GetNamedItem("not_dust").Value == "true")
+									if (promoNode.Attributes.GetNamedItem("not_dust").Value == "true")
 									{
 										promoEntry.not_dust = true;
 									}
@@ -329,9 +325,9 @@ public class PromoManager : Singleton<PromoManager>
 										promoEntry.not_dust = false;
 									}
 								}
-								if (xmlNode3.Attributes.GetNamedItem("start_time") != null)
+								if (promoNode.Attributes.GetNamedItem("start_time") != null)
 								{
-									DateTime dateTime = DateTime.Parse(xmlNode3.Attributes.GetNamedItem("start_time").Value);
+									DateTime dateTime = DateTime.Parse(promoNode.Attributes.GetNamedItem("start_time").Value);
 									promoEntry.start_time = dateTime.Ticks;
 									DateTime now = DateTime.Now;
 									if (now.Ticks < promoEntry.start_time)
@@ -339,26 +335,26 @@ public class PromoManager : Singleton<PromoManager>
 										promoEntry.active = false;
 									}
 								}
-								if (xmlNode3.Attributes.GetNamedItem("end_time") != null)
+								if (promoNode.Attributes.GetNamedItem("end_time") != null)
 								{
-									DateTime dateTime2 = DateTime.Parse(xmlNode3.Attributes.GetNamedItem("end_time").Value);
+									DateTime dateTime2 = DateTime.Parse(promoNode.Attributes.GetNamedItem("end_time").Value);
 									promoEntry.end_time = dateTime2.Ticks;
 								}
-								XmlNode namedItem = xmlNode3.Attributes.GetNamedItem("start_time");
-								XmlNode namedItem2 = xmlNode3.Attributes.GetNamedItem("repeat_in_hours");
-								XmlNode namedItem3 = xmlNode3.Attributes.GetNamedItem("end_after_hours");
+								XmlNode startAttr = promoNode.Attributes.GetNamedItem("start_time");
+								XmlNode repeatAttr = promoNode.Attributes.GetNamedItem("repeat_in_hours");
+								XmlNode durationAttr = promoNode.Attributes.GetNamedItem("end_after_hours");
 								// A repeating window needs start_time, repeat_in_hours and
 								// end_after_hours, with the duration shorter than the period so
 								// that windows never overlap. It replaces the start and end times
 								// set above.
-								if (namedItem != null && namedItem2 != null && namedItem3 != null)
+								if (startAttr != null && repeatAttr != null && durationAttr != null)
 								{
-									int num = int.Parse(namedItem2.Value);
-									int num2 = int.Parse(namedItem3.Value);
-									if (num2 < num)
+									int repeatHours = int.Parse(repeatAttr.Value);
+									int durationHours = int.Parse(durationAttr.Value);
+									if (durationHours < repeatHours)
 									{
-										DateTime dateTime3 = DateTime.Parse(namedItem.Value);
-										TimeSpan timeSpan = DateTime.Now - dateTime3;
+										DateTime firstStart = DateTime.Parse(startAttr.Value);
+										TimeSpan timeSpan = DateTime.Now - firstStart;
 										// Before the first start, no window is computed and the
 										// times from the attributes remain.
 										if (timeSpan.Ticks >= 0L)
@@ -367,12 +363,12 @@ public class PromoManager : Singleton<PromoManager>
 											// minutes, then the cycle index. Example: start 10:00,
 											// repeat 24, duration 6, now 51h20m later: 51/24 = 2,
 											// window from start+48h to start+54h.
-											int num3 = (timeSpan.Days * 24 + timeSpan.Hours) / num;
-											int num4 = num3 * num;
-											DateTime dateTime4 = dateTime3.AddHours((double)num4);
-											DateTime dateTime5 = dateTime4.AddHours((double)num2);
-											promoEntry.start_time = dateTime4.Ticks;
-											promoEntry.end_time = dateTime5.Ticks;
+											int cycle = (timeSpan.Days * 24 + timeSpan.Hours) / repeatHours;
+											int cycleStartHours = cycle * repeatHours;
+											DateTime windowStart = firstStart.AddHours((double)cycleStartHours);
+											DateTime windowEnd = windowStart.AddHours((double)durationHours);
+											promoEntry.start_time = windowStart.Ticks;
+											promoEntry.end_time = windowEnd.Ticks;
 											DateTime now2 = DateTime.Now;
 											if (now2.Ticks < promoEntry.start_time)
 											{
@@ -380,7 +376,7 @@ public class PromoManager : Singleton<PromoManager>
 											}
 											// Receives the cycle index, so each repeat can map to
 											// a different template.
-											PurchaseConsumer.Instance.AdjustFlashSaleTemplate(num3);
+											PurchaseConsumer.Instance.AdjustFlashSaleTemplate(cycle);
 										}
 									}
 								}
@@ -389,7 +385,7 @@ public class PromoManager : Singleton<PromoManager>
 								// between start and end, overriding the active attribute. If
 								// end_time was never set it stays at the default, and the sale is
 								// inactive.
-								if (xmlNode3.Attributes.GetNamedItem("sale_title").Value.Equals("FLASH_SALE"))
+								if (promoNode.Attributes.GetNamedItem("sale_title").Value.Equals("FLASH_SALE"))
 								{
 									DateTime now3 = DateTime.Now;
 									long ticks = now3.Ticks;
@@ -405,12 +401,12 @@ public class PromoManager : Singleton<PromoManager>
 								// Product checks run only on offers still active, and they can
 								// only switch them off. If an offer is inactive here, product
 								// keeps its default value, so product lookups will not match it.
-								if (xmlNode3.Attributes.GetNamedItem("product") != null && promoEntry.active)
+								if (promoNode.Attributes.GetNamedItem("product") != null && promoEntry.active)
 								{
-									promoEntry.product = InAppPurchase.Instance.GetProductForName(xmlNode3.Attributes.GetNamedItem("product").Value);
+									promoEntry.product = InAppPurchase.Instance.GetProductForName(promoNode.Attributes.GetNamedItem("product").Value);
 									// Replaces the active state outright with the product's
 									// availability.
-									promoEntry.active = PurchaseConsumer.Instance.IsAvailable(xmlNode3.Attributes.GetNamedItem("product").Value);
+									promoEntry.active = PurchaseConsumer.Instance.IsAvailable(promoNode.Attributes.GetNamedItem("product").Value);
 									if (promoEntry.product == InAppPurchase.Product.FGM && UserData.Instance.GetFGMAvailable())
 									{
 										promoEntry.active = false;
@@ -438,26 +434,25 @@ public class PromoManager : Singleton<PromoManager>
 	/// </summary>
 	public int GetTab(string tab_name)
 	{
-		string text = tab_name;
-		switch (text)
+		switch (tab_name)
 		{
 		case "lives":
-			return 2;
+			return StoreMenu.TAB_LIVES;
 		case "mice":
-			return 3;
+			return StoreMenu.TAB_MICE;
 		case "wands":
-			return 4;
+			return StoreMenu.TAB_WISH_MAGIC;
 		case "butterflies":
-			return 5;
+			return StoreMenu.TAB_BUTTERLY;
 		case "moves":
-			return 6;
+			return StoreMenu.TAB_MOVES;
 		case "time":
 			return 7;
 		case "bundles":
-			return 1;
+			return StoreMenu.TAB_BUNDLES;
 		case "dust":
-			return 0;
+			return StoreMenu.TAB_DUST;
 		}
-		return 2;
+		return StoreMenu.TAB_LIVES;
 	}
 }

@@ -330,8 +330,8 @@ public class RewardManager {
 			return;
 		}		
 		rewardsFromConfigWereLoaded = true;
-		string Rewards = MainController.Instance.GetConfigValue("Rewards");
-		if (Rewards == null || Rewards.Length < 1) {
+		string rewardsXml = MainController.Instance.GetConfigValue("Rewards");
+		if (rewardsXml == null || rewardsXml.Length < 1) {
    		 	return;
    		}
 		
@@ -339,7 +339,7 @@ public class RewardManager {
       	// A null resolver stops external entities and DTDs from being fetched while the config XML
       	// loads.
       	doc.XmlResolver = null;
-      	doc.LoadXml(Rewards);
+      	doc.LoadXml(rewardsXml);
       	// The config is expected to begin with the root element. A leading declaration or comment
       	// would become FirstChild instead.
       	XmlNode rootNode = doc.FirstChild;

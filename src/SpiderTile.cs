@@ -103,49 +103,49 @@ public class SpiderTile : NormalTile
 		int normal_count = 0;
 
 		// Up
-		BaseTile tile = board.TileAt ((pos.row - 1), pos.col);
-		if (tile != null && tile.GetType () == typeof(NormalTile)) {
+		BaseTile upTile = board.TileAt ((pos.row - 1), pos.col);
+		if (upTile != null && upTile.GetType () == typeof(NormalTile)) {
 			normal_count++;
 		}
 
 		if (avoid_blockers) {
-			if (tile == null || tile is BlockerTile) {
+			if (upTile == null || upTile is BlockerTile) {
 				return false;
 			}
 		}
 
 		// Left
-		BaseTile tile2 = board.TileAt ((pos.row), (pos.col - 1));
-		if (tile2 != null && tile2.GetType () == typeof(NormalTile)) {
+		BaseTile leftTile = board.TileAt ((pos.row), (pos.col - 1));
+		if (leftTile != null && leftTile.GetType () == typeof(NormalTile)) {
 			normal_count++;
 		}
 
 		if (avoid_blockers) {
-			if (tile2 == null || tile2 is BlockerTile) {
+			if (leftTile == null || leftTile is BlockerTile) {
 				return false;
 			}
 		}
 
 		// Right
-		BaseTile tile3 = board.TileAt ((pos.row), (pos.col + 1));
-		if (tile3 != null && tile3.GetType () == typeof(NormalTile)) {
+		BaseTile rightTile = board.TileAt ((pos.row), (pos.col + 1));
+		if (rightTile != null && rightTile.GetType () == typeof(NormalTile)) {
 			normal_count++;
 		}
 
 		if (avoid_blockers) {
-			if (tile3 == null || tile3 is BlockerTile) {
+			if (rightTile == null || rightTile is BlockerTile) {
 				return false;
 			}
 		}
 
 		// Down
-		BaseTile tile4 = board.TileAt (pos.row + 1, pos.col);
-		if (tile4 != null && tile4.GetType() == typeof(NormalTile)) {
+		BaseTile downTile = board.TileAt (pos.row + 1, pos.col);
+		if (downTile != null && downTile.GetType() == typeof(NormalTile)) {
 			normal_count++;
 		}
 
 		if (avoid_blockers) {
-			if (tile4 == null || tile4 is BlockerTile) {
+			if (downTile == null || downTile is BlockerTile) {
 				return false;
 			}
 		}
@@ -422,10 +422,10 @@ public class SpiderTile : NormalTile
 				}
 			}
 
-			BaseTile tile2 = board.TileAt (i, GridPos.col);
+			BaseTile ownColumnTile = board.TileAt (i, GridPos.col);
 
-			if (tile2 != null && tile2.GetType () == typeof(NormalTile)) {
-				return tile2;
+			if (ownColumnTile != null && ownColumnTile.GetType () == typeof(NormalTile)) {
+				return ownColumnTile;
 			}
 		}
 

@@ -1554,13 +1554,13 @@ public class StoreMenu : UIInteractiveWindow
     /// <param name="pos">Position.</param>
     private void SpawnSmallFlash(Vector3 pos)
     {
-        GameObject texttt = ((GameObject)Instantiate(changeEffect.gameObject));
+        GameObject flash = ((GameObject)Instantiate(changeEffect.gameObject));
         pos.z -= 50;
-        texttt.transform.position = pos;
-        texttt.SetActive(true);
-        myTween.Instance.ActivateParticleSystemDirect(texttt);
+        flash.transform.position = pos;
+        flash.SetActive(true);
+        myTween.Instance.ActivateParticleSystemDirect(flash);
         AudioManager.Instance.PlaySfx(AudioManager.SoundList.tile_fall_sfx[0]);
-        Destroy(texttt, 2);
+        Destroy(flash, 2);
     }
 
     /// <summary>
