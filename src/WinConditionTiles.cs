@@ -32,14 +32,7 @@ public class WinConditionTiles : WinCondition
         {
             currentAmount++;
         }
-        else if(
-            (
-                (tileType == typeof(NormalTile) && (t.GetType() == typeof(BlinkingTile) || t.GetType() == typeof(MysteryTile) )) ||
-                t.GetType() == tileType
-            ) && 
-            (
-                tileColor == TileColors.None || (t is BaseTile && tileColor == (t as BaseTile).TileColor)
-            ))
+        else if(Counts(t))
         {
             currentAmount++;
         }
@@ -47,15 +40,27 @@ public class WinConditionTiles : WinCondition
 
     public void OnTileSpawned(BoardObject t)
     {
-        // A NormalTile goal grows for spawned normal, blinking or mystery
-        // tiles.
-        if ((tileType == typeof(NormalTile) && (t.GetType() == typeof(BlinkingTile) || t.GetType() == typeof(MysteryTile))) || t.GetType() == tileType)
+        // The goal grows for each spawned tile of the kind and colour it counts.
+        if (Counts(t))
         {
-            if (tileColor == TileColors.None || (t is BaseTile && tileColor == (t as BaseTile).TileColor))
-            {
-                amountRequired++;
-            }
+            amountRequired++;
         }
+    }
+
+    /// <summary>
+    /// A tile of the goal's type, or a blinking or mystery tile for a NormalTile goal, of the
+    /// goal's colour unless that is None.
+    /// </summary>
+    private bool Counts(BoardObject t)
+    {
+        return
+            (
+                (tileType == typeof(NormalTile) && (t.GetType() == typeof(BlinkingTile) || t.GetType() == typeof(MysteryTile) )) ||
+                t.GetType() == tileType
+            ) && 
+            (
+                tileColor == TileColors.None || (t is BaseTile && tileColor == (t as BaseTile).TileColor)
+            );
     }
     
     public override bool IsComplete()
