@@ -44,11 +44,7 @@ public class LevelEndTests
         UserData.Instance.SetStoreTutorial1(true);
         game.levelData.winConditionsTiles[0].amountRequired = 0;
         game.levelData.winConditionWishMagic.targetScore = 0;
-        for (int col = 3; col <= 5; col++)
-        {
-            Object.Destroy(game.board.TileAt(7, col).gameObject);
-            game.SpawnTile<NormalTile>(7, col, TileColors.Red, true);
-        }
+        for (int col = 3; col <= 5; col++) Play.Lay<NormalTile>(game, 7, col, TileColors.Red);
 
         Run("drag 7,3 7,4 7,5", 30f);
 
@@ -63,11 +59,7 @@ public class LevelEndTests
         UserData.Instance.lastLevelUnlocked = 15;
         Assert.IsType<PrinceTile>(game.board.TileAt(11, 3));
         Assert.IsType<CindyTile>(game.board.TileAt(4, 3));
-        foreach ((int row, int col) in cells)
-        {
-            Object.Destroy(game.board.TileAt(row, col).gameObject);
-            game.SpawnTile<NormalTile>(row, col, TileColors.Red, true);
-        }
+        foreach ((int row, int col) in cells) Play.Lay<NormalTile>(game, row, col, TileColors.Red);
         return game;
     }
 
@@ -76,8 +68,7 @@ public class LevelEndTests
     {
         // Cindy is brought to 8,3, the two cells between laid red.
         ConnectGame game = LevelFifteenWithRedsAt((9, 3), (10, 3));
-        Object.Destroy(game.board.TileAt(8, 3).gameObject);
-        game.SpawnTile<CindyTile>(8, 3, TileColors.None, true);
+        Play.Lay<CindyTile>(game, 8, 3);
 
         Run("drag 11,3 10,3 9,3 8,3", 30f);
 

@@ -74,11 +74,7 @@ public class MoveTests
         game.board.RunOnAllTiles(t => tiles.Add(t), true);
         TileColors colour = new[] { TileColors.Orange, TileColors.Red, TileColors.Purple, TileColors.Green, TileColors.Blue }
             .OrderBy(c => tiles.Count(t => t.TileColor == c)).First();
-        foreach (int col in new[] { 1, 2 })
-        {
-            Object.Destroy(game.board.TileAt(3, col).gameObject);
-            game.SpawnTile<NormalTile>(3, col, colour, true);
-        }
+        foreach (int col in new[] { 1, 2 }) Play.Lay<NormalTile>(game, 3, col, colour);
         List<BaseTile> targets = new List<BaseTile>();
         game.board.RunOnAllTiles(t => { if (t.TileColor == colour && t.canBeDestroyed) targets.Add(t); }, true);
 
@@ -131,8 +127,7 @@ public class MoveTests
         void Lay(int i)
         {
             GridCoord cell = deer.pathSlots[i].GridPos;
-            Object.Destroy(game.board.TileAt(cell).gameObject);
-            blockers.Add(game.SpawnTile<BlockerTile>(cell.row, cell.col, TileColors.None, true));
+            blockers.Add(Play.Lay<BlockerTile>(game, cell.row, cell.col));
         }
         Lay(0);
         Lay(1);

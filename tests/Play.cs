@@ -61,6 +61,13 @@ internal static class Play
         return Commands.Game();
     }
 
+    /// <summary>Lays a new tile of type T and that colour in cell (row, col), in place of the one there.</summary>
+    public static T Lay<T>(ConnectGame game, int row, int col, TileColors color = TileColors.None) where T : BaseTile
+    {
+        UnityEngine.Object.Destroy(game.board.TileAt(row, col).gameObject);
+        return game.SpawnTile<T>(row, col, color, true);
+    }
+
     /// <summary>First run: continue past the purchase notice, type age 20 on the age gate and confirm, wait for the menu.</summary>
     public static void PassFirstRun()
     {
