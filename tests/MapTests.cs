@@ -172,9 +172,15 @@ public class MapTests
             UserData.Instance.SetLevelsStage(UserData.LevelStage.Normal);
         }
         OpenTheMap(2);
+        PressTheAnniversaryButton<AnniversarySagaScreen>();
+    }
+
+    /// <summary>Presses the menu's anniversary button: the screen of type T takes the map.</summary>
+    private static void PressTheAnniversaryButton<T>() where T : SagaScreenBase
+    {
         Play.Tap("anniversaryButton");
         HeadlessPlayer.Seconds(3f);
-        Assert.IsType<AnniversarySagaScreen>(Shown());
+        Assert.IsType<T>(Shown());
     }
 
     private static ConnectGame PlayLevel(int level)
@@ -208,9 +214,7 @@ public class MapTests
         Assert.False(Icon(1).isLocked);
         Assert.True(Icon(2).isLocked);
 
-        Play.Tap("anniversaryButton");
-        HeadlessPlayer.Seconds(3f);
-        Assert.IsType<SagaScreen>(Shown());
+        PressTheAnniversaryButton<SagaScreen>();
         Assert.Equal(UserData.LevelStage.Normal, UserData.Instance.GetLevelsStage());
         Assert.Equal(2, Icon(1).numStars);
         Assert.False(Icon(2).isLocked);
@@ -281,9 +285,7 @@ public class MapTests
         Assert.False(Icon(3).isLocked);
         Assert.True(Icon(4).isLocked);
 
-        Play.Tap("anniversaryButton");
-        HeadlessPlayer.Seconds(3f);
-        Assert.IsType<SagaScreen>(Shown());
+        PressTheAnniversaryButton<SagaScreen>();
         Assert.Equal(0, Icon(1).numStars);
         Assert.False(Icon(2).isLocked);
         Assert.True(Icon(3).isLocked);
