@@ -71,9 +71,8 @@ public class ButterflyTrail : MonoBehaviour
         // flight; at the target it is 0.15 seconds.
         dropEmitter.startLifetime = travelTime * (curDistance / initialDistance) + 0.15f;
 
-        // Compares the remaining fraction of distance to burstDistance, so values of 1 or more
-        // burst on the first update.
-        if (curDistance / initialDistance < burstDistance && explode)
+        // Bursts once the remaining distance falls below burstDistance.
+        if (curDistance < burstDistance && explode)
         {
             explosionParticles.enableEmission = true;
             explosionParticles.Emit(30);

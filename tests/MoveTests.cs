@@ -32,6 +32,28 @@ public class MoveTests
     }
 
     [Fact]
+    public void AChainsButterfliesFlyToTheScoreBarAndBurstNearIt()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);
+        Vector3 target = game.boardVisuals.butterflyTargetCurrentPos.position;
+        commands.Run("drag 3,2 3,3 3,4");
+
+        // A trail's butterfly goes when it bursts; each trail's distance to the bar is taken then.
+        var flying = new HashSet<ButterflyTrail>();
+        var burstAt = new Dictionary<ButterflyTrail, float>();
+        for (int frame = 0; frame < 180; frame++)
+        {
+            foreach (ButterflyTrail trail in Object.FindObjectsOfType<ButterflyTrail>())
+                if (trail.butterfly != null) flying.Add(trail);
+                else if (flying.Contains(trail) && !burstAt.ContainsKey(trail)) burstAt[trail] = Vector3.Distance(trail.transform.position, target);
+            HeadlessPlayer.Frame();
+        }
+
+        Assert.Equal(3, burstAt.Count);
+        Assert.All(burstAt.Values, d => Assert.InRange(d, 0f, 2f));
+    }
+
+    [Fact]
     public void AChainAcrossTwoColoursOrOfTwoTilesIsNotPlayed()
     {
         ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 2);
