@@ -121,6 +121,10 @@ public static class Scenes
         visuals.goalDisplay = Parts(goals, "goalText", 3).Select(g => g.AddComponent<TextMesh>()).ToArray();
         visuals.goalIcon = Parts(goals, "goalIcon", 3).Select(g => g.GetComponent<SpriteRenderer>()).ToArray();
         visuals.goalChek = Parts(goals, "goalCheck", 3).Select(g => g.GetComponent<SpriteRenderer>()).ToArray();
+        // The three goal slots stand in a row above the board, each with its text and check on its icon.
+        for (int i = 0; i < 3; i++)
+            foreach (Component part in new Component[] { visuals.goalDisplay[i], visuals.goalIcon[i], visuals.goalChek[i] })
+                part.transform.localPosition = new Vector3(2f * i - 2f, 6f, 0f);
         visuals.goalIconColors = new[] { "Orange", "Red", "Purple", "Green", "Blue" }.Select(Sprite.Blank).ToArray();
         GameObject bar = Part(hud, "ScoreBar");
         visuals.progressBar = Part(bar, "progress").AddComponent<ProgressBar>();

@@ -1226,8 +1226,11 @@ public class BoardVisuals : MonoBehaviour
 			
 			if(tile.tileType == typeof(Coach))
 			{
-				return goalIcon[goal_slots].gameObject.transform;
+				return goalIcon[Mathf.Min(goal_slots, goalIcon.Length - 1)].gameObject.transform;
 			}
+
+			if(!tile.IsComplete() || tile.amountRequired > 0)
+				goal_slots++;
 		}
 		
 		return null;

@@ -139,6 +139,26 @@ public class MoveTests
     }
 
     [Fact]
+    public void ARevealedCoachsSlipperFliesToTheCoachGoalsIcon()
+    {
+        // Level 19's goals are its spiders, then its coaches: the coaches' icon is the second.
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 19);
+        Coach coach = Kind<Coach>(game)[0];
+        GameObject slipper = coach.slipper;
+        coach.SubstractConnections(coach.connection_numbers);
+
+        Vector3 landing = slipper.transform.position;
+        for (int frame = 0; frame < 300; frame++)
+        {
+            if (slipper != null && slipper.activeSelf) landing = slipper.transform.position;
+            HeadlessPlayer.Frame();
+        }
+
+        // Seen last a frame before the flight ends; the icons stand 2 apart.
+        Assert.InRange(Vector2.Distance(landing, game.boardVisuals.goalIcon[1].transform.position), 0f, 0.5f);
+    }
+
+    [Fact]
     public void TheStagWalksOverBlockersOnItsPathAndLeavesThemInPlace()
     {
         // Level 14: the first two cells of the stag's path are laid with blockers, after a turn the third,
