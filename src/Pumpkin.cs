@@ -38,9 +38,7 @@ public class Pumpkin : UIPowerup
     protected IEnumerator UpdateStarfall (BaseTile t)
     {
         gameLogic.userInputBlocked = true;
-        // Each star is picked only after earlier stars have finished their first 0.6 s and
-        // recorded their tile, so stars spawned less than 0.6 s apart may pick the same tile
-        // twice.
+        // Each star records its tile as it starts, so a later star never picks the same tile.
         for (int i = 0; i < 5; i++) {
             BaseTile t1 = GetRandomTile (t);
             StartCoroutine (SpawnStar (t1, i));
@@ -59,6 +57,11 @@ public class Pumpkin : UIPowerup
     protected IEnumerator SpawnStar (BaseTile t, int index)
     {
         if (t != null) {
+            // tiles_to_break and cracks are appended together, so index x in one matches index x
+            // in the other; BreakTile relies on this pairing. The crack is filled in once it appears.
+            int slot = tiles_to_break.Count;
+            tiles_to_break.Add (new GridCoord (t.GridPos));
+            cracks.Add (null);
             GameObject go = Instantiate (starPrefab, new Vector3 (t.transform.position.x, t.transform.position.y, t.transform.position.z - 15.0f), Quaternion.identity) as GameObject;
             
             yield return new WaitForSeconds (0.3f);
@@ -68,11 +71,7 @@ public class Pumpkin : UIPowerup
             
             yield return new WaitForSeconds (0.3f);
             
-            GameObject co = Instantiate (crackPrefab, new Vector3 (t.transform.position.x, t.transform.position.y, t.transform.position.z - 11.0f), Quaternion.identity) as GameObject;
-            // tiles_to_break and cracks are appended together, so index x in one matches index x
-            // in the other; BreakTile relies on this pairing.
-            tiles_to_break.Add (new GridCoord (t.GridPos));
-            cracks.Add (co);
+            cracks [slot] = Instantiate (crackPrefab, new Vector3 (t.transform.position.x, t.transform.position.y, t.transform.position.z - 11.0f), Quaternion.identity) as GameObject;
                     
             yield return new WaitForSeconds (0.2f);
             
@@ -182,9 +181,7 @@ public class Pumpkin : UIPowerup
             // The crack is nulled after destruction so a tile hit again by a neighbouring burst
             // does not replay the explosion sound.
             if (pos == tiles_to_break [x] && cracks [x] != null) {
-                // Random.Range with int bounds excludes the upper bound, so the last explosion
-                // clip is never chosen.
-                Singleton<AudioManager>.Instance.PlaySfx (AudioManager.SoundList.starfall_exposions [Random.Range (0, AudioManager.SoundList.starfall_exposions.Length - 1)], false, 1f);
+                Singleton<AudioManager>.Instance.PlaySfx (AudioManager.SoundList.starfall_exposions [Random.Range (0, AudioManager.SoundList.starfall_exposions.Length)], false, 1f);
                 Destroy (cracks [x]);
                 cracks [x] = null;
             }

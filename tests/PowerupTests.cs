@@ -143,6 +143,27 @@ public class PowerupTests : IDisposable
         Assert.Equal(Cells(before, (r, c) => centres.Any(k => Math.Abs(k.row - r) + Math.Abs(k.col - c) <= 1)), Cleared(before));
     }
 
+    [Fact]
+    public void NoTwoPumpkinStarsMarkTheSameTile()
+    {
+        // Blockers everywhere but the tapped cell and 5,5 leave one tile for the stars to mark.
+        ConnectGame game = Start(1, Powerup.Types.Pumpkin);
+        foreach ((int row, int col) in Tiles(game).Keys.Where(k => k != (3, 3) && k != (5, 5))) Play.Lay<BlockerTile>(game, row, col);
+        HeadlessPlayer.Frame();
+        Hold(Tiles(game));
+
+        commands.Run("tap Pumpkin(Clone)");
+        commands.Run("tap 3,3");
+        var cracks = new HashSet<Transform>();
+        for (int frame = 0; frame < 240; frame++)
+        {
+            cracks.UnionWith(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "crackPrefab(Clone)"));
+            HeadlessPlayer.Frame();
+        }
+
+        Assert.Single(cracks);
+    }
+
     [Theory]
     [InlineData(Powerup.Types.WishMagicTile, 1)]
     [InlineData(Powerup.Types.AddMoves, 1)]
