@@ -159,6 +159,21 @@ public class MoveTests
     }
 
     [Fact]
+    public void APumpkinAtItsLargestBurstsAtTheTurnEndAndTheNextMoveIsPlayed()
+    {
+        ConnectGame game = Play.StartLevel(Play.NewSaveFolder(), 20);
+        List<PumpkinTile> pumpkins = Kind<PumpkinTile>(game);
+        PumpkinTile pumpkin = pumpkins[0];
+        // Hit until it is at its largest; a pumpkin hit this turn does not shrink at its end.
+        while (pumpkin.level < pumpkin.max_level) pumpkin.TriggerDestroy();
+        PlayAnyChainAwayFrom(game, pumpkins.Cast<BaseTile>().ToList());
+        HeadlessPlayer.Seconds(5f);
+
+        Assert.True(pumpkin == null);
+        PlayAnyChainAwayFrom(game, new List<BaseTile>());
+    }
+
+    [Fact]
     public void TheStagWalksOverBlockersOnItsPathAndLeavesThemInPlace()
     {
         // Level 14: the first two cells of the stag's path are laid with blockers, after a turn the third,
