@@ -593,7 +593,7 @@ public abstract class SagaScreenBase : MonoBehaviour
                                         if (_asset == null)
                                         {
                                             Debug.Log("[AMPS-SagaScreen]: deleting previous asset bundle as it is incompatible");
-                                            File.Delete("/private" + e.FilePath);
+                                            File.Delete(e.FilePath);
                                         }
                                         else
                                             OnlineContentServerManager.Instance.AddAsset(e.Name, _asset);
@@ -675,17 +675,17 @@ public abstract class SagaScreenBase : MonoBehaviour
     //DAILY SPIN
     public IEnumerator _ShowDailySpinWindow2()
     {
-        // The yield here only delays one frame and does not stop the method during tutorials or
-        // the shoe animation.
+        // No wheel during the dust tutorial or the shoe animation.
         if (dust_tutorial || isDoingShoeAnimation)
-            yield return null;
+        {
+            showWheel = false;
+            yield break;
+        }
 
         HttpServerTime.Instance.RequestServerTime();
 
         DateTime _st = DateTime.Now;
-        // Busy-waits inside a single frame for up to 2 s, because there is no yield inside the
-        // loop. Server time can only arrive during this wait if RequestServerTime completes it
-        // synchronously.
+        // Waits a frame at a time, for up to 2 s, for the server time.
         while (true)
         {
             if (HttpServerTime.Instance.HasReceivedServerTime())
@@ -714,6 +714,7 @@ public abstract class SagaScreenBase : MonoBehaviour
                     showWheel = false;
                     break;
                 }
+                yield return null;
             }
         }
         

@@ -13,6 +13,8 @@ public class WheelTests
         Play.Start(Play.NewSaveFolder());
         Play.PassFirstRun();
         UserData.Instance.lastLevelUnlocked = 9;
+        // Past level 8 the map's first visit is the store tutorial; this player has done it.
+        UserData.Instance.SetStoreTutorial1(true);
         if (beforeMap != null) beforeMap();
         Play.Tap("buttonPlay");
         HeadlessPlayer.Seconds(20f);
@@ -81,5 +83,23 @@ public class WheelTests
             UserData.Instance.SetContinousDaysLoggedIn(2);
         }));
         Assert.Equal(1, UserData.Instance.GetContionousDaysLoggedIn());
+    }
+
+    [Fact]
+    public void DuringTheDustTutorialTheWheelButtonOpensNothingAndTheDustButtonGoesOn()
+    {
+        // Past level 8 with the store tutorial not done, the map's first visit is the dust tutorial.
+        Play.Start(Play.NewSaveFolder());
+        Play.PassFirstRun();
+        UserData.Instance.lastLevelUnlocked = 9;
+        Play.Tap("buttonPlay");
+        HeadlessPlayer.Seconds(20f);
+
+        Play.Tap("buttonDailySpin");
+        HeadlessPlayer.Seconds(3f);
+        Assert.Equal(new[] { "SagaMenu" }, Play.Windows());
+        Play.Tap("buttonFairyDust");
+        HeadlessPlayer.Seconds(3f);
+        Assert.Equal("DustTutorialWindow", Play.Windows()[0]);
     }
 }
