@@ -348,10 +348,7 @@ public class SpinWheelStage2 : UIInteractiveWindow
 			wheelSpin.canSpin = true;
 			myTween.Instance.ActivateFade (playVideoButton.gameObject, false, 0.5f, false);
 			myTween.Instance.ActivateFade (timeMessage.gameObject, false, 0.5f, false);
-			// The second call right after this one fades the same button out with no delay. The
-			// button ends up hidden until a spin finishes.
 			myTween.Instance.ActivateFade (defaultButton.gameObject, firstTimeEver ? false : true);
-			myTween.Instance.ActivateFade (defaultButton.gameObject, false, 0f, false);
 
 			myTween.Instance.ActivateParticleSystem(backgroundGlow2.gameObject, true, 0, 0.5f);
 

@@ -70,11 +70,13 @@ public class WheelTests
     [Fact]
     public void TheStreakAdvancesADayAndStartsOverAfterAMissedDay()
     {
-        // Day one was yesterday: today's spin is day two.
-        Spin(OpenWheelOnTheMap(() => {
+        // Day one was yesterday: today's spin is day two, and the wheel can be left by its Continue button unspun.
+        SpinWheelStage2 wheel = OpenWheelOnTheMap(() => {
             UserData.Instance.SetLastLoginTimePerDay(DateTime.Now.AddDays(-1).Ticks, true);
             UserData.Instance.SetContinousDaysLoggedIn(1);
-        }));
+        });
+        Assert.True(wheel.defaultButton.gameObject.activeSelf);
+        Spin(wheel);
         Assert.Equal(2, UserData.Instance.GetContionousDaysLoggedIn());
 
         // Two days of a streak of two began four days ago: a day was missed, the streak is one.
