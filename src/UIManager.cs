@@ -144,11 +144,12 @@ public class UIManager : Singleton<UIManager>
     }
 
     /// <summary>
-    /// lastWindow is not recomputed here. It is still the window that was on top when the most
-    /// recent window was shown, and its dim mask is faded back to 0.75 alpha.
+    /// The window just below the closing one in the stack has its dim mask faded back to 0.75 alpha.
     /// </summary>
     public void OnWindowClosing(UIWindowBase window)
     {
+        int index = windowsStack.IndexOf(window);
+        lastWindow = index > 0 ? windowsStack[index - 1] : null;
         if (lastWindow != null)
         {
             if (lastWindow is UIInteractiveWindow)

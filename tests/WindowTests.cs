@@ -42,6 +42,27 @@ public class WindowTests
     }
 
     [Fact]
+    public void ClosingStackedWindowsBringsBackTheDimOfTheWindowBelow()
+    {
+        Play.Start(Play.NewSaveFolder());
+        Play.PassFirstRun();
+        Play.Tap("buttonOptions");
+        HeadlessPlayer.Seconds(1f);
+        Play.Tap("buttonAbout");
+        HeadlessPlayer.Seconds(1f);
+        Assert.Equal(new[] { "About", "OptionsMenu1", "MainMenu" }, Play.Windows());
+        GameObject dim = Play.Top<MainMenu>().dimMask;
+        Assert.Equal(0f, dim.GetComponent<SpriteRenderer>().color.a);
+
+        Play.Escape();
+        HeadlessPlayer.Seconds(2f);
+        Play.Escape();
+        HeadlessPlayer.Seconds(2f);
+        Assert.Equal(new[] { "MainMenu" }, Play.Windows());
+        Assert.Equal(0.75f, dim.GetComponent<SpriteRenderer>().color.a, 3);
+    }
+
+    [Fact]
     public void BackKeyClosesTheTopWindowUnlessItHasNoCloseButton()
     {
         OpenOverTheMainMenu();
