@@ -294,7 +294,7 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
     }
 
     /// <summary>
-    /// The publish login here passes no callback, so LoginCallback does not run for it.
+    /// The publish login reports to LoginCallback, as Login does.
     /// </summary>
     public void RequestPermissions()
     {
@@ -302,7 +302,7 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
         current_permissions = null;
         string[] write_permissions = new string[] { "publish_actions" };
         requested_permisions = true;
-        FB.LogInWithPublishPermissions(write_permissions);
+        FB.LogInWithPublishPermissions(write_permissions, LoginCallback);
     }
 
     public void ClearNextAction()
