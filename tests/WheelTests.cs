@@ -7,17 +7,22 @@ public class WheelTests
 {
     private static readonly Commands commands = new Commands(System.IO.TextWriter.Null);
 
-    /// <summary>A player past the wheel's level on the map, the wheel opened from the map menu.</summary>
-    private static SpinWheelStage2 OpenWheelOnTheMap(Action beforeMap = null)
+    /// <summary>A player past the wheel's level on the map. Past level 8 the map's first visit is the dust-store tutorial, unless the player has done it.</summary>
+    private static void OpenTheMap(bool storeTutorialDone, Action beforeMap = null)
     {
         Play.Start(Play.NewSaveFolder());
         Play.PassFirstRun();
         UserData.Instance.lastLevelUnlocked = 9;
-        // Past level 8 the map's first visit is the store tutorial; this player has done it.
-        UserData.Instance.SetStoreTutorial1(true);
+        UserData.Instance.SetStoreTutorial1(storeTutorialDone);
         if (beforeMap != null) beforeMap();
         Play.Tap("buttonPlay");
         HeadlessPlayer.Seconds(20f);
+    }
+
+    /// <summary>A player past the wheel's level, with the store tutorial done, on the map; the wheel opened from the map menu.</summary>
+    private static SpinWheelStage2 OpenWheelOnTheMap(Action beforeMap = null)
+    {
+        OpenTheMap(true, beforeMap);
         Play.Tap("buttonDailySpin");
         HeadlessPlayer.Seconds(3f);
         return Play.Top<SpinWheelStage2>();
@@ -90,12 +95,7 @@ public class WheelTests
     [Fact]
     public void DuringTheDustTutorialTheWheelButtonOpensNothingAndTheDustButtonGoesOn()
     {
-        // Past level 8 with the store tutorial not done, the map's first visit is the dust tutorial.
-        Play.Start(Play.NewSaveFolder());
-        Play.PassFirstRun();
-        UserData.Instance.lastLevelUnlocked = 9;
-        Play.Tap("buttonPlay");
-        HeadlessPlayer.Seconds(20f);
+        OpenTheMap(false);
 
         Play.Tap("buttonDailySpin");
         HeadlessPlayer.Seconds(3f);
