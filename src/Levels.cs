@@ -110,10 +110,12 @@ public class Levels : MonoBehaviour {
         }
 
 		// Reparenting resets the instance's position and scale, so it must come before those two
-		// lines.
-		ActiveChapter.transform.parent = transform;
-		ActiveChapter.transform.position = transform.position;
-		ActiveChapter.transform.localScale = new Vector3(1,1,1);
+		// lines. The endless saga's chapter is this object, which stays where it is.
+		if (ActiveChapter != gameObject) {
+			ActiveChapter.transform.parent = transform;
+			ActiveChapter.transform.position = transform.position;
+			ActiveChapter.transform.localScale = new Vector3(1,1,1);
+		}
 
         AssetBundle bkgAssetBundle = null;
 
@@ -167,7 +169,7 @@ public class Levels : MonoBehaviour {
 			ActiveChapterNo = ActiveChapterNo + 1;
 			// The shown chapter is destroyed before the next one is built, so only one chapter
 			// copy exists at a time.
-			Destroy(ActiveChapter.gameObject);
+			if (ActiveChapter != gameObject) Destroy(ActiveChapter.gameObject);
 			SetActiveChapter(ActiveChapterNo);
 		}
 	}
@@ -175,7 +177,7 @@ public class Levels : MonoBehaviour {
 	public void onPrevButton() {
 		if(ActiveChapterNo-1 >= 0) {
 			ActiveChapterNo = ActiveChapterNo - 1;
-			Destroy(ActiveChapter.gameObject);
+			if (ActiveChapter != gameObject) Destroy(ActiveChapter.gameObject);
 			SetActiveChapter(ActiveChapterNo);
 		}
 	}
@@ -185,7 +187,7 @@ public class Levels : MonoBehaviour {
 	/// </summary>
 	public void JumpToChapter(int chapter) {
 		ActiveChapterNo = chapter;
-		Destroy(ActiveChapter.gameObject);
+		if (ActiveChapter != gameObject) Destroy(ActiveChapter.gameObject);
 		SetActiveChapter(ActiveChapterNo);
 	}
 

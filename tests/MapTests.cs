@@ -143,6 +143,10 @@ public class MapTests
         Assert.Equal(data[0].position.y, ChapterLevels().icons[0].transform.localPosition.y, 3);
         Assert.False(ChapterLevels().icons[0].isLocked);
         Assert.True(ChapterLevels().icons[1].isLocked);
+        // A jump to the shown chapter, as a saga switch makes, keeps the map: its chapter is Levels itself.
+        Shown().levels.JumpToChapter(Shown().levels.ActiveChapterNo);
+        HeadlessPlayer.Frame();
+        Assert.True(Shown().levels != null);
 
         // The sales as the normal map loads them when it opens.
         PromoManager.Instance.RefreshPromos();
