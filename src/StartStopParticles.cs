@@ -8,11 +8,11 @@ public class StartStopParticles : MonoBehaviour {
     {
         foreach (ParticleSystem ps in particles)
         {
-            // Systems already playing are left untouched, so their particles are not restarted.
+            // Emission comes back on after StopEmission; only a system that is not playing is
+            // started, so live particles are not restarted.
+            ps.enableEmission = true;
             if (!ps.isPlaying)
             {
-                ps.enableEmission = true;
-
                 ps.Play();
             }
             
