@@ -49,6 +49,7 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
     string score_url_name = string.Empty;
     string score_image_url = string.Empty;
     string score_image_caption = string.Empty;
+    Action<string, object> score_completion_handler;
     /// <summary>
     /// Only a score above this is posted. It starts at 0 and GetMyScore replaces it with the server
     /// value.
@@ -324,8 +325,8 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
         else if (nextAction == NEXT_ACTION_POST_TO_WALL)
         {
             SaveScore(UserData.Instance.lastLevelUnlocked);
-            // Uses the message and links stored by the public overload before login began.
-            PostScoreToWall();
+            // Uses the message, links and handler stored by the public overload before login began.
+            PostScoreToWall(score_completion_handler);
         }
         else if (nextAction == NEXT_ACTION_POST_REQUEST_PERMISSION)
         {
@@ -534,6 +535,7 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
         score_url_name = url_name;
         score_image_url = image_url;
         score_image_caption = image_caption;
+        score_completion_handler = wallPostCompletionHandler;
 
         score_message = Locale.GetString("FACEBOOK_SCORE_MESSAGE");
         if (stars == 1)
@@ -569,7 +571,7 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
             return;
         }
 
-        PostScoreToWall();
+        PostScoreToWall(score_completion_handler);
 
     }
 
@@ -605,6 +607,8 @@ public class GameFacebookManager : Singleton<GameFacebookManager>
                 {
                     FacebookLog("Share dialog failed.");
                 }
+                if (completionHandler != null)
+                    completionHandler(sharecallback.Error, sharecallback);
 
                 // After the dialog closes, asks the Android activity through the Java bridge to
                 // restore immersive mode.
